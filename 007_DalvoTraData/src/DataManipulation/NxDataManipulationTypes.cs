@@ -1,0 +1,14 @@
+namespace DalvoTra.Data.DataManipulation
+{
+	/// <summary>
+	/// result decides whether the returned row is kept, skipped, or ends processing.
+	/// </summary>
+	public delegate object[] 		DxRowFunction		(object			[]data,				out NxRowFuncResult	result);
+	public delegate object[]	  DxRowRemapFunction								(object			[]data);
+	public enum NxRowFuncResult		{	ContinueRecord				,	SkipRecord				,	Stop					}		
+	
+	/// <summary>
+	/// How the target is prepared before rows are written: keep the rows, truncate, or delete.
+	/// </summary>
+	public enum NxInsertType			{	Append						,	Truncate				,	Delete					}
+}

@@ -1,0 +1,7 @@
+namespace DalvoTra.Data.DataManipulation
+{
+	/// <summary>
+	/// Decides whether the caller gets data rows, a result, or both.
+	/// </summary>
+	public enum NxResultType 				{	DataAndResult				,	ResultOnly						,	DataOnly				}
+}

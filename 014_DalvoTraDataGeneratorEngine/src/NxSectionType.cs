@@ -1,0 +1,29 @@
+namespace DalvoTra.DataGenerator.Engine
+{
+	/// <summary>
+	/// Script section types.
+	/// </summary>
+	public enum NxSectionType
+	{
+		/// <summary>
+		/// Globals
+		/// </summary>
+		Globals,
+		/// <summary>
+		/// Quit
+		/// </summary>
+		Quit,
+		/// <summary>
+		/// Skip
+		/// </summary>
+		Skip,
+		/// <summary>
+		/// Rule
+		/// </summary>
+		Rule,
+		/// <summary>
+		/// Body
+		/// </summary>
+		Body
+	}
+}

@@ -1,0 +1,34 @@
+namespace DalvoTra.DataGenerator.Engine
+{
+	//------------------------------------------------------
+	/// <summary>
+	/// Vector of session states.
+	/// </summary>
+	public enum NxStatus
+	{
+		/// <summary>
+		/// Session is performing data generation.
+		/// </summary>
+		Active,
+		/// <summary>
+		/// Session has been finished successfully.
+		/// </summary>
+		Done,
+		/// <summary>
+		/// Session has been finished with errors.
+		/// </summary>
+		Failed,
+		/// <summary>
+		/// Session has been paused by user.
+		/// </summary>
+		Paused,
+		/// <summary>
+		/// Session has been stopped by user.
+		/// </summary>
+		Stopped,
+		/// <summary>
+		/// Session has been killed by user.
+		/// </summary>
+		Killed
+	}
+}

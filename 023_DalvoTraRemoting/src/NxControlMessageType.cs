@@ -1,0 +1,8 @@
+namespace DalvoTra.Remoting
+{
+  public enum NxControlMessageType
+  {
+    Command = 0,
+    Unknown = 1,
+  }
+}

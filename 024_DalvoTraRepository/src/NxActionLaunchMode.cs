@@ -1,0 +1,11 @@
+namespace DalvoTra.Repository {
+  /// <summary>
+  /// Sets when an action is run relative to loading.
+  /// </summary>
+  public enum NxActionLaunchMode {
+    OnDemand,
+    BeforeLoad,
+    AfterLoad,
+    FromCode
+  }
+}

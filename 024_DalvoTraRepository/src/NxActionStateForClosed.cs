@@ -1,0 +1,10 @@
+namespace DalvoTra.Repository {
+  /// <summary>
+  /// How an action appears on a closed object.
+  /// </summary>
+  public enum NxActionStateForClosed {
+    Hidden,
+    Disabled,
+    Valid
+  }
+}

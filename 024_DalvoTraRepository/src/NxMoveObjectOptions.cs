@@ -1,0 +1,12 @@
+using System;
+
+namespace DalvoTra.Repository {
+  /// <summary>
+  /// Flags for moving objects; zero means no options.
+  /// </summary>
+  [Flags]
+  public enum NxMoveObjectOptions {
+    None = 0,
+    MoveToNonClosed = 1,
+  }
+}

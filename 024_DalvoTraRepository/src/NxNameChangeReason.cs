@@ -1,0 +1,9 @@
+namespace DalvoTra.Repository {
+  /// <summary>
+  /// Why an imported name had to be changed.
+  /// </summary>
+  public enum NxNameChangeReason {
+    Duplicated,
+    Incorrect,
+  }
+}

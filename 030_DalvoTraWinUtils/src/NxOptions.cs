@@ -1,0 +1,19 @@
+namespace DalvoTra.WinUtils
+{
+    /// <summary>
+    /// Grid style choices; None means no standard style.
+    /// </summary>
+    public enum NxStdGridStyle
+    {
+        None,
+        WinGuiConsole
+    }
+
+    public enum NxDialogIcons
+    {
+        WARNING,
+        INFORMATION,
+        ERROR,
+        QUESTION
+    }
+}
