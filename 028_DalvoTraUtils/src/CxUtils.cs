@@ -38,8 +38,13 @@ namespace DalvoTra.Utils
 		public static NxConnectionType GetConnectionType(OleDbConnection c)
 		{
 			if (c == null) return NxConnectionType.OleDB;
-			string provider = c.Provider.ToUpper();
-			string connectionString = c.ConnectionString.Replace(" ", "").ToUpper();
+			return GetConnectionType(c.Provider, c.ConnectionString);
+		}
+
+		private static NxConnectionType GetConnectionType(string cProvider, string cConnectionString)
+		{
+			string provider = cProvider.ToUpper();
+			string connectionString = cConnectionString.Replace(" ", "").ToUpper();
 			if ( provider == "" && connectionString.IndexOf("PROVIDER=") >= 0 )
 			{
 				provider = connectionString.Substring(connectionString.IndexOf("PROVIDER=")+10);
@@ -48,14 +53,14 @@ namespace DalvoTra.Utils
 			}
 			if (provider.IndexOf("MICROSOFT.JET") >= 0)
 			{
-				if ( c.ConnectionString.ToUpper().IndexOf("TEXT") >= 0 ) 
+				if ( cConnectionString.ToUpper().IndexOf("TEXT") >= 0 ) 
 					return NxConnectionType.Text;
 				else
 					return NxConnectionType.Access;
 			}
 			if ((provider.IndexOf("MICROSOFT.ACE.OLEDB") >= 0))
 			{
-				if ( c.ConnectionString.ToUpper().IndexOf("TEXT") >= 0 ) 
+				if ( cConnectionString.ToUpper().IndexOf("TEXT") >= 0 ) 
 					return NxConnectionType.Text;
 				else
 					return NxConnectionType.Access2007;
@@ -81,7 +86,8 @@ namespace DalvoTra.Utils
 
 		public static NxConnectionType GetConnectionType(string connectionString)
 		{
-			return GetConnectionType(new OleDbConnection(connectionString));
+			connectionString = Nvl(connectionString, "");
+			return GetConnectionType(GetKeyValue(connectionString, "Provider"), connectionString);
 		}
 
 		public static bool IsValidTableName(string tableName)
@@ -161,7 +167,10 @@ namespace DalvoTra.Utils
 		public static void ExtractConnectionParams(string connectionString, out string provider, out string database, out string datasource, out NxConnectionType connectionType)
 		{
 			connectionString = Nvl(connectionString, "");
-			ExtractConnectionParams(new OleDbConnection(connectionString), out provider, out database, out datasource, out connectionType);
+			provider = GetKeyValue(connectionString, "Provider");
+			database = GetKeyValue(connectionString, "Initial Catalog");
+			datasource = GetKeyValue(connectionString, "Data Source");
+			connectionType = GetConnectionType(connectionString);
 		}
 
 
@@ -2999,7 +3008,7 @@ namespace DalvoTra.Utils
 			return exceptionLetters.Contains(c);
 		}
 
-		public static string EncodeComposedName(string[] parts)
+		public static string EncodeComposedName(params string[] parts)
 		{
 			return EncodeComposedName(parts, '\'', '.');
 		}

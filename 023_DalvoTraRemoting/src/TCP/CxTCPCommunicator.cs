@@ -419,7 +419,7 @@ namespace DalvoTra.Remoting.TCP
 		private IFormatter CreateFormatter()
 		{
 			BinaryFormatter formatter = new BinaryFormatter();
-			formatter.Binder = new DalvoTra.CxSerializationBinder();
+			formatter.Binder = new DalvoTra.Remoting.CxSerializationBinder();
 			
 			return formatter;
 
