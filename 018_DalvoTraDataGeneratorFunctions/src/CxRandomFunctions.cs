@@ -33,7 +33,11 @@ namespace DalvoTra.DataGenerator.Functions
 		EVEN			= 0,
 		PROGRESSIVE		= 1,
 		REGRESSIVE		= 2,
-		BELL_SHAPED		= 3
+		BELL_SHAPED		= 3,
+		// Names the look-ups use.
+		ExponentialM	= PROGRESSIVE,
+		ExponentialL	= REGRESSIVE,
+		ExponentialH	= BELL_SHAPED
 	}
 
 	public class CxRandomFunctions : CxStringFunctions

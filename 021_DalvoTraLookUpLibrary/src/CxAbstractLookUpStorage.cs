@@ -16,6 +16,11 @@ namespace DalvoTra.LookUpLibrary
 		public const string DEFAULT_TEMP_DIRECTORY = @"C:\tmp";
 
 		/// <summary>
+		/// Bytes of one record index in a filter's result file.
+		/// </summary>
+		public const int SizeOfInt = sizeof(int);
+
+		/// <summary>
 		/// Temp directory to be used for temporary files creation
 		/// </summary>
 		string m_TempDirectory;

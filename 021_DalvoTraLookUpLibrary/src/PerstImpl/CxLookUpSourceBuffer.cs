@@ -238,9 +238,9 @@ namespace DalvoTra.LookUpLibrary.PerstImpl
 
 		private static void ReMapParamerter(CxLookUpParameter[] parameters,int[] fieldIndexes,object[] fieldValues)
 		{
-			System.Collections.ArrayList arrList=new System.Collections.ArrayList(parameters);
-			arrList.Sort();
-			for(int i=0;i!=arrList.Count;i++)
+			CxLookUpParameter[] arrList=(CxLookUpParameter[])parameters.Clone();
+			Array.Sort(arrList,(a,b)=>a.FieldInx.CompareTo(b.FieldInx));
+			for(int i=0;i!=arrList.Length;i++)
 			{
 				CxLookUpParameter par=(CxLookUpParameter)arrList[i];
 				fieldIndexes[i]=par.FieldInx;
