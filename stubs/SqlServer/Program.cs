@@ -133,6 +133,68 @@ namespace SqlServer
 					File.Delete(PathOf(db) + suffix);
 		}
 
+		// Backup devices by name: their files, kept in the data folder.
+		static readonly Dictionary<string, string> s_Devices = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+		public static void AddDevice(string name, string file)
+		{
+			lock (s_Devices)
+				s_Devices[name] = Path.Combine(Folder, Path.GetFileName(file));
+		}
+
+		public static void DropDevice(string name)
+		{
+			lock (s_Devices)
+			{
+				File.Delete(DeviceFile(name));
+				s_Devices.Remove(name);
+			}
+		}
+
+		static string DeviceFile(string name)
+		{
+			string file;
+			lock (s_Devices)
+				if (!s_Devices.TryGetValue(name, out file))
+					throw new SqlError(3206, "Backup device '" + name + "' does not exist.");
+			return file;
+		}
+
+		/// <summary>
+		/// Writes a copy of the database to the device's file; to restore (by the session that asks),
+		/// the other sessions of the database are ended and the device's file is copied back.
+		/// </summary>
+		public static void Backup(string name, string device, TdsSession restoreBy)
+		{
+			string db = NeedDb(name);
+			if (restoreBy == null)
+			{
+				string file = DeviceFile(device);
+				File.Delete(file);
+				using (SqliteConnection c = Open(db))
+				using (SqliteCommand cmd = new SqliteCommand("VACUUM INTO @file", c))
+				{
+					cmd.Parameters.Add(new SqliteParameter("@file", file));
+					cmd.ExecuteNonQuery();
+				}
+				return;
+			}
+			// The file is replaced only once the sessions that had it open are gone.
+			for (int wait = 0; wait < 100 && Sessions().Any(s => s != restoreBy && s.Engine.DbName == db); wait++)
+			{
+				foreach (TdsSession s in Sessions())
+					if (s != restoreBy && s.Engine.DbName == db)
+						s.Kill();
+				System.Threading.Thread.Sleep(100);
+			}
+			lock (s_FileLock)
+			{
+				File.Copy(DeviceFile(device), PathOf(db), true);
+				foreach (string suffix in new[] { "-wal", "-shm" })
+					File.Delete(PathOf(db) + suffix);
+			}
+		}
+
 		public static void Kill(int spid)
 		{
 			TdsSession s = Sessions().FirstOrDefault(x => x.Spid == spid);

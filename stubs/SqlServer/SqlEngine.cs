@@ -156,6 +156,13 @@ namespace SqlServer
 					return Statement(m.Groups["rest"].Value, lits, args);
 				return true;
 			}
+			else if ((m = Regex.Match(s, @"^EXEC(?:UTE)?\s+sp_addumpdevice\s+[^,]+,\s*(\S+?)\s*,\s*(\S+)$", I)).Success)
+				Server.AddDevice(Value(m.Groups[1].Value, lits, args), Value(m.Groups[2].Value, lits, args));
+			else if ((m = Regex.Match(s, @"^EXEC(?:UTE)?\s+sp_dropdevice\s+(\S+?)\s*(,.*)?$", I)).Success)
+				Server.DropDevice(Value(m.Groups[1].Value, lits, args));
+			else if ((m = Regex.Match(s, @"^(BACKUP|RESTORE)\s+DATABASE\s+(\S+)\s+(?:TO|FROM)\s+(\S+)", I)).Success)
+				Server.Backup(Value(m.Groups[2].Value, lits, args), Value(m.Groups[3].Value, lits, args),
+					m.Groups[1].Value.ToUpper() == "RESTORE" ? Session : null);
 			else if ((m = Regex.Match(s, @"^EXEC(?:UTE)?\s+(\S+)", I)).Success)
 				throw new SqlError(2812, "Could not find stored procedure '" + Unquote(m.Groups[1].Value) + "'.");
 			else
@@ -600,6 +607,23 @@ namespace SqlServer
 		static bool Is(string s, string pattern)
 		{
 			return Regex.IsMatch(s, pattern, I);
+		}
+
+		/// <summary>
+		/// Value of a parameter (@name), a string literal or a name.
+		/// </summary>
+		static string Value(string token, List<string> lits, List<Param> args)
+		{
+			Param p = args.FirstOrDefault(a => a.Name.Equals(token, StringComparison.OrdinalIgnoreCase));
+			if (p != null)
+				return Convert.ToString(p.Value);
+			Match m = LitRx.Match(token);
+			if (m.Success)
+			{
+				string lit = lits[int.Parse(m.Groups[1].Value)];
+				return lit.Substring(1, lit.Length - 2).Replace("''", "'");
+			}
+			return Unquote(token);
 		}
 
 		static string Unquote(string s)

@@ -82,8 +82,8 @@ namespace SqlServer
 			catch (ObjectDisposedException) { }
 			finally
 			{
-				Server.Remove(this);
 				Engine.Close();
+				Server.Remove(this);
 				m_Client.Close();
 			}
 		}
