@@ -2,7 +2,6 @@ using System;
 using System.Resources;
 using System.Data;
 using System.Data.Common;
-using DalvoTra.NativeUtils;
 
 using System.Collections;
 
@@ -75,6 +74,15 @@ namespace DalvoTra.Data
 		//-----------------------------------------------------------------------------------------
 		//-----------------------------------------------------------------------------------------
 		public abstract IDataReader OpenReader(string query, int timeOut, object readerInfo);
+		//-----------------------------------------------------------------------------------------
+		/// <summary>
+		/// Opens the query with the default timeout and no reader info.
+		/// </summary>
+		//-----------------------------------------------------------------------------------------
+		public IDataReader OpenReader(string query)
+		{
+			return OpenReader(query, CxDataUtils.DEFAULT_TIME_OUT, null);
+		}
 		//-----------------------------------------------------------------------------------------
 		//-----------------------------------------------------------------------------------------
 		public abstract IxStorageModifier OpenInserter(string storageName, ICollection columns, 

@@ -98,11 +98,11 @@ namespace DalvoTra.Data
 			for( int i = 0; i < exts.Length; i++ )
 			{
 				string fileNam = fileNameWithoutExt + exts[i];
-				if( File.Exists( fileNam ) )
+				if( System.IO.File.Exists( fileNam ) )
 				{
 					try
 					{
-						File.Delete( fileNam );	// если не удаленился, пусть будет.
+						System.IO.File.Delete( fileNam );	// если не удаленился, пусть будет.
 					}
 					catch( Exception )
 					{

@@ -187,6 +187,14 @@ namespace DalvoTra.Data {
 				return null;
 		}
 		/// <summary>
+		/// Gets the data table with all the rows of the reader
+		/// </summary>
+		/// <param name="reader">Reader to read data from</param>
+		/// <returns></returns>
+		public static DataTable GetDataTable(IDataReader reader) {
+			return GetDataTable(reader,-1);
+		}
+		/// <summary>
 		/// Gets the data table based on IxReadable object, fetching all data from this IxReadable object
 		/// </summary>
 		/// <param name="reader">Reader to read data from</param>

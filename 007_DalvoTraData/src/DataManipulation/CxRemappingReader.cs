@@ -2,10 +2,7 @@ using System;
 using System.Data;
 using DalvoTra.Utils;
 using DalvoTra.Data;
-using DalvoTra.Data.Transformation;
 using DalvoTra.Data.DbSchemaDescription;
-using DalvoTra.Data.DataManipulation.Controls;
-using DalvoTra.Data.DataManipulation.Connection;
 
 namespace DalvoTra.Data.DataManipulation
 {	

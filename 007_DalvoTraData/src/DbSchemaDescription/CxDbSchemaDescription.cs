@@ -115,7 +115,7 @@ namespace DalvoTra.Data.DbSchemaDescription {
         return ConnectionDescription.User;
       }
       string queryString = WriterConnection.Server.BuildDefaultUserQuery();
-      if (queryString == null) {
+      if (CxUtils.IsEmpty(queryString)) {
         return ConnectionDescription.User;
       }
       IDataReader dbReader =  null;

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 
 using DalvoTra.Data.DataManipulation;
-using DalvoTra.Data.Messaging;
-using DalvoTra.Data.Transfer;
 
 namespace DalvoTra.Data.DemoProvider
 {

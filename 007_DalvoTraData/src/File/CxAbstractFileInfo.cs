@@ -4,7 +4,6 @@ using System.IO;
 
 using DalvoTra.Data.DataManipulation;
 using DalvoTra.Data.Formating;
-using DalvoTra.Data.Messaging;
 
 namespace DalvoTra.Data.File
 {

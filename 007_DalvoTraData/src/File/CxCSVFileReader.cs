@@ -262,6 +262,8 @@ namespace DalvoTra.Data.File
 					}
 				}
 				while((quoteCount % 2) == 0);
+				// The last run of quotes holds the closing quote after its doubled ones.
+				for (int i = quoteCount/2, j = 0; j != i; j++) columnValue = columnValue + fileInfo.QuoteCharacter;
 				// Between the closing quote and the separator, only nothing is allowed. Any other
 				// text there is an error unless it runs to the end of the file.
 				string trash = this.ReadTillStopString(reader, ref foundStop, maxPeekLength, fileInfo.ColumnSeparator, fileInfo.RowSeparator);

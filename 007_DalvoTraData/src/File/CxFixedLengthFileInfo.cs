@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-using DalvoTra.Data.Messaging;
 
 namespace DalvoTra.Data.File
 {

@@ -135,7 +135,7 @@ namespace DalvoTra.Data.File {
 												// width 6 and pad '0', RIGHT turns "000042" into
 												// "42". A field made only of padding gives a length
 												// of 0.
-												if (fileInfo.Alingment == NxDataAlignment.RIGHT) {
+												if (fileInfo.Alingment == NxFileFieldAlignment.Right) {
 																int inx;
 																for (inx=0; inx<charsRead; inx++) {
 																				if (m_FieldBuffer[inx] != fileInfo.PaddingCharacter) {

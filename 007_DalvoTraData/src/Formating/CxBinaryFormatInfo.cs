@@ -1,5 +1,4 @@
 using System;
-using DalvoTra.Data.DataManipulation.Controls;
 using DalvoTra.Utils;
 
 namespace DalvoTra.Data.Formating

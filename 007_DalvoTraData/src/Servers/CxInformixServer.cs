@@ -3,7 +3,6 @@ using System;
 using DalvoTra.Utils;
 using DalvoTra.Data;
 using DalvoTra.Data.DataManipulation;
-using DalvoTra.Data.DataManipulation.Transformation;
 
 namespace DalvoTra.Data.Servers
 {
