@@ -3,7 +3,6 @@ using System.Collections;
 using System.Text;
 
 using DalvoTra.Repository;
-using DalvoTra.Repository.DescMembers;
 using DalvoTra.BaseEntityClasses.Entity;
 
 namespace DalvoTra.DataGenerator.Entity

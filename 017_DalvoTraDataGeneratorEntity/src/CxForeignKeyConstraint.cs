@@ -1,7 +1,6 @@
 using System.Collections;
 using DalvoTra.Utils;
 using DalvoTra.Repository;
-using DalvoTra.Repository.Types;
 using DalvoTra.Data.DbSchemaDescription;
 using DalvoTra.Data.Relational;
 

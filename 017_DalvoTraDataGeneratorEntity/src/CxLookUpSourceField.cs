@@ -7,7 +7,6 @@ using DalvoTra.Utils;
 using DalvoTra.Repository;
 
 using DalvoTra.BaseEntityClasses.BaseApp;
-using DalvoTra.Repository.BaseApp;
 
 
 namespace DalvoTra.DataGenerator.Entity

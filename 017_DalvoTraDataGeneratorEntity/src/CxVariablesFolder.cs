@@ -1,6 +1,4 @@
 using DalvoTra.Repository;
-using DalvoTra.Repository.Types;
-using DalvoTra.Repository.DescMembers;
 using DalvoTra.BaseEntityClasses.Entity;
 using BrireTor;
 

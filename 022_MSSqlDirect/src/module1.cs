@@ -8,7 +8,7 @@ internal class Module1
   /// ThisCall passes the first pointer as the instance, so p0 is the target buffer and p1 the
   /// source; the returned pointer is the target.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+  [DllImport("msvcp71.dll", EntryPoint = "?assign@?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@QAEAAV12@ABV12@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe NativeStd.NativeBufferA* AssignBufferA(NativeStd.NativeBufferA* p0, NativeStd.NativeBufferA* p1);
@@ -16,7 +16,7 @@ internal class Module1
   /// <summary>
   /// Same ThisCall layout as AssignBufferA: p0 is the target, p1 the source.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+  [DllImport("msvcp71.dll", EntryPoint = "?assign@?$basic_string@GU?$char_traits@G@std@@V?$allocator@G@2@@std@@QAEAAV12@ABV12@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe NativeStd.NativeBufferB* AssignBufferB(NativeStd.NativeBufferB* p0, NativeStd.NativeBufferB* p1);
@@ -25,7 +25,7 @@ internal class Module1
   /// Bulk copy calls return a short status, so callers must check it rather than rely on an
   /// exception.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("odbcbcp.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short bcp_bind(
@@ -42,7 +42,7 @@ internal class Module1
   /// Sends the row from the currently bound column buffers, so values must be in place before this
   /// call.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("odbcbcp.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short bcp_sendrow(void* p0);
@@ -50,12 +50,12 @@ internal class Module1
   /// <summary>
   /// Ends the bulk copy on this handle and returns a row count as int, not a short status.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("odbcbcp.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe int bcp_done(void* p0);
 
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+  [DllImport("msvcr71.dll", EntryPoint = "??3@YAXPAX@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void delete(void* p0);
@@ -63,7 +63,7 @@ internal class Module1
   /// <summary>
   /// Pair of AllocateArray.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+  [DllImport("msvcr71.dll", EntryPoint = "??_V@YAXPAX@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void FreeArray(void* p0);
@@ -71,7 +71,7 @@ internal class Module1
   /// <summary>
   /// Repoints an already bound column at a new buffer without binding it again.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("odbcbcp.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short bcp_colptr(void* p0, byte* p1, int p2);
@@ -79,7 +79,7 @@ internal class Module1
   /// <summary>
   /// Uses ANSI strings, so names passed here are sbyte pointers rather than UTF-16.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("odbcbcp.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short bcp_initA(
@@ -92,12 +92,12 @@ internal class Module1
   /// <summary>
   /// Release with FreeArray, never with delete.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+  [DllImport("msvcr71.dll", EntryPoint = "??_U@YAPAXI@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void* AllocateArray(uint p0);
 
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("odbcbcp.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short bcp_collen(void* p0, int p1, int p2);
@@ -105,7 +105,7 @@ internal class Module1
   /// <summary>
   /// Commits the rows sent so far and returns their count.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("odbcbcp.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe int bcp_batch(void* p0);
@@ -113,29 +113,38 @@ internal class Module1
   /// <summary>
   /// Release with delete.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+  [DllImport("msvcr71.dll", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void* @new(uint p0);
 
   /// <summary>
+  /// Allocates a value buffer; release with delete.
+  /// </summary>
+  [DllImport("msvcr71.dll", EntryPoint = "malloc", CallingConvention = CallingConvention.Cdecl)]
+  [SuppressUnmanagedCodeSecurity]
+  public static extern unsafe void* mf(uint p0);
+
+  /// <summary>
   /// Must run before the connection handle is freed, because ODBC rejects freeing a handle that is
   /// still connected.
   /// </summary>
+  [DllImport("odbc32.dll")]
   [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short SQLDisconnect(void* p0);
 
+  [DllImport("odbc32.dll")]
   [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short SQLSetConnectAttr(void* p0, int p1, void* p2, int p3);
 
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+  [DllImport("ntwdblib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void dbsetuserdata(void* p0, void* p1);
 
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+  [DllImport("ntwdblib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void* dbgetuserdata(void* p0);
@@ -143,6 +152,7 @@ internal class Module1
   /// <summary>
   /// p0 is the ODBC handle type: 1 for an environment handle and 2 for a connection handle.
   /// </summary>
+  [DllImport("odbc32.dll")]
   [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short SQLFreeHandle(short p0, void* p1);
@@ -150,10 +160,12 @@ internal class Module1
   /// <summary>
   /// The new handle is written through p2, so the caller owns a slot that the handle is stored in.
   /// </summary>
+  [DllImport("odbc32.dll")]
   [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short SQLAllocHandle(short p0, void* p1, void** p2);
 
+  [DllImport("odbc32.dll")]
   [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short SQLDriverConnect(
@@ -169,6 +181,7 @@ internal class Module1
   /// <summary>
   /// p2 is a record number that starts at 1 and is read until the call stops returning success.
   /// </summary>
+  [DllImport("odbc32.dll")]
   [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short SQLGetDiagRec(
@@ -181,6 +194,7 @@ internal class Module1
     short p6,
     short* p7);
 
+  [DllImport("odbc32.dll")]
   [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe short SQLSetEnvAttr(void* p0, int p1, void* p2, int p3);
@@ -188,7 +202,7 @@ internal class Module1
   /// <summary>
   /// Takes milliseconds.
   /// </summary>
-  [DllImport("", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+  [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
   public static extern void Sleep(uint p0);

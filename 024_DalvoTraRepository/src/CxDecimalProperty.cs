@@ -3,7 +3,6 @@ using System;
 namespace DalvoTra.Repository
 {
     using PROPERTY_DESC = CxPropertyDesc;
-    using CollectionPropVals = CxCollectionPropertyValues;
     using PropertyBase = CxPropertyBase;
 
     public class CxDecimalProperty : CxNumericProperty

@@ -11,7 +11,7 @@ namespace DalvoTra.Repository
 		/// Holds the current, old and saved numbers. Whether each is empty is tracked by separate
 		/// flags on m_PropertyBase.
 		/// </summary>
-		private CxPropertyInt32Values m_Values = null;
+		private CxPropertyInt32Values m_Values;
 
 		/// <summary>
 		/// The value of the property as Int32.

@@ -12,7 +12,7 @@ public class CxLookupLocation
 		m_ScopePropertyCd = scopePropertyCd;
 		m_ScopeDepth = scopeDepth;
 		// The comma-separated location string is split into segments for element-wise comparison.
-		m_Path = DalvoTra.Utils.CxUtils.DecomposeWithSeparator(locationPath, ",");
+		m_Path = (ArrayList)DalvoTra.Utils.CxUtils.DecomposeWithSeparator(locationPath, ",");
 	}
 	public string ScopeClassCd
 	{

@@ -278,7 +278,7 @@ namespace DalvoTra.Repository
 
 				// A name already used elsewhere leads to a renamed copy instead of a load that
 				// would clash.
-				CxRepositoryObject objFromOtherApp = this.FindUsedObjectName(this, CxXmlUtils.GetAttr(element, "Name"), addedObj);
+				CxRepositoryObject objFromOtherApp = FindUsedObjectName(this, CxXmlUtils.GetAttr(element, "Name"), addedObj);
 				if(objFromOtherApp == null)
 				{
 					try
@@ -359,7 +359,7 @@ namespace DalvoTra.Repository
 					if(CxUtils.NotEmpty(id))
 					{
 						ArrayList p = new ArrayList();
-						this.FindXmlReferenceProperties(m_ImportingElement, id, p);
+						FindXmlReferenceProperties(m_ImportingElement, id, p);
 						if(p.Count > 0)
 						{
 							return true;

@@ -3,7 +3,7 @@ namespace DalvoTra.Repository {
   /// Sets when an action is run relative to loading.
   /// </summary>
   public enum NxActionLaunchMode {
-    OnDemand,
+    OnDemand, Immediate = OnDemand,
     BeforeLoad,
     AfterLoad,
     FromCode

@@ -3,7 +3,7 @@ namespace DalvoTra.Repository {
   /// How an action appears on a closed object.
   /// </summary>
   public enum NxActionStateForClosed {
-    Hidden,
+    Hidden, Default = Hidden,
     Disabled,
     Valid
   }

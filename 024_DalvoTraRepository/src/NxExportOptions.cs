@@ -9,5 +9,6 @@ namespace DalvoTra.Repository {
     None = 0,
     ExportAllProperties = 1,
     ForClipboard = 2,
+    IsPredefinedSetToFalseForPredefinedItems = 4,
   }
 }

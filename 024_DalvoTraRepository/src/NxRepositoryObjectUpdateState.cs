@@ -3,10 +3,10 @@ namespace DalvoTra.Repository {
   /// Where an object is in its save cycle.
   /// </summary>
   public enum NxRepositoryObjectUpdateState {
-    Unchanged,
+    Unchanged, NoState = Unchanged, Stored = Unchanged,
     Created,
-    Inserted,
-    Modified,
+    Inserted, Insert = Inserted, New = Inserted,
+    Modified, Renamed = Modified,
     Deleted,
   }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using System.Data.SqlClient;
 
-using DalvoTra.Repository.Meta;
 using DalvoTra.Utils;
 
 namespace DalvoTra.RepositoryInstaller

@@ -1,3 +1,5 @@
+using System;
+
 namespace DalvoTra.Utils
 {
 	/// <summary>
@@ -13,6 +15,36 @@ namespace DalvoTra.Utils
 		public static bool GetBool(this NxBoolEx value)
 		{
 			return CxUtils.GetBool(value);
+		}
+
+		public static bool IsEmpty(this object o)
+		{
+			return CxUtils.IsEmpty(o);
+		}
+
+		public static bool NotEmpty(this string s)
+		{
+			return CxUtils.NotEmpty(s);
+		}
+
+		public static string Nvl(this string s)
+		{
+			return CxUtils.Nvl(s);
+		}
+
+		public static string Nvl(this string s, string defaultValue)
+		{
+			return CxUtils.Nvl(s, defaultValue);
+		}
+
+		public static bool IsNumber(this Type type)
+		{
+			return CxUtils.IsNumber(type);
+		}
+
+		public static bool IsString(this Type type)
+		{
+			return CxUtils.IsString(type);
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace DalvoTra.MSSqlDirect
 {
-    public class CxBcpInserter
+    public unsafe partial class CxBcpInserter
     {
         private Int32 m_Processed;
         private Int32 m_Commited;
@@ -92,7 +92,7 @@ namespace DalvoTra.MSSqlDirect
                 Int16 res;
                 res = Module1.bcp_initA(
                     m_Connection.Process(), (SByte*)pTableName.ToPointer(), 
-                    0, 0, 1
+                    null, null, 1
                 );
 
                 // bcp_initA reports success only as 1; any other value is raised as an error.
@@ -143,7 +143,7 @@ namespace DalvoTra.MSSqlDirect
                 // before binding.
                 bind_res = Module1.bcp_bind(
                     m_Connection.Process(),
-                    *( (int*)( curr_rec_offset + (UInt32)m_MarshaledCurrentRecord ) ),
+                    (byte*)*( (int*)( curr_rec_offset + (UInt32)m_MarshaledCurrentRecord ) ),
                     0, column_length, null, 0, column.SqlType, column.Index );
 
                 // bcp_bind reports failure as 0.
@@ -203,7 +203,7 @@ namespace DalvoTra.MSSqlDirect
             {
                 if( m_Columns[inx].DynamicBufferPtr != new IntPtr(0) )
                 {
-                    Marshal.FreeCoTaskMem( m_Columns[inx].DynamicBufferPtr );
+                    Marshal.FreeHGlobal( m_Columns[inx].DynamicBufferPtr );
                 }
                 m_Columns[inx].DynamicBufferPtr = new IntPtr(0);
             }
