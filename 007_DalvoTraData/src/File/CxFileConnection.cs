@@ -453,7 +453,9 @@ namespace DalvoTra.Data.File
             try {
                 FileStream fileDescr
                     = new FileStream(fullFileName, FileMode.Append, FileAccess.Write, FileShare.Read);
-                writer = new StreamWriter(fileDescr, System.Text.Encoding.Default, bufferSize);
+                // Where the default encoding is UTF-8 (Mono), it is written without a byte order mark.
+                writer = new StreamWriter(fileDescr, System.Text.Encoding.Default.GetPreamble().Length > 0
+                    ? new System.Text.UTF8Encoding(false) : System.Text.Encoding.Default, bufferSize);
             } catch(Exception e) {
                 throw messager.BuildErrorMessage("WRITER_010",
                     "FILE", fullFileName, "MESSAGE", e.Message);

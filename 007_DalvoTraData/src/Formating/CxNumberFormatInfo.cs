@@ -98,7 +98,7 @@ override public Object ConvertToObject(String str, IxMessager messager)
     double result = Double.Parse(str,NumericStyle, GetFormatter());
     return(result);
   }
-  catch (ArgumentException e)
+  catch (FormatException e)
   {
     String errId;
     errId = "WRITER_038";
