@@ -12,5 +12,8 @@ namespace DalvoTra.Repository {
     NoChildClassChecking = 4,
     ImportAllProperties = 8,
     RestoreExportedId = 16,
+    // Asked for by the installer; this import adds what the file holds and removes nothing.
+    RemoveExtraChildren = 32,
+    RemoveExtraProperties = 64,
   }
 }

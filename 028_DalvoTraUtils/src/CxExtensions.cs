@@ -17,6 +17,11 @@ namespace DalvoTra.Utils
 			return CxUtils.GetBool(value);
 		}
 
+		public static Exception GetOriginalException(this Exception e)
+		{
+			return CxUtils.GetOriginalException(e);
+		}
+
 		public static bool IsEmpty(this object o)
 		{
 			return CxUtils.IsEmpty(o);

@@ -5,8 +5,8 @@ namespace DalvoTra.Utils
 	/// </summary>
 	public enum NxSqlAuthMode
 	{
-		None = 0, NxUnknown = None,
-		Windows = 1, Integrated = Windows,
+		None = 0, NxUnknown = None, Unknown = None,
+		Windows = 1, Integrated = Windows, Win = Windows,
 		Sql = 2, SqlServer = Sql, UserPassword = Sql, UserMode = Sql
 	}
 }
