@@ -16,13 +16,24 @@ namespace DalvoTra.BaseEntityClasses.Entity
 		Enterprise,
 		Server,
 		Premium,
-		Unlimited
+		Unlimited,
+		// Product types of the data generator and of the products that share its code.
+		Developer,
+		ServerDeveloper,
+		DG_SERVER,
+		Advanced,
+		Passive,
+		DataDictionary,
+		DataGeneratorBasic
 	}
 	
 	public enum NxProductSubType
 	{
 		None = 0,
-		Demo
+		Demo,
+		// Subtypes of the data generator's keys.
+		Trial,
+		Commercial
 	}
 	
 	/// <summary>

@@ -10,7 +10,10 @@ namespace DalvoTra.DataGenerator.Engine.Common
 
     public enum NxTargetAction { Append, Truncate, Delete, Recreate };
 
-    public enum NxConnectionType { MSSQL, ORACLE, ACCESS, TEXT, OLEDB, CSHARP };
+    /// <summary>
+    /// SQL_SERVER and ACCESS_MDB are the RAL's names of MSSQL and ACCESS.
+    /// </summary>
+    public enum NxConnectionType { MSSQL, ORACLE, ACCESS, TEXT, OLEDB, CSHARP, ODBC, UNKNOWN, SQL_SERVER = MSSQL, ACCESS_MDB = ACCESS };
 
     /// <summary>
     /// Values are distinct bits so formats can be combined with bitwise OR.

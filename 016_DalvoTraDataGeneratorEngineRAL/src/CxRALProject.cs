@@ -7,6 +7,7 @@ using DalvoTra.DataGenerator.Entity;
 
 using DalvoTra.DataGenerator.Functions;
 using DalvoTra.DataGenerator.Engine.Common;
+using CxSequence = DalvoTra.DataGenerator.Entity.CxSequence;
 
 namespace DalvoTra.DataGenerator.Engine.RAL
 {

@@ -5,6 +5,7 @@ using System.Collections;
 using DalvoTra.Repository;
 
 using DalvoTra.BaseEntityClasses.Entity;
+using CxProject = DalvoTra.DataGenerator.Entity.CxProject;
 
 namespace DalvoTra.DataGenerator.Engine.RAL
 {
@@ -174,6 +175,21 @@ namespace DalvoTra.DataGenerator.Engine.RAL
 		public void Save()
 		{
 			m_UniRepository.Save();
+		}
+
+		/// <summary>
+		/// Opens the repository named by the "ConnectionString" parameter and loads the data
+		/// generator application from it. The repository is owned here, so Close saves and
+		/// disposes it. With "UseCurrentFolder" set to TRUE the application's assemblies are
+		/// taken from the program's own folder instead of the folder the repository names.
+		/// </summary>
+		public void Open()
+		{
+			CxRepository repository = new CxRepository(CONSOLE_CD, CxAbstractRepositoryReader.Create((string)GetParameter("ConnectionString")));
+			repository.IgnoreApplicationAssemblyFolder = CxUtils.ParseBool(GetParameter("UseCurrentFolder"), false);
+			repository.Load();
+			Init(repository);
+			m_IsExternallyOpened = false;
 		}
 
 		public void Close()

@@ -4,6 +4,8 @@ using DalvoTra.DataGenerator.Entity;
 
 namespace DalvoTra.DataGenerator.Engine.RAL
 {
+	using Utils = DalvoTra.Utils;
+
 	/// <summary>
 	/// Wraps a stored run and exposes its settings to the engine; field lists and connection
 	/// wrappers are built on first use and cached.

@@ -6,6 +6,7 @@ using DalvoTra.Utils;
 using DalvoTra.Data;
 using DalvoTra.DataGenerator.Functions;
 using DalvoTra.DataGenerator.Utils;
+using CxSequence = DalvoTra.DataGenerator.Entity.CxSequence;
 
 namespace DalvoTra.DataGenerator.Engine.RAL
 {

@@ -10,10 +10,6 @@ using DalvoTra.BaseEntityClasses.Entity;
 
 namespace DalvoTra.DataGenerator.Entity
 {
-    public enum NxAbstractConnectionType
-    {
-		Db, Text, Repository
-    }
     public abstract class CxAbstractConnection:CxDGRepositoryObject
     {
         /// <summary>

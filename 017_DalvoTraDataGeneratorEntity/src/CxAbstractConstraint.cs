@@ -5,10 +5,6 @@ using DalvoTra.Repository;
 
 namespace DalvoTra.DataGenerator.Entity
 {
-    /// <summary>
-    /// Enum values are the indexes into m_ConstraintTypeNames; both must stay in the same order.
-    /// </summary>
-    public enum NxConstraintType { Between, Enumeration, Check, ForeignKey, Unique, PrimaryKey }
     public abstract class CxAbstractConstraint:CxDGRepositoryObject
     {
         #region Static Props

@@ -15,7 +15,7 @@ namespace DalvoTra.DataGenerator.Entity {
     /// CxDbConnection sets it to null when connection parameters change, so the next call builds a
     /// new one.
     /// </summary>
-    protected CxAbstractConnection m_WriterConnection;
+    protected DalvoTra.Data.CxAbstractConnection m_WriterConnection;
 
     public CxAbstractNativeConnection(CxRepositoryObjectDesc objDesc) : base(objDesc) {
     }
@@ -28,7 +28,7 @@ namespace DalvoTra.DataGenerator.Entity {
     public DalvoTra.Data.CxAbstractConnection GetFinalWriterConnection(IxMessager messager) {
       // The cached connection is wrapped rather than replaced, so debug mode and normal mode share
       // the same underlying writer.
-      CxAbstractConnection r = GetWriterConnection(messager);
+      DalvoTra.Data.CxAbstractConnection r = GetWriterConnection(messager);
 
       if( ((CxDataGeneratorApplication)Application).DebugMode ) {
         return new DalvoTra.Data.DemoProvider.CxDemoConnection(Id, r);
@@ -42,7 +42,7 @@ namespace DalvoTra.DataGenerator.Entity {
     /// </summary>
     /// <param name="messager"></param>
     /// <returns></returns>
-    public CxAbstractConnection GetWriterConnection(IxMessager messager) {
+    public DalvoTra.Data.CxAbstractConnection GetWriterConnection(IxMessager messager) {
       // The lock makes sure concurrent callers get one shared writer connection instead of each
       // creating its own.
       lock (this) {
@@ -59,10 +59,10 @@ namespace DalvoTra.DataGenerator.Entity {
     /// </summary>
     /// <param name="messager">Messager</param>
     /// <returns>Connection implementation</returns>
-    public CxAbstractConnection CreateFinalWriterConnection(IxMessager messager) {
+    public DalvoTra.Data.CxAbstractConnection CreateFinalWriterConnection(IxMessager messager) {
       // Unlike GetFinalWriterConnection, this always builds a new connection and never reads or
       // updates the cache.
-      CxAbstractConnection r = CreateWriterConnection(messager);
+      DalvoTra.Data.CxAbstractConnection r = CreateWriterConnection(messager);
 
       if (((CxDataGeneratorApplication)Application).DebugMode) {
         return new DalvoTra.Data.DemoProvider.CxDemoConnection(Id, r);
@@ -247,7 +247,7 @@ namespace DalvoTra.DataGenerator.Entity {
     /// </summary>
     /// <param name="messager">Messager</param>
     /// <returns>Connection implementation</returns>
-    protected abstract CxAbstractConnection CreateWriterConnection(IxMessager messager);
+    protected abstract DalvoTra.Data.CxAbstractConnection CreateWriterConnection(IxMessager messager);
 
     /// <summary>
     /// Gets schema description

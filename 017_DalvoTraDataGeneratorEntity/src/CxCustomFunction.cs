@@ -4,7 +4,6 @@ using DalvoTra.Utils;
 using DalvoTra.Repository;
 using DalvoTra.Data;
 using DalvoTra.DataGenerator.Utils;
-using DalvoTra.RegEx;
 
 namespace DalvoTra.DataGenerator.Entity {
 	/// <summary>

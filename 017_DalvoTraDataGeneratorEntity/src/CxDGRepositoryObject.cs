@@ -9,14 +9,6 @@ using DalvoTra.BaseEntityClasses.Entity;
 
 namespace DalvoTra.DataGenerator.Entity
 {
-	/// <summary>
-	/// The order Invalid, Warning, Valid is the numeric order of the values.
-	/// </summary>
-	public enum NxRepositoryObjectState
-    {
-        Invalid,Warning,Valid
-    }
-    
     /// <summary>
     /// Base for data generator repository objects: registration-driven visibility, modification
     /// tracking, and a global synchronization mode that suspends normal validation.

@@ -6,7 +6,6 @@ using System.Collections.Specialized;
 using DalvoTra.Utils;
 using DalvoTra.Repository;
 using DalvoTra.Data;
-using DalvoTra.RegEx;
 using DalvoTra.DataGenerator.Utils;
 
 namespace DalvoTra.DataGenerator.Entity {

@@ -5,7 +5,6 @@ using DalvoTra.Utils;
 using DalvoTra.Repository;
 using DalvoTra.Data;
 using DalvoTra.Data.DbSchemaDescription;
-using DalvoTra.RegEx;
 using DalvoTra.DataGenerator.Utils;
 
 namespace DalvoTra.DataGenerator.Entity {
@@ -36,8 +35,8 @@ namespace DalvoTra.DataGenerator.Entity {
     /// </summary>
     /// <param name="messager">Messager</param>
     /// <returns>Connection implementation</returns>
-    protected override CxAbstractConnection CreateWriterConnection(IxMessager messager) {
-      CxAbstractConnection r = CxConnectionImplDesc.CreateByTechnology(messager, Server, 
+    protected override DalvoTra.Data.CxAbstractConnection CreateWriterConnection(IxMessager messager) {
+      DalvoTra.Data.CxAbstractConnection r = CxConnectionImplDesc.CreateByTechnology(messager, Server, 
                                                                        Technology, ConnectionString);
       return r;
     }
@@ -155,7 +154,7 @@ namespace DalvoTra.DataGenerator.Entity {
 
       // Validation uses, and may create, the cached writer connection, so validating also opens it
       // as a side effect.
-      CxAbstractConnection con = GetWriterConnection(new CxSimpleMessager());
+      DalvoTra.Data.CxAbstractConnection con = GetWriterConnection(new CxSimpleMessager());
       bool r = con.IsValidConnection(out err);
       if( !r ) {
         rErrors.Errors.Add(err);

@@ -8,7 +8,6 @@ using DalvoTra.Utils;
 using DalvoTra.Data;
 using DalvoTra.Data.File;
 using DalvoTra.Data.DbSchemaDescription;
-using DalvoTra.Data.MicrosoftSQL;
 using DalvoTra.Repository;
 using DalvoTra.BaseEntityClasses.Entity;
 

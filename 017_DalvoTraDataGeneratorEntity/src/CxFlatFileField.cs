@@ -1,8 +1,7 @@
 using System;
 using BrireTor;
 using DalvoTra.Utils;
-using DalvoTra.Utils.DAO;
-using DalvoTra.Utils.ExResource;
+using DalvoTra.Repository;
 using DalvoTra.Data;
 using DalvoTra.Data.DbSchemaDescription;
 using DalvoTra.Data.Formating;

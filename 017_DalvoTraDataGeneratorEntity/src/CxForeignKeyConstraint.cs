@@ -2,7 +2,6 @@ using System.Collections;
 using DalvoTra.Utils;
 using DalvoTra.Repository;
 using DalvoTra.Data.DbSchemaDescription;
-using DalvoTra.Data.Relational;
 
 namespace DalvoTra.DataGenerator.Entity
 {

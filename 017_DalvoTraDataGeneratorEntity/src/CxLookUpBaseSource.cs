@@ -93,11 +93,11 @@ public class CxLookUpBaseSource : CxAbstractRecordSet,IxSynchronizeable {
 			return (CxAbstractConnection) SourceRecordSet.DataConnection;
 		}
 	}
-	protected override CxAbstractConnection GetWriterConnection() {
+	protected override DalvoTra.Data.CxAbstractConnection GetWriterConnection() {
 		if( SourceRecordSet == null ) {
 			return null;
 		}
-		return (CxAbstractConnection) SourceRecordSet.WriterConnection;
+		return (DalvoTra.Data.CxAbstractConnection) SourceRecordSet.WriterConnection;
 	}
 	protected override object GetWriterAdditionalData() {
 		if( SourceRecordSet == null ) {

@@ -40,7 +40,7 @@ public class CxLookUpQuerySource : CxLookUpBaseSource {
    /// </summary>
    protected IList LoadQueryFields() {
       ArrayList fields = new ArrayList();
-		CxAbstractConnection conn = WriterConnection;
+		DalvoTra.Data.CxAbstractConnection conn = WriterConnection;
 		if( conn != null ) {
 			IDataReader reader = null;
 			try {
@@ -59,7 +59,7 @@ public class CxLookUpQuerySource : CxLookUpBaseSource {
    /// Only database connections are supported; a new connection is built from their server,
    /// technology and connection string, and any other type gives null.
    /// </summary>
-   protected override CxAbstractConnection GetWriterConnection() {
+   protected override DalvoTra.Data.CxAbstractConnection GetWriterConnection() {
 		if( SourceConnection is CxDbConnection ) {
          return CxConnectionImplDesc.CreateByTechnology(
             new CxSimpleMessager(), 
@@ -120,7 +120,7 @@ public class CxLookUpQuerySource : CxLookUpBaseSource {
 	/// Changing the connection string drops the cached writer connection so the next one uses the
 	/// new string. This assumes SourceConnection is a CxDbConnection; otherwise the cast throws.
 	/// </summary>
-	protected override CxAbstractConnection GetFinalConnection() {
+	protected override DalvoTra.Data.CxAbstractConnection GetFinalConnection() {
 		string connStr = ((CxDbConnection)SourceConnection).ConnectionString;
 		if( connStr != m_PreviousConnectionString ) {
 			m_WriterConnection = null;

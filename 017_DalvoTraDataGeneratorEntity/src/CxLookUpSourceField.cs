@@ -6,7 +6,6 @@ using DalvoTra.Data;
 using DalvoTra.Utils;
 using DalvoTra.Repository;
 
-using DalvoTra.BaseEntityClasses.BaseApp;
 
 
 namespace DalvoTra.DataGenerator.Entity

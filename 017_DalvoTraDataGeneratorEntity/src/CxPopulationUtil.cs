@@ -3,12 +3,9 @@ using DalvoTra.Repository;
 using DalvoTra.BaseEntityClasses.Entity;
 using DalvoTra.DataGenerator.Entity;
 using System.Windows;
-using DalvoTra.BaseEntityClasses.UI;
 using DalvoTra.DataGenerator.Functions;
 using DalvoTra.Data;
-using DalvoTra.Data.EasyDb;
 using DalvoTra.Data.DbSchemaDescription;
-using DalvoTra.DataGenerator.Functions.Impl;
 
 
 

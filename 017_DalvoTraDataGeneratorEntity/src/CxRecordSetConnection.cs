@@ -25,7 +25,7 @@ namespace DalvoTra.DataGenerator.Entity
 		}
 
 
-		protected override CxAbstractConnection CreateWriterConnection(IxMessager messager)
+		protected override DalvoTra.Data.CxAbstractConnection CreateWriterConnection(IxMessager messager)
 		{
 			// This connection has no writer.
 			return null;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Xml;
 
 using DalvoTra.Utils;
-using DalvoTra.Utils.DAO;
 using DalvoTra.Repository;
 
 using DalvoTra.Data;
@@ -333,6 +332,7 @@ namespace DalvoTra.DataGenerator.Entity
 						m_TemplateExpression=(CxTemplateExpression)value.Clone();
 					else
 						m_TemplateExpression=null;
+					m_IsTemplateLoaded=true;
 					MarkModified();
 
 					ClearAutoPopulationFlag();

@@ -10,8 +10,6 @@ using DalvoTra.BaseEntityClasses.Entity;
 using DalvoTra.Data;
 using DalvoTra.Data.DbSchemaDescription;
 using DalvoTra.Data.DemoProvider;
-using DalvoTra.Data.ExpressionAnalyzer;
-using DalvoTra.DataGenerator.Functions.Java;
 using DalvoTra.DataGenerator.Utils;
 using System.Collections.Generic;
 
@@ -132,7 +130,7 @@ namespace DalvoTra.DataGenerator.Entity
 			return retVal;
 		}
 
-		protected override CxAbstractConnection GetWriterConnection()
+		protected override DalvoTra.Data.CxAbstractConnection GetWriterConnection()
 		{
 			return ( ( CxAbstractNativeConnection )Connection ).GetWriterConnection( this );
 		}
@@ -285,7 +283,7 @@ namespace DalvoTra.DataGenerator.Entity
 			}
 		}
 
-		protected override CxAbstractConnection GetWriterConnection()
+		protected override DalvoTra.Data.CxAbstractConnection GetWriterConnection()
 		{
 			return new CxDataTableConnection( this, DataTable );
 		}
@@ -300,8 +298,9 @@ namespace DalvoTra.DataGenerator.Entity
 
 		public override bool GetIsOperationAllowed( NxConnectionOpenType openType )
 		{
-			// Only Write opens are allowed for a custom list.
-			return openType == NxConnectionOpenType.Write;
+			// A custom list is written and, as a look-up source, read; its table connection
+			// serves readers only.
+			return openType == NxConnectionOpenType.Write || openType == NxConnectionOpenType.Reader;
 		}
 
 		public override CxAbstractField AddField()

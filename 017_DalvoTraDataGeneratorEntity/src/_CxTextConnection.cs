@@ -10,7 +10,6 @@ using DalvoTra.Data.File;
 
 using DalvoTra.Data.DbSchemaDescription;
 
-using DalvoTra.Data.Metadata;
 using DalvoTra.BaseEntityClasses.Entity;
 
 namespace DalvoTra.DataGenerator.Entity
@@ -40,7 +39,7 @@ namespace DalvoTra.DataGenerator.Entity
 			return NxAbstractConnectionType.Text;
 		}
 
-		protected override CxAbstractConnection CreateWriterConnection(IxMessager messager)
+		protected override DalvoTra.Data.CxAbstractConnection CreateWriterConnection(IxMessager messager)
 		{
 			return new CxFileConnection ( messager, Directory);
 		}

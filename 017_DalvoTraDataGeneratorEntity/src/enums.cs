@@ -5,6 +5,7 @@ namespace DalvoTra.DataGenerator.Entity
 	public enum NxSmartPopulationMode
 	{
 		Default,
+		AutomaticallyDetect = Default,
 		DataGeneration,
 		DataScrambling
 	}
@@ -67,11 +68,19 @@ namespace DalvoTra.DataGenerator.Entity
 		Delete,
 	}
 
+	/// <summary>
+	/// The names after Delete are other callers' names of the same three values.
+	/// </summary>
 	public enum NxDeleteDataOnStart
 	{
 		DoNotDelete,
 		Truncate,
 		Delete,
+		None = DoNotDelete,
+		No = DoNotDelete,
+		All = Truncate,
+		TruncateThenInsert = Truncate,
+		DeleteThenInsert = Delete,
 	}
 
 	public enum NxPopulationConstraintMatch
@@ -85,6 +94,10 @@ namespace DalvoTra.DataGenerator.Entity
 		None
 	}
 
+	/// <summary>
+	/// Enum values are the indexes into m_ConstraintTypeNames (CxAbstractConstraint); both must
+	/// stay in the same order.
+	/// </summary>
 	public enum NxConstraintType
 	{
 		Between,
@@ -155,19 +168,32 @@ namespace DalvoTra.DataGenerator.Entity
 		Business = 2,
 	}
 
+	/// <summary>
+	/// The values are the indexes of the stored names (CxRun); Insert and Scramble are the
+	/// engine's names of Replace and Scrambling.
+	/// </summary>
 	public enum NxRunOperation
 	{
 		Replace,
 		Append,
 		Update,
-		Scrambling
+		Scrambling,
+		Insert = Replace,
+		Scramble = Scrambling
 	}
 
+	/// <summary>
+	/// The values are the indexes of the stored names (CxRun); None and DoNotCreate are other
+	/// names of UseExistingTable, DropCreate of AlwaysRecreate.
+	/// </summary>
 	public enum NxRunTableCreation
 	{
 		UseExistingTable,
 		CreateIfDoesNotExist,
-		AlwaysRecreate
+		AlwaysRecreate,
+		None = UseExistingTable,
+		DoNotCreate = UseExistingTable,
+		DropCreate = AlwaysRecreate
 	}
 
 	/// <summary>
@@ -196,8 +222,19 @@ namespace DalvoTra.DataGenerator.Entity
 		/// </summary>
 		Default = Name | Description,
 		NameAndDescription = Name | Description,
+		/// <summary>
+		/// Steps of Init that a record set may leave out of its base's Init.
+		/// </summary>
+		LoadRecordSetData = 0x08,
+		LoadRecordSetFields = 0x10,
+		LookForSameUser = 0x20,
+		WriteRecords = 0x40,
 	}
 
+	/// <summary>
+	/// The upper-case names are the engine's names, of the same values: the engine reads NA (a
+	/// dictionary) as a simple list too. BigTable is a kind of its own that no look-up here has.
+	/// </summary>
 	public enum NxLookUpSourceType
 	{
 		Dictionary,
@@ -205,7 +242,13 @@ namespace DalvoTra.DataGenerator.Entity
 		Table,
 		FlatFile,
 		Query,
-		Undefined
+		Undefined,
+		BigTable,
+		NA = Dictionary,
+		SIMPLE_LIST = CustomList,
+		TABLE = Table,
+		FILE = FlatFile,
+		QUERY = Query
 	}
 
 	public enum NxLookUpReturnType

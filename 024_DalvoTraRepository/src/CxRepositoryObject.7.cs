@@ -104,8 +104,9 @@ namespace DalvoTra.Repository
 		public string OldName { get { return m_OldName; } }
 		public string NamePropertyDescription { get { return m_Desc.NamePropertyDescription; } }
 		public bool IsClosed { get { return GetIsClosed(); } set { SetIsClosed(value); } }
-		public bool IsValid { get { return GetIsValid(); } }
-		public bool IsWarning { get { return GetIsWarning(); } }
+		public bool IsValid { get { return GetIsValid(); } set { SetIsValid(value); } }
+		public bool IsWarning { get { return GetIsWarning(); } set { SetIsWarning(value); } }
+		public bool IsDeleting { get { return GetIsDeleting(); } }
 		public bool IsValidStatePersistent { get { return GetIsValidStatePersistent(); } }
 		public bool IsPresentInRepository { get { return GetIsPresentInRepository(); } }
 		public bool IsLockNode { get { return m_Desc.IsLockNode; } }

@@ -4,6 +4,11 @@ namespace DalvoTra.Repository {
   /// </summary>
   public enum NxRepositoryActionState {
     Hidden,
-    Disabled
+    Disabled,
+    // Names other callers give the same two states.
+    Visible = Hidden,
+    Visibility = Hidden,
+    Show = Hidden,
+    Enabled = Disabled
   }
 }

@@ -8,6 +8,8 @@ namespace DalvoTra.Repository {
   public enum NxValidationMessageFilter {
     Error = 1,
     Warning = 2,
-    All = Error | Warning
+    All = Error | Warning,
+    ErrorsOnly = Error,
+    ErrorMessagesOnly = Error
   }
 }

@@ -244,6 +244,16 @@ namespace DalvoTra.Utils
 			}
 		}
 
+		/// <summary>
+		/// A new document whose root element, named after the class, holds the properties.
+		/// </summary>
+		public XmlDocument WriteXml()
+		{
+			XmlDocument doc = CxXmlUtils.CreateDocument(GetType().Name);
+			WriteXml(doc.DocumentElement);
+			return doc;
+		}
+
 		public virtual void ReadIni(string iniFile, string section)
 		{
 			foreach (string name in GetStorableProperties())
