@@ -239,7 +239,7 @@ namespace DalvoTra.DataGenerator.DGC
 
 				// A null handler with add set to true makes the process ignore Ctrl+C, so the
 				// session is controlled only through the hot keys.
-				CxConsoleUtils.SetConsoleCtrlHandler(null, true); 
+				Console.CancelKeyPress += delegate(object sender, ConsoleCancelEventArgs e) { e.Cancel = true; };
 
 
 				if (m_CmndLine.WaitForUserInput) 
@@ -301,10 +301,12 @@ namespace DalvoTra.DataGenerator.DGC
 			catch (SocketException e) 
 			{
 				CxConsoleUtils.ConsoleWriteLine(e.Message);
+				Environment.ExitCode = 1;
 			}
 			catch (ExRegistrationError e) 
 			{
 				CxConsoleUtils.ConsoleWriteLine(e.Message);
+				Environment.ExitCode = 1;
 			}
 			catch (Exception e) 
 			{

@@ -152,7 +152,7 @@ namespace DalvoTra.DataGenerator.Engine
 
 			int maxLength = field.Length;
 			
-			string logicalDataType = field.LogicalDataType;
+			NxLogicalDataType logicalDataType = field.LogicalDataType;
 			if (logicalDataType == NxLogicalDataType.String && (maxLength > 0 || maxLength == -1))
 			{
 				double dNumber = Random.NextDouble();
@@ -480,10 +480,10 @@ namespace DalvoTra.DataGenerator.Engine
 			object result = null;
 			if (extractMax)
 			{
-				CxAbstractConnection connection = m_Run.GetTargetWriterConnection(new CxSimpleMessager());
+				DalvoTra.Data.CxAbstractConnection connection = m_Run.GetTargetWriterConnection(new CxSimpleMessager());
 				try
 				{
-					result = connection.GetMaxColumnValue(m_Run.TargetStorageName, CURRENT_FIELD, NxAggregateWith.NumberMax, m_Run.GetTargetStorageInfo());
+					result = connection.GetMaxColumnValue(m_Run.TargetStorageName, CURRENT_FIELD, 0, m_Run.GetTargetStorageInfo());
 				}
 				catch (Exception exc)
 				{
@@ -615,7 +615,7 @@ namespace DalvoTra.DataGenerator.Engine
 				
 
 				IDataReader reader = null;
-				CxAbstractConnection connection = null;
+				DalvoTra.Data.CxAbstractConnection connection = null;
 				try
 				{
 					connection = m_Run.GetTargetWriterConnection(new CxSimpleMessager());

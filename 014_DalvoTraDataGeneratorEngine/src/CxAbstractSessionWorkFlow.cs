@@ -80,7 +80,7 @@ namespace DalvoTra.DataGenerator.Engine
         /// </summary>
         public CxAbstractSessionFiber RunStepMT(ThreadStart threadFunc, string name, IxCreateStep createStep)
         {
-            if (!DalvoTra.DataGenerator.Entity.CxSessionUtils.IsOption(Options, NxSessionOption.MultiThread))
+            if (!CxSessionUtils.IsOption(Options, NxSessionOption.MultiThread))
             {
                 RunStepST(threadFunc, name, createStep);
                 return null;

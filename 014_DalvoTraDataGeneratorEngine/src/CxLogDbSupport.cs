@@ -81,7 +81,7 @@ namespace DalvoTra.DataGenerator.Engine
 				service = CxConnectionImplDesc.OleDbConnectionStringToService(ConnectionString);
 			else
 				service = dbConnDesc.Service;
-			CxAbstractConnection conn = CxConnectionImplDesc.CreateByTechnology(new CxSimpleMessager(), service, dbConnDesc.Technology, ConnectionString);
+			DalvoTra.Data.CxAbstractConnection conn = CxConnectionImplDesc.CreateByTechnology(new CxSimpleMessager(), service, dbConnDesc.Technology, ConnectionString);
 			try
 			{
 				// Each table is created only when absent, so existing tables are never altered.

@@ -4,7 +4,6 @@ namespace DalvoTra.DataGenerator.Engine
 	using DalvoTra.Data;
     using DalvoTra.Data.NetProvider;
     using DalvoTra.Utils;
-	using DalvoTra.Data.Utils;
 	using System;
 	using System.Xml;
 	using System.Data;
@@ -23,7 +22,7 @@ public class CxLogServerSupport
     public const string STATUS_KILLED = "KILLED";
     public const string STATUS_PAUSED = "PAUSED";
 	
-    private CxAbstractConnection m_Connection;
+    private DalvoTra.Data.CxAbstractConnection m_Connection;
     private readonly string ConnectionString;
 
     protected Assembly m_Assembly;
@@ -46,7 +45,7 @@ public class CxLogServerSupport
     private CxLogServerSupport() {
     }
 
-    public CxAbstractConnection Connection
+    public DalvoTra.Data.CxAbstractConnection Connection
     {
         get
         {

@@ -40,7 +40,7 @@ namespace DalvoTra.DataGenerator.Engine
 			}
 			// A Beginning event inserts the session row, and every other event type updates that
 			// row, so Beginning must come first.
-			if(mes.Type == ExMessage.MessageType.Beginning)
+			if(mes.Type == NxMessageType.Insert)
 			{
 				CxSession.Insert(mes.Session);
 			}
@@ -60,7 +60,7 @@ namespace DalvoTra.DataGenerator.Engine
 			{
 				return;
 			}
-			if(mes.Type == ExMessage.MessageType.Beginning)
+			if(mes.Type == NxMessageType.Insert)
 			{
 				CxSession.Insert(mes.Step, context);
 			}

@@ -130,8 +130,8 @@ namespace DalvoTra.DataGenerator.Engine
 			IList postSQList = ralRun.PostSQLList;
            
 			IxMessager localMessager  = new CxMessager();
-			CxAbstractConnection sourceConnection = ralRun.GetSourceWriterConnection(localMessager);
-			CxAbstractConnection targetConnection = ralRun.GetTargetWriterConnection(localMessager);
+			DalvoTra.Data.CxAbstractConnection sourceConnection = ralRun.GetSourceWriterConnection(localMessager);
+			DalvoTra.Data.CxAbstractConnection targetConnection = ralRun.GetTargetWriterConnection(localMessager);
 
 			// Order is pre SQL, then the operation, then post SQL, all on the target connection; a
 			// throwing pre query stops the run before any rows are written.
@@ -370,7 +370,7 @@ namespace DalvoTra.DataGenerator.Engine
 			}
 		}
 
-        private CxAbstractConnection CreateTargetConnection(CxRALRun run, IxMessager messager)
+        private DalvoTra.Data.CxAbstractConnection CreateTargetConnection(CxRALRun run, IxMessager messager)
 		{
 			return run.GetTargetWriterConnection(messager);
 		}
@@ -381,7 +381,7 @@ namespace DalvoTra.DataGenerator.Engine
         /// <param name="runnable">Runnable with generated data.</param>
         /// <param name="targetConnection">Connection to the target storage.</param>
         /// <param name="messager">Asnc messanger interface.</param>
-        private void RunInsertGenerate(CxAbstractRunnable runnable, CxAbstractConnection targetConnection, IxMessager messager)
+        private void RunInsertGenerate(CxAbstractRunnable runnable, DalvoTra.Data.CxAbstractConnection targetConnection, IxMessager messager)
 		{
 			CxRunResultEnumerator runEnumerator = new CxRunResultEnumerator(runnable);
 			CxResultReader reader = new CxResultReader(runEnumerator);
@@ -466,7 +466,7 @@ namespace DalvoTra.DataGenerator.Engine
         /// <param name="runnable">Runnable with generated data.</param>
         /// <param name="targetConnection">Connection to the target storage.</param>
         /// <param name="messager">Asnc messanger interface.</param>
-        private void RunUpdateGenerate(CxAbstractRunnable runnable, CxAbstractConnection targetConnection, IxMessager messager)
+        private void RunUpdateGenerate(CxAbstractRunnable runnable, DalvoTra.Data.CxAbstractConnection targetConnection, IxMessager messager)
 		{
 			CxRALRun ralrun = runnable.Run;
 
@@ -545,7 +545,7 @@ namespace DalvoTra.DataGenerator.Engine
         /// <param name="sourceConnection">Connection to the source data.</param>
         /// <param name="targetConnection">Connection to the target storage.</param>
         /// <param name="messager">Asnc messanger interface.</param>
-        private void RunScrambleGenerate(CxAbstractRunnable runnable, CxAbstractConnection sourceConnection, CxAbstractConnection targetConnection, IxMessager messager)
+        private void RunScrambleGenerate(CxAbstractRunnable runnable, DalvoTra.Data.CxAbstractConnection sourceConnection, DalvoTra.Data.CxAbstractConnection targetConnection, IxMessager messager)
 		{
 			// create and run the scramble algorithm
 
@@ -671,7 +671,7 @@ namespace DalvoTra.DataGenerator.Engine
 						return 0;
 					}
 					string tableName = ralrun.TargetStorageName;
-					CxAbstractConnection connection = ralrun.GetTargetWriterConnection(new CxMessager());
+					DalvoTra.Data.CxAbstractConnection connection = ralrun.GetTargetWriterConnection(new CxMessager());
                     object additionalInfo = ralrun.GetTargetStorageInfo();
 					try
 					{
@@ -708,7 +708,7 @@ namespace DalvoTra.DataGenerator.Engine
 				{
 					CxRALRun ralrun = (CxRALRun)obj;
 					string storageName = ralrun.SourceRecordSet.PhysicalStorageFullName;
-					CxAbstractConnection connection = 
+					DalvoTra.Data.CxAbstractConnection connection = 
                         ralrun.SourceRecordSet.WriterConnection;                  
 					object additionalInfo = ralrun.SourceRecordSet.WriterAdditionalData;
 					try

@@ -19,8 +19,8 @@ namespace DalvoTra.DataGenerator.Engine
         private bool m_Force;        
         private IxMessager m_Messager;
 
-        private CxAbstractConnection m_TargetConnection;
-        private CxAbstractConnection m_SourceConnection;
+        private DalvoTra.Data.CxAbstractConnection m_TargetConnection;
+        private DalvoTra.Data.CxAbstractConnection m_SourceConnection;
 
         public bool Force { get { return m_Force; } }
 
@@ -185,7 +185,7 @@ namespace DalvoTra.DataGenerator.Engine
         /// </summary>
         public void CreateConstraints()
         {
-            CxAbstractConnection targetConnection = Run.GetTargetWriterConnection(Messager);
+            DalvoTra.Data.CxAbstractConnection targetConnection = Run.GetTargetWriterConnection(Messager);
 
             IList myFields = new ArrayList();
 
@@ -260,7 +260,7 @@ namespace DalvoTra.DataGenerator.Engine
         {
             Guid sessionId       = CxSession.Context.Session.SessionId;
             CxSessionBOA sBoa    = CxSessionBOA.GetSessionBOA(sessionId);
-            CxSessionNotifier se = sBoa.Notifier;
+            CxNotifier se = sBoa.Notifier;
             
             se.NotifyRunPhysicalTableChange(runId);
         }

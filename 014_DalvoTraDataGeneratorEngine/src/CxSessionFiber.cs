@@ -3,6 +3,7 @@ using System.Collections;
 using System.Threading;
 
 using DalvoTra.DataGenerator.Engine.Common;
+using DalvoTra.DataGenerator.Engine.RAL;
 using DalvoTra.NativeUtils;
 using DalvoTra.Utils;
 

@@ -545,7 +545,7 @@ namespace DalvoTra.DataGenerator.Engine
 			if( isTopObject == false && run.Operation == NxRALRunOperation.GenerateAndUseNxStorage ) return false; // auto created stray must be deleted by top only 
 			//
 			if( allRuns == false && run.TruncateOnStart == NxDeleteDataOnStart.No ) return false; // this run is told to not be deleted on the next start
-			CxAbstractConnection conn = run.GetTargetWriterConnection(new CxMessager());
+			DalvoTra.Data.CxAbstractConnection conn = run.GetTargetWriterConnection(new CxMessager());
 
 			string targetName = run.TargetStorageName;
 			//

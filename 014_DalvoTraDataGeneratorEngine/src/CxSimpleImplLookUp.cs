@@ -292,7 +292,7 @@ namespace DalvoTra.DataGenerator.Engine
 			{
 				try
 				{
-					reader = source.OpenReader();
+					reader = source.OpenReader(0);
 					// A SubsetPCT below 1 keeps only a random share of the source rows.
 					if(LookUp.SubsetPCT < 1d)
 					{
@@ -327,7 +327,7 @@ namespace DalvoTra.DataGenerator.Engine
 			}
 		}
 
-		private IDataReader BuildLookReader(CxRALLookUp lookUp, CxAbstractConnection connection)
+		private IDataReader BuildLookReader(CxRALLookUp lookUp, DalvoTra.Data.CxAbstractConnection connection)
 		{
 			CxColumn[] cols = new CxColumn[lookUp.Source.Fields.Count];
 			int i=0;

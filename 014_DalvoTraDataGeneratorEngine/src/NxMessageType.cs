@@ -12,6 +12,7 @@ namespace DalvoTra.DataGenerator.Engine
 	public enum NxMessageType
 	{
 		Insert,
-		Update
+		Update,
+		Created = Insert
 	}
 }

@@ -24,6 +24,14 @@ namespace DalvoTra.DataGenerator.Engine
 		/// <summary>
 		/// Body
 		/// </summary>
-		Body
+		Body,
+		/// <summary>
+		/// Function declarations of the globals: the globals section
+		/// </summary>
+		Function = Globals,
+		/// <summary>
+		/// Assignments of the globals: the globals section
+		/// </summary>
+		Assignment = Globals
 	}
 }

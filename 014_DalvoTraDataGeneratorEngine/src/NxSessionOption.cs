@@ -21,6 +21,26 @@ namespace DalvoTra.DataGenerator.Engine
 		/// <summary>
 		/// Async - mode depracated  
 		/// </summary>
-		Async = 4
+		Async = 4,
+		/// <summary>
+		/// NoLogging - the same as NoLoging
+		/// </summary>
+		NoLogging = NoLoging,
+		/// <summary>
+		/// EmulateMode - set by the console program for every session
+		/// </summary>
+		EmulateMode = 8,
+		/// <summary>
+		/// Local - the session runs in the calling process
+		/// </summary>
+		Local = 16,
+		/// <summary>
+		/// Fiber - the session runs its steps on fibers
+		/// </summary>
+		Fiber = 32,
+		/// <summary>
+		/// AutoDone - the session finishes by itself when its steps are done
+		/// </summary>
+		AutoDone = 64
 	}
 }

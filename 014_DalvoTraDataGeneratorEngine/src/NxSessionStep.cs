@@ -17,6 +17,10 @@ namespace DalvoTra.DataGenerator.Engine
 		/// <summary>
 		/// CascadeCreate - to create physical Storage for selected Project/Batch/Run 
 		/// </summary>
-		CascadeCreate = 4
+		CascadeCreate = 4,
+		/// <summary>
+		/// DeleteDataOnly - only to delete the data of the selected Runs: CascadeClean
+		/// </summary>
+		DeleteDataOnly = CascadeClean
 	}
 }

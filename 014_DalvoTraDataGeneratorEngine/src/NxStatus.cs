@@ -29,6 +29,18 @@ namespace DalvoTra.DataGenerator.Engine
 		/// <summary>
 		/// Session has been killed by user.
 		/// </summary>
-		Killed
+		Killed,
+		/// <summary>
+		/// Session is performing data generation: Active.
+		/// </summary>
+		Executing = Active,
+		/// <summary>
+		/// Session has been finished successfully: Done.
+		/// </summary>
+		Completed = Done,
+		/// <summary>
+		/// Session has been finished with errors: Failed.
+		/// </summary>
+		Broken = Failed
 	}
 }

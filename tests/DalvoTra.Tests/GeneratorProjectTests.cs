@@ -48,12 +48,12 @@ namespace DalvoTra.Tests
 			get { return "Service=MSSQL2005;Technology=Native;" + DatabaseConnectionString; }
 		}
 
-		static CxColumn Text(string name)
+		internal static CxColumn Text(string name)
 		{
 			return new CxColumn(name, NxLogicalDataType.String, 20, 0, 0, true, null, null);
 		}
 
-		static CxFlatFile AddFile(CxTextConnection text, string name, params CxColumn[] columns)
+		internal static CxFlatFile AddFile(CxTextConnection text, string name, params CxColumn[] columns)
 		{
 			CxFlatFile file = (CxFlatFile)text.AddChild("DGFlatFile");
 			file.CreatePredefinedChildren();
@@ -71,7 +71,7 @@ namespace DalvoTra.Tests
 			return file;
 		}
 
-		static CxRun AddRun(CxBatch batch, string name, NxRunOperation operation, NxRunTableCreation creation, CxAbstractRecordSet target)
+		internal static CxRun AddRun(CxBatch batch, string name, NxRunOperation operation, NxRunTableCreation creation, CxAbstractRecordSet target)
 		{
 			CxRun run = (CxRun)batch.AddChild("DGRun");
 			run.CreatePredefinedChildren();
@@ -85,7 +85,7 @@ namespace DalvoTra.Tests
 			return run;
 		}
 
-		static void SetRule(CxRun run, string fieldName, string expression)
+		internal static void SetRule(CxRun run, string fieldName, string expression)
 		{
 			foreach (CxRunField field in run.Fields)
 			{
@@ -93,7 +93,7 @@ namespace DalvoTra.Tests
 			}
 		}
 
-		static T AddList<T>(CxRepositoryObject folder, string classCd, string name, params string[] colors) where T : CxCustomList
+		internal static T AddList<T>(CxRepositoryObject folder, string classCd, string name, params string[] colors) where T : CxCustomList
 		{
 			T list = (T)folder.AddChild(classCd);
 			list.Name = name;
@@ -106,7 +106,7 @@ namespace DalvoTra.Tests
 			return list;
 		}
 
-		static CxLookUp AddLookUp(CxRepositoryObject folder, string classCd, string name)
+		internal static CxLookUp AddLookUp(CxRepositoryObject folder, string classCd, string name)
 		{
 			CxLookUp lookUp = (CxLookUp)folder.AddChild(classCd);
 			lookUp.CreatePredefinedChildren();
@@ -116,7 +116,7 @@ namespace DalvoTra.Tests
 			return lookUp;
 		}
 
-		static CxRepositoryObject AppFolder(CxDataGeneratorApplication app, string classCd)
+		internal static CxRepositoryObject AppFolder(CxDataGeneratorApplication app, string classCd)
 		{
 			CxRepositoryObject folder = app.Repository.FindObjectByClass(app.Objects, classCd);
 			if (folder == null)

@@ -23,7 +23,7 @@ namespace DalvoTra.Tests
 			m_Server = server;
 		}
 
-		static string GetBinFolder()
+		internal static string GetBinFolder()
 		{
 			string root = AppDomain.CurrentDomain.BaseDirectory;
 			while (!File.Exists(Path.Combine(root, "DalvoTra.sln")))
@@ -36,7 +36,15 @@ namespace DalvoTra.Tests
 		/// </summary>
 		static int Run(out string output, params string[] args)
 		{
-			ProcessStartInfo info = new ProcessStartInfo("mono", "DalvoTra.DataGenerator.RepositoryInstaller.exe " + string.Join(" ", args.Select(a => "\"" + a + "\"")));
+			return RunProgram("DalvoTra.DataGenerator.RepositoryInstaller.exe", out output, args);
+		}
+
+		/// <summary>
+		/// Runs a program of bin/ with the given arguments and returns its exit code and output.
+		/// </summary>
+		internal static int RunProgram(string program, out string output, params string[] args)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("mono", program + " " + string.Join(" ", args.Select(a => "\"" + a + "\"")));
 			info.WorkingDirectory = GetBinFolder();
 			info.EnvironmentVariables["MONO_IOMAP"] = "all";
 			info.UseShellExecute = false;
