@@ -1,7 +1,6 @@
 using System.Data.Common;
 using System.Data.OleDb;
 
-using DalvoTra.GeneralComponents.CommonDrv;
 
 namespace DalvoTra.Data.DB2
 {

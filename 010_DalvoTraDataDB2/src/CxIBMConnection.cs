@@ -9,11 +9,9 @@ using IBM.Data.DB2;
 using DalvoTra.Data;
 using DalvoTra.Utils;
 using DalvoTra.Data.DbSchemaDescription;
-using DalvoTra.GeneralComponents.CommonDrv;
-using DalvoTra.GeneralComponents.CommonDrv.Common;
-using DalvoTra.GeneralComponents.DbSchemaAnalyzer;
 using DalvoTra.Data.DemoProvider;
 using DalvoTra.Data.Servers;
+using DalvoTra.Data.NetProvider;
 
 namespace DalvoTra.Data.DB2
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 
 using DalvoTra.Utils;
-using DalvoTra.GeneralComponents.CommonDrv;
 
 
 namespace DalvoTra.Data.DB2
