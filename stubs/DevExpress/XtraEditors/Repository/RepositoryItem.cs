@@ -19,5 +19,13 @@ namespace DevExpress.XtraEditors.Repository
 			get { return m_Name; }
 			set { m_Name = value; }
 		}
+
+		/// <summary>
+		/// A new editor with this item's settings, or null for an item a grid cell handles itself.
+		/// </summary>
+		internal virtual BaseEdit CreateEditor()
+		{
+			return null;
+		}
 	}
 }

@@ -1,0 +1,44 @@
+// Stand-in for the DevExpress WinForms control suite, over System.Windows.Forms.
+using System.Collections;
+
+namespace DevExpress.Utils
+{
+	/// <summary>
+	/// Named styles of a grid: "Row", "FocusedRow", "SelectedRow", "HeaderPanel" and so on.
+	/// </summary>
+	public class ViewStyles
+	{
+		private Hashtable m_Styles = new Hashtable();
+
+		public void Add( string name, ViewStyle style )
+		{
+			m_Styles.Add( name, style );
+		}
+
+		/// <summary>
+		/// Adds the style, or replaces the one of the same name.
+		/// </summary>
+		public void AddReplace( string name, ViewStyle style )
+		{
+			m_Styles[name] = style;
+		}
+
+		public void Remove( string name )
+		{
+			m_Styles.Remove( name );
+		}
+
+		public ICollection Keys
+		{
+			get { return new ArrayList( m_Styles.Keys ); }
+		}
+
+		/// <summary>
+		/// The style of the name, or null.
+		/// </summary>
+		public ViewStyle this[string name]
+		{
+			get { return (ViewStyle)m_Styles[name]; }
+		}
+	}
+}

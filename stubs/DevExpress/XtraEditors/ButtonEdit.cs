@@ -1,0 +1,107 @@
+// Stand-in for the DevExpress WinForms control suite, over System.Windows.Forms.
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Persistent;
+
+namespace DevExpress.XtraEditors
+{
+	/// <summary>
+	/// Text editor with buttons at its right; a click raises ButtonPressed and ButtonClick.
+	/// </summary>
+	public class ButtonEdit : TextEdit
+	{
+		private ArrayList m_ButtonControls = new ArrayList();
+
+		public ButtonEdit() : this( new PersistentButtonEdit() )
+		{
+		}
+
+		internal ButtonEdit( PersistentButtonEdit properties ) : base( properties )
+		{
+			UpdateButtons();
+		}
+
+		public new PersistentButtonEdit Properties
+		{
+			get { return (PersistentButtonEdit)BaseProperties; }
+		}
+
+		/// <summary>
+		/// Makes one Button control for each editor button, left to right.
+		/// </summary>
+		internal void UpdateButtons()
+		{
+			foreach ( Control c in m_ButtonControls )
+			{
+				Controls.Remove( c );
+				c.Dispose();
+			}
+			m_ButtonControls.Clear();
+			foreach ( EditorButton button in Properties.Buttons )
+			{
+				Button b = new Button();
+				b.Text = button.Caption != "" ? button.Caption : button.Kind == ButtonPredefines.Combo ? "\u25BC" : button.Image == null ? "..." : "";
+				b.Image = button.Image;
+				b.Font = new Font( FontFamily.GenericSansSerif, 6.5f );
+				b.Width = button.Width >= 0 ? button.Width
+					: button.Caption != "" ? TextRenderer.MeasureText( button.Caption, Font ).Width + 10 : 18;
+				b.Visible = b.Width > 0;
+				b.Enabled = button.Enabled;
+				b.Dock = DockStyle.Right;
+				b.TabStop = false;
+				b.Cursor = Cursors.Default;
+				b.FlatStyle = Properties.ButtonsBorderStyle == BorderStyles.Default || Properties.ButtonsBorderStyle == BorderStyles.Style3D ? FlatStyle.Standard : FlatStyle.Flat;
+				EditorButton clicked = button;
+				b.Click += delegate { PerformButtonClick( clicked ); };
+				m_ButtonControls.Add( b );
+				Controls.Add( b );
+			}
+		}
+
+		/// <summary>
+		/// Clicks an enabled button as the user would.
+		/// </summary>
+		internal virtual void PerformButtonClick( EditorButton button )
+		{
+			if ( button.Enabled && button.Width != 0 )
+				Properties.RaiseButtonClick( this, button );
+		}
+
+		/// <summary>
+		/// A button's shortcut clicks it; F4 clicks the drop-down button.
+		/// </summary>
+		protected override void OnKeyUp( KeyEventArgs e )
+		{
+			base.OnKeyUp( e );
+			foreach ( EditorButton button in Properties.Buttons )
+			{
+				if ( (button.Shortcut != null && button.Shortcut.Key == e.KeyData)
+					|| (button.Kind == ButtonPredefines.Combo && e.KeyData == Keys.F4) )
+				{
+					PerformButtonClick( button );
+					e.Handled = true;
+					return;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Shows a list under the editor; choosing an entry passes its position on.
+		/// </summary>
+		internal void ShowList( IList entries, Action<int> chosen )
+		{
+			ContextMenuStrip menu = new ContextMenuStrip();
+			for ( int i = 0; i < entries.Count; i++ )
+			{
+				int index = i;
+				menu.Items.Add( "" + entries[i], null, delegate { chosen( index ); } );
+			}
+			if ( Width > menu.Width )
+				menu.MinimumSize = new Size( Width, 0 );
+			menu.Show( this, new Point(0, Height) );
+		}
+	}
+}
