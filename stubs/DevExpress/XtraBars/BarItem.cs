@@ -161,7 +161,7 @@ namespace DevExpress.XtraBars
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			while (Links.Count > 0)
+			while (disposing && Links.Count > 0)
 				Links[0].Dispose();
 			base.Dispose(disposing);
 		}
