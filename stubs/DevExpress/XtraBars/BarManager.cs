@@ -47,6 +47,8 @@ namespace DevExpress.XtraBars
 
 		internal ArrayList Popups { get; } = new ArrayList();
 
+		public DevExpress.XtraEditors.Repository.PersistentRepository EditorsRepository { get; set; }
+
 		public bool AllowCustomization { get; set; }
 
 		public bool AllowShowToolbarsPopup { get; set; }

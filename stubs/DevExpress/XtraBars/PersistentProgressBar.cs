@@ -4,7 +4,7 @@ namespace DevExpress.XtraEditors.Persistent
 	/// <summary>
 	/// Range and step of a progress bar editor.
 	/// </summary>
-	public class PersistentProgressBar
+	public class PersistentProgressBar : PersistentBaseEdit
 	{
 		public int Minimum { get; set; }
 
