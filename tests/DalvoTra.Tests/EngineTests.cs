@@ -158,17 +158,27 @@ namespace DalvoTra.Tests
 
 		NxStatus? Run(NxSessionStep steps, NxSessionOption options, params string[] runs)
 		{
+			return RunSession(RepositoryConnectionString, ProjectName, BatchName, steps, options, this, runs);
+		}
+
+		/// <summary>
+		/// Runs the given runs of a batch of a project in the repository, as Run above, reporting
+		/// the errors to the subscriber.
+		/// </summary>
+		internal static NxStatus? RunSession(string repositoryConnectionString, string projectName, string batchName,
+			NxSessionStep steps, NxSessionOption options, IxErrorSubscriber errors, params string[] runs)
+		{
 			CxRALRepository repository = new CxRALRepository();
-			repository.SetParameter("ConnectionString", RepositoryConnectionString);
+			repository.SetParameter("ConnectionString", repositoryConnectionString);
 			repository.SetParameter("UseCurrentFolder", "TRUE");
 			CxSessionRunInfo runInfo = new CxSessionRunInfo();
-			runInfo.Project = ProjectName;
+			runInfo.Project = projectName;
 			runInfo.Options = options;
-			runInfo.RepositoryConnectionString = RepositoryConnectionString;
+			runInfo.RepositoryConnectionString = repositoryConnectionString;
 			runInfo.UseCurrentFolder = true;
 			runInfo.Repository = repository;
 			runInfo.Batches = new ArrayList();
-			runInfo.Runs = runs.Select(r => "'" + BatchName + "'.'" + r + "'").ToList();
+			runInfo.Runs = runs.Select(r => "'" + batchName + "'.'" + r + "'").ToList();
 			runInfo.Steps = steps;
 
 			NxStatus? status = null;
@@ -176,7 +186,7 @@ namespace DalvoTra.Tests
 			{
 				CxCoAllocatedCommunicator communicator = new CxCoAllocatedCommunicator(new CxBOACreator());
 				string info = communicator.Open(null);
-				CxSession.SubsribeOnErrorMessage(this);
+				CxSession.SubsribeOnErrorMessage(errors);
 				try
 				{
 					CxSessionBOA session = CxSessionBOA.Run(communicator, info, runInfo);
@@ -185,7 +195,7 @@ namespace DalvoTra.Tests
 				}
 				finally
 				{
-					CxSession.UnSubsribeOnErrorMessage(this);
+					CxSession.UnSubsribeOnErrorMessage(errors);
 					communicator.Close(info);
 				}
 			});

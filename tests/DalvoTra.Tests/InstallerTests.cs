@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using DalvoTra.Data;
+using DalvoTra.DataGenerator.Engine;
 using DalvoTra.Repository;
 using DalvoTra.Utils;
 using Xunit;
@@ -13,10 +16,11 @@ namespace DalvoTra.Tests
 	/// The repository installer (003 over 025) run as the program runs, from bin/, against the SQL
 	/// Server stand-in. Each test installs a database of its own.
 	/// </summary>
-	public class InstallerTests : IClassFixture<SqlServerFixture>
+	public class InstallerTests : IClassFixture<SqlServerFixture>, IxErrorSubscriber
 	{
 		readonly SqlServerFixture m_Server;
 		readonly string m_Database = "Inst" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		readonly List<ExResourceMsg> m_Errors = new List<ExResourceMsg>();
 
 		public InstallerTests(SqlServerFixture server)
 		{
@@ -69,10 +73,26 @@ namespace DalvoTra.Tests
 			Assert.Contains("DataGenerator " + action + " completed.", output);
 		}
 
+		void IxErrorSubscriber.ErrorEvent(CxContextData context, ExResourceMsg mes)
+		{
+			m_Errors.Add(mes);
+		}
+
+		string RepositoryConnectionString
+		{
+			get { return "Service=MSSQL2005;Technology=Native;" + CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "x", m_Database, NxSqlAuthMode.Sql); }
+		}
+
+		SqlConnection OpenDatabase(string database)
+		{
+			SqlConnection c = new SqlConnection(CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "x", database, NxSqlAuthMode.Sql, NxConnectStringOptions.NoProvider));
+			c.Open();
+			return c;
+		}
+
 		CxRepository OpenRepository()
 		{
-			CxRepository repository = new CxRepository("WinGuiConsole", CxAbstractRepositoryReader.Create("Service=MSSQL2005;Technology=Native;"
-				+ CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "x", m_Database, NxSqlAuthMode.Sql)));
+			CxRepository repository = new CxRepository("WinGuiConsole", CxAbstractRepositoryReader.Create(RepositoryConnectionString));
 			repository.IgnoreClassNames = true;
 			repository.Load();
 			return repository;
@@ -130,11 +150,37 @@ namespace DalvoTra.Tests
 			}
 
 			Install("Uninstall");
-			using (SqlConnection master = new SqlConnection(CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "x", "master", NxSqlAuthMode.Sql, NxConnectStringOptions.NoProvider)))
-			{
-				master.Open();
+			using (SqlConnection master = OpenDatabase("master"))
 				Assert.False(CxSqlUtils.IsDatabaseExist(master, m_Database));
+		}
+
+		/// <summary>
+		/// The sample's database connection points at the database SampleDb names, which the user
+		/// has created; its run creates its table there and fills it.
+		/// </summary>
+		[Fact]
+		public void SampleDbConnectionPointsAtTheSampleDatabaseWhereItsRunFillsATable()
+		{
+			string shop = m_Database + "Shop";
+			using (SqlConnection master = OpenDatabase("master"))
+				new SqlCommand("CREATE DATABASE [" + shop + "]", master).ExecuteNonQuery();
+			Install("Install", "Samples=Std", "SampleDb=" + shop);
+			CxRepository repository = OpenRepository();
+			try
+			{
+				CxRepositoryObject run = GetProjects(repository).Objects["e-Store"].Objects["Batches"].Objects["Batch 1"].Objects["Products"];
+				Assert.Contains("Initial Catalog=" + shop + ";", (string)((CxRepositoryObject)run["TargetConnection"])["ConnectionString"]);
 			}
+			finally
+			{
+				repository.Dispose();
+			}
+
+			NxStatus? status = EngineTests.RunSession(RepositoryConnectionString, "e-Store", "Batch 1", NxSessionStep.Generate,
+				NxSessionOption.MultiThread | NxSessionOption.NoLogging, this, "Products");
+			Assert.True(status == NxStatus.Completed, string.Join("\n", m_Errors.Select(e => e.Message)));
+			using (SqlConnection c = OpenDatabase(shop))
+				Assert.Equal(10, Convert.ToInt32(new SqlCommand("SELECT COUNT(*) FROM PRODUCTS WHERE PRICE BETWEEN 1 AND 100", c).ExecuteScalar()));
 		}
 
 		[Fact]
