@@ -87,7 +87,7 @@ namespace DevExpress.Utils
 				if ( ! m_BackColor.IsEmpty ) cellStyle.BackColor = m_BackColor;
 				if ( ! m_ForeColor.IsEmpty ) cellStyle.ForeColor = m_ForeColor;
 			}
-			if ( m_Font != null && (m_Options & StyleOptions.UseFont) != 0 )
+			if ( m_Font != null )
 				cellStyle.Font = m_Font;
 			if ( m_HAlignment != HorzAlignment.Default )
 			{

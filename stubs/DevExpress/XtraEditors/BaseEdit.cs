@@ -9,7 +9,7 @@ namespace DevExpress.XtraEditors
 	/// <summary>
 	/// Editor of one value, shown as text: the base of the suite's editors.
 	/// </summary>
-	public class BaseEdit : TextBox
+	public class BaseEdit : TextBox, ISupportInitialize
 	{
 		private PersistentBaseEdit m_Properties;
 		private object m_EditValue;
@@ -54,6 +54,24 @@ namespace DevExpress.XtraEditors
 		}
 
 		/// <summary>
+		/// Set while the editor edits a grid cell: Enter and Escape then go to the grid.
+		/// </summary>
+		internal bool InGrid;
+
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
+		}
+
+		protected override bool IsInputKey( Keys keyData )
+		{
+			return (InGrid && (keyData == Keys.Enter || keyData == Keys.Escape)) || base.IsInputKey( keyData );
+		}
+
+		/// <summary>
 		/// Handles a key released as if the user released it in the editor.
 		/// </summary>
 		public void SendKeyUp( KeyEventArgs e )
@@ -72,6 +90,14 @@ namespace DevExpress.XtraEditors
 				return false;
 			OnValidated( EventArgs.Empty );
 			return true;
+		}
+
+		/// <summary>
+		/// Makes the value the old value, once it is stored.
+		/// </summary>
+		internal void AcceptValue()
+		{
+			m_OldEditValue = m_EditValue;
 		}
 
 		internal void SetEditValue( object value )

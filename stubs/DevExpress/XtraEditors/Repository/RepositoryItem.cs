@@ -7,7 +7,7 @@ namespace DevExpress.XtraEditors.Repository
 	/// Editor settings held apart from any control: a grid column or a bar item
 	/// names one, and the editor it creates takes the settings from it.
 	/// </summary>
-	public class RepositoryItem : Component
+	public class RepositoryItem : Component, ISupportInitialize
 	{
 		private string m_Name;
 
@@ -18,6 +18,14 @@ namespace DevExpress.XtraEditors.Repository
 		{
 			get { return m_Name; }
 			set { m_Name = value; }
+		}
+
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
 		}
 
 		/// <summary>

@@ -36,7 +36,7 @@ namespace DevExpress.XtraEditors.Repository
 
 		internal override BaseEdit CreateEditor()
 		{
-			return Hook( new ButtonEdit(Properties) );
+			return new ButtonEdit( Properties );
 		}
 	}
 }

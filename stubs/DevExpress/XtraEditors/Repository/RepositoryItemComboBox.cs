@@ -19,7 +19,7 @@ namespace DevExpress.XtraEditors.Repository
 
 		internal override BaseEdit CreateEditor()
 		{
-			return Hook( new ComboBox(Properties) );
+			return new ComboBox( Properties );
 		}
 	}
 }

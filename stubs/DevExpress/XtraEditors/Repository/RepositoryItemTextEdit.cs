@@ -32,13 +32,16 @@ namespace DevExpress.XtraEditors.Repository
 
 		internal override BaseEdit CreateEditor()
 		{
-			return Hook( new TextEdit(m_Properties) );
+			return new TextEdit( m_Properties );
 		}
 
-		internal BaseEdit Hook( BaseEdit edit )
+		/// <summary>
+		/// Runs the Validating handlers for an editor made from the item.
+		/// </summary>
+		internal void RaiseValidating( BaseEdit editor, CancelEventArgs e )
 		{
-			edit.Validating += delegate( object sender, CancelEventArgs e ) { if ( Validating != null ) Validating( sender, e ); };
-			return edit;
+			if ( Validating != null )
+				Validating( editor, e );
 		}
 	}
 }

@@ -1,0 +1,139 @@
+// Stand-in for the DevExpress WinForms control suite, over System.Windows.Forms.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Views.Base;
+
+namespace DevExpress.XtraGrid
+{
+	/// <summary>
+	/// Shows the rows of DataSource (a DataTable, DataView or list) through its MainView, in a
+	/// DataGridView it hosts.
+	/// </summary>
+	public class GridControl : UserControl, ISupportInitialize
+	{
+		/// <summary>
+		/// Row handle of no row.
+		/// </summary>
+		public const int InvalidRowHandle = -999999;
+
+		private DataGridView m_Grid = new DataGridView();
+		private object m_DataSource;
+		private BaseView m_MainView;
+		private BaseViewCollection m_Views = new BaseViewCollection();
+		private ViewStyles m_Styles = new ViewStyles();
+		private PersistentRepository m_EditorsRepository;
+
+		/// <summary>
+		/// Raised for each key pressed in the grid, before the grid handles it.
+		/// </summary>
+		public event KeyEventHandler ProcessGridKey;
+
+		public GridControl()
+		{
+			m_Grid.Dock = DockStyle.Fill;
+			m_Grid.AutoGenerateColumns = false;
+			m_Grid.ReadOnly = true;
+			m_Grid.AllowUserToAddRows = false;
+			m_Grid.AllowUserToDeleteRows = false;
+			m_Grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+			m_Grid.BackgroundColor = SystemColors.Window;
+			m_Grid.BorderStyle = BorderStyle.None;
+			m_Grid.RowHeadersWidth = 24;
+			m_Grid.KeyDown += delegate( object sender, KeyEventArgs e )
+			{
+				if ( ProcessGridKey != null )
+					ProcessGridKey( this, e );
+				if ( ! e.Handled )
+					OnKeyDown( e );
+			};
+			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e ) { OnMouseDown( e ); };
+			m_Grid.DataError += delegate( object sender, DataGridViewDataErrorEventArgs e ) { e.ThrowException = false; };
+			Controls.Add( m_Grid );
+		}
+
+		internal DataGridView Grid
+		{
+			get { return m_Grid; }
+		}
+
+		public object DataSource
+		{
+			get { return m_DataSource; }
+			set
+			{
+				m_DataSource = value;
+				if ( m_MainView != null )
+					m_MainView.Bind();
+			}
+		}
+
+		public BaseView MainView
+		{
+			get { return m_MainView; }
+			set
+			{
+				m_MainView = value;
+				m_Views.Clear();
+				m_Views.Add( value );
+				value.Attach( this );
+				value.Bind();
+			}
+		}
+
+		public BaseViewCollection Views
+		{
+			get { return m_Views; }
+		}
+
+		/// <summary>
+		/// Named styles the views draw with: "Row", "FocusedRow", "FocusedCell", "SelectedRow".
+		/// </summary>
+		public ViewStyles Styles
+		{
+			get { return m_Styles; }
+		}
+
+		public PersistentRepository EditorsRepository
+		{
+			get { return m_EditorsRepository; }
+			set { m_EditorsRepository = value; }
+		}
+
+		public bool IsFocused
+		{
+			get { return ContainsFocus; }
+		}
+
+		public void BeginUpdate()
+		{
+			m_Grid.SuspendLayout();
+		}
+
+		public void EndUpdate()
+		{
+			m_Grid.ResumeLayout();
+			m_Grid.Invalidate();
+		}
+
+		/// <summary>
+		/// Shows the data source anew, after changes it does not report itself.
+		/// </summary>
+		public void RefreshDataSource()
+		{
+			if ( m_MainView != null )
+				m_MainView.Bind();
+		}
+
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
+		}
+	}
+}
