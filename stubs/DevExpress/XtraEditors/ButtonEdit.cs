@@ -30,6 +30,15 @@ namespace DevExpress.XtraEditors
 		}
 
 		/// <summary>
+		/// Raised when a button is clicked; the sender is the editor.
+		/// </summary>
+		public event ButtonClickEventHandler ButtonClick
+		{
+			add { Properties.ButtonClick += value; }
+			remove { Properties.ButtonClick -= value; }
+		}
+
+		/// <summary>
 		/// Makes one Button control for each editor button, left to right.
 		/// </summary>
 		internal void UpdateButtons()
