@@ -1,0 +1,111 @@
+using System.Data;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using Xunit;
+
+namespace DalvoTra.Tests
+{
+	public class ControlSuiteTests
+	{
+		/// <summary>
+		/// A grid on a shown form, bound to a table of a count and a name, the count column first.
+		/// </summary>
+		private static GridView CreateGrid(Form form, DataTable table)
+		{
+			GridControl grid = new GridControl();
+			GridView view = new GridView();
+			GridColumn count = new GridColumn();
+			GridColumn name = new GridColumn();
+			count.FieldName = "Count";
+			name.FieldName = "Name";
+			view.Columns.AddRange(new GridColumn[] { count, name });
+			grid.MainView = view;
+			count.VisibleIndex = 0;
+			name.VisibleIndex = 1;
+			grid.Dock = DockStyle.Fill;
+			form.Controls.Add(grid);
+			table.Columns.Add("Count", typeof(int));
+			table.Columns.Add("Name", typeof(string));
+			table.Rows.Add(1, "one");
+			table.Rows.Add(2, "two");
+			grid.DataSource = table;
+			form.Show();
+			Application.DoEvents();
+			return view;
+		}
+
+		private static void TypeIntoFocusedCell(GridView view, string text)
+		{
+			view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+			((TextEdit)view.ActiveEditor).Text = text;
+			view.CloseEditor();
+		}
+
+		[Fact]
+		public void GridShowsTheTableAndACellEditedThroughItsEditorReachesTheTable()
+		{
+			using (Form form = new Form())
+			{
+				DataTable table = new DataTable();
+				GridView view = CreateGrid(form, table);
+				object changed = null;
+				view.CellValueChanged += delegate(object sender, CellValueChangedEventArgs e) { changed = e.Value; };
+
+				Assert.Equal(2, view.RowCount);
+				Assert.Equal("two", view.GetRowCellDisplayText(1, view.Columns[1]));
+				view.FocusedRowHandle = 1;
+				TypeIntoFocusedCell(view, "7");
+
+				Assert.Null(view.ActiveEditor);
+				Assert.Equal(7, table.Rows[1]["Count"]);
+				Assert.Equal(7, changed);
+			}
+		}
+
+		[Fact]
+		public void AValueTheFieldDoesNotTakeKeepsTheEditorOpenAndTheTableUnchanged()
+		{
+			using (Form form = new Form())
+			{
+				DataTable table = new DataTable();
+				GridView view = CreateGrid(form, table);
+				InvalidValueExceptionEventArgs invalid = null;
+				view.InvalidValueException += delegate(object sender, InvalidValueExceptionEventArgs e) { e.DisplayError = false; invalid = e; };
+
+				view.FocusedRowHandle = 0;
+				TypeIntoFocusedCell(view, "many");
+
+				Assert.NotNull(invalid);
+				Assert.NotNull(view.ActiveEditor);
+				Assert.Equal(1, table.Rows[0]["Count"]);
+			}
+		}
+
+		[Fact]
+		public void ACheckEditChosenForACellTogglesItBetweenTheCheckedAndUncheckedValues()
+		{
+			using (Form form = new Form())
+			{
+				DataTable table = new DataTable();
+				GridView view = CreateGrid(form, table);
+				RepositoryItemCheckEdit check = new RepositoryItemCheckEdit();
+				check.Properties.ValueChecked = "YES";
+				check.Properties.ValueUnchecked = "NO";
+				view.CustomRowCellEdit += delegate(object sender, CustomRowCellEditEventArgs e) { if (e.RowHandle == 0) e.RepositoryItem = check; };
+				table.Rows[0]["Name"] = "NO";
+				view.Columns[0].VisibleIndex = -1;
+
+				view.FocusedRowHandle = 0;
+				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+				Assert.Equal("YES", table.Rows[0]["Name"]);
+				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+				Assert.Equal("NO", table.Rows[0]["Name"]);
+			}
+		}
+	}
+}
