@@ -52,9 +52,8 @@ namespace DevExpress.XtraEditors
 			foreach ( EditorButton button in Properties.Buttons )
 			{
 				Button b = new Button();
-				b.Text = button.Caption != "" ? button.Caption : button.Kind == ButtonPredefines.Combo ? "\u25BC" : button.Image == null ? "..." : "";
-				b.Image = button.Image;
-				b.Font = new Font( FontFamily.GenericSansSerif, 6.5f );
+				EditorButton shown = button;
+				b.Paint += delegate( object sender, PaintEventArgs e ) { PaintButton( e.Graphics, (Button)sender, shown ); };
 				b.Width = button.Width >= 0 ? button.Width
 					: button.Caption != "" ? TextRenderer.MeasureText( button.Caption, Font ).Width + 10 : 18;
 				b.Visible = b.Width > 0;
@@ -67,6 +66,27 @@ namespace DevExpress.XtraEditors
 				b.Click += delegate { PerformButtonClick( clicked ); };
 				m_ButtonControls.Add( b );
 				Controls.Add( b );
+			}
+			TextBox.BringToFront();
+		}
+
+		/// <summary>
+		/// Draws a button with its arrow, image or caption, small enough for the editor's height.
+		/// </summary>
+		private static void PaintButton( Graphics g, Button b, EditorButton button )
+		{
+			Rectangle r = b.ClientRectangle;
+			ButtonState state = b.Enabled ? ButtonState.Normal : ButtonState.Inactive;
+			if ( button.Kind == ButtonPredefines.Combo )
+				ControlPaint.DrawScrollButton( g, r, ScrollButton.Down, state );
+			else
+			{
+				ControlPaint.DrawButton( g, r, state );
+				if ( button.Image != null )
+					g.DrawImage( button.Image, r.X + (r.Width - button.Image.Width) / 2, r.Y + (r.Height - button.Image.Height) / 2, button.Image.Width, button.Image.Height );
+				else
+					TextRenderer.DrawText( g, button.Caption != "" ? button.Caption : "...", b.Font, r, b.Enabled ? SystemColors.ControlText : SystemColors.GrayText,
+						TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter );
 			}
 		}
 

@@ -28,9 +28,10 @@ namespace DevExpress.XtraEditors
 			Panel buttons = new Panel();
 			buttons.Dock = DockStyle.Right;
 			buttons.Width = 16;
-			buttons.Controls.Add( CreateButton("\u25BC", -1, DockStyle.Fill) );
-			buttons.Controls.Add( CreateButton("\u25B2", 1, DockStyle.Top) );
+			buttons.Controls.Add( CreateButton(ScrollButton.Down, -1, DockStyle.Fill) );
+			buttons.Controls.Add( CreateButton(ScrollButton.Up, 1, DockStyle.Top) );
 			Controls.Add( buttons );
+			TextBox.BringToFront();
 			timer.Tick += delegate { timer.Interval = 50; Spin( m_Direction ); };
 			EditValue = 0m;
 		}
@@ -40,11 +41,10 @@ namespace DevExpress.XtraEditors
 			get { return (PersistentSpinEdit)BaseProperties; }
 		}
 
-		private Button CreateButton( string text, int direction, DockStyle dock )
+		private Button CreateButton( ScrollButton arrow, int direction, DockStyle dock )
 		{
 			Button b = new Button();
-			b.Text = text;
-			b.Font = new Font( FontFamily.GenericSansSerif, 5f );
+			b.Paint += delegate( object sender, PaintEventArgs e ) { ControlPaint.DrawScrollButton( e.Graphics, b.ClientRectangle, arrow, ButtonState.Normal ); };
 			b.Height = 9;
 			b.Dock = dock;
 			b.TabStop = false;

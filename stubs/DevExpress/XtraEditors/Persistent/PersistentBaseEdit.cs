@@ -60,7 +60,7 @@ namespace DevExpress.XtraEditors.Persistent
 		public ViewStyle Style
 		{
 			get { return m_Style; }
-			set { m_Style = value; if ( m_Owner != null && value != null ) value.ApplyTo( m_Owner ); }
+			set { m_Style = value; if ( m_Owner != null && value != null ) value.ApplyTo( m_Owner.TextBox ); }
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace DevExpress.XtraEditors.Persistent
 			ApplyBorder( owner );
 			ApplyReadOnly( owner );
 			if ( m_Style != null )
-				m_Style.ApplyTo( owner );
+				m_Style.ApplyTo( owner.TextBox );
 		}
 
 		internal virtual void ApplyReadOnly( BaseEdit owner )

@@ -16,31 +16,31 @@ namespace DevExpress.XtraEditors.Persistent
 		public bool AcceptsReturn
 		{
 			get { return m_AcceptsReturn; }
-			set { m_AcceptsReturn = value; if ( Owner != null ) Owner.AcceptsReturn = value; }
+			set { m_AcceptsReturn = value; if ( Owner != null ) Owner.TextBox.AcceptsReturn = value; }
 		}
 
 		public bool AcceptsTab
 		{
 			get { return m_AcceptsTab; }
-			set { m_AcceptsTab = value; if ( Owner != null ) Owner.AcceptsTab = value; }
+			set { m_AcceptsTab = value; if ( Owner != null ) Owner.TextBox.AcceptsTab = value; }
 		}
 
 		public ScrollBars ScrollBars
 		{
 			get { return m_ScrollBars; }
-			set { m_ScrollBars = value; if ( Owner != null ) Owner.ScrollBars = value; }
+			set { m_ScrollBars = value; if ( Owner != null ) Owner.TextBox.ScrollBars = value; }
 		}
 
 		public bool WordWrap
 		{
 			get { return m_WordWrap; }
-			set { m_WordWrap = value; if ( Owner != null ) Owner.WordWrap = value; }
+			set { m_WordWrap = value; if ( Owner != null ) Owner.TextBox.WordWrap = value; }
 		}
 
 		internal override void Attach( BaseEdit owner )
 		{
 			base.Attach( owner );
-			owner.Multiline = true;
+			owner.TextBox.Multiline = true;
 			AcceptsReturn = m_AcceptsReturn;
 			AcceptsTab = m_AcceptsTab;
 			ScrollBars = m_ScrollBars;

@@ -15,7 +15,7 @@ namespace DevExpress.XtraEditors.Persistent
 		public bool HideSelection
 		{
 			get { return m_HideSelection; }
-			set { m_HideSelection = value; if ( Owner != null ) Owner.HideSelection = value; }
+			set { m_HideSelection = value; if ( Owner != null ) Owner.TextBox.HideSelection = value; }
 		}
 
 		/// <summary>
@@ -24,7 +24,7 @@ namespace DevExpress.XtraEditors.Persistent
 		public int MaxLength
 		{
 			get { return m_MaxLength; }
-			set { m_MaxLength = value; if ( Owner != null ) Owner.MaxLength = value > 0 ? value : short.MaxValue; }
+			set { m_MaxLength = value; if ( Owner != null ) Owner.TextBox.MaxLength = value > 0 ? value : short.MaxValue; }
 		}
 
 		/// <summary>

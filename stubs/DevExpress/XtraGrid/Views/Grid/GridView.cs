@@ -517,7 +517,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 				return;
 			editor.InGrid = true;
 			editor.EditValue = value;
-			editor.AutoSize = false;
 			editor.Bounds = m_Grid.GetCellDisplayRectangle( column.Column.Index, row, false );
 			editor.EditValueChanged += delegate
 			{
@@ -526,14 +525,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 			};
 			editor.KeyDown += OnEditorKeyDown;
 			editor.Validating += OnEditorValidating;
-			editor.LostFocus += delegate { m_Grid.BeginInvoke( new MethodInvoker(delegate { CloseLeftEditor(editor); }) ); };
+			editor.Leave += delegate { m_Grid.BeginInvoke( new MethodInvoker(delegate { CloseLeftEditor(editor); }) ); };
 			m_ActiveEditor = editor;
 			m_EditorItem = item;
 			m_EditorRow = row;
 			m_EditorColumn = column;
 			m_EditorClosing = false;
 			m_Grid.Controls.Add( editor );
-			editor.Focus();
+			editor.FocusText();
 			if ( IsBehaviorOption(BehaviorOptionsFlags.AutoSelectAllInEditor) )
 				editor.SelectAll();
 			if ( ShownEditor != null )
