@@ -30,13 +30,15 @@ namespace DevExpress.XtraEditors
 			}
 		}
 
+		/// <summary>
+		/// The field shown: the first listed field, or the key.
+		/// </summary>
 		private string DisplayField
 		{
 			get
 			{
 				LookUpData data = Properties.LookUpData;
-				return data.DisplayField != "" ? data.DisplayField
-					: data.ListFields.Count > 0 ? data.ListFields[0].FieldName : data.KeyField;
+				return data.ListFields.Count > 0 ? data.ListFields[0].FieldName : data.KeyField;
 			}
 		}
 

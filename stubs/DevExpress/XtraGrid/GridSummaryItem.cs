@@ -10,18 +10,15 @@ namespace DevExpress.XtraGrid
 	public class GridSummaryItem : SummaryItem
 	{
 		private SummaryItemType m_SummaryType;
-		private string m_FieldName;
 		private GridColumn m_ShowInColumn;
 
-		internal GridSummaryItem( SummaryItemType summaryType, string fieldName, GridColumn showInColumn )
+		internal GridSummaryItem( SummaryItemType summaryType, GridColumn showInColumn )
 		{
 			m_SummaryType = summaryType;
-			m_FieldName = fieldName;
 			m_ShowInColumn = showInColumn;
 		}
 
 		public SummaryItemType SummaryType { get { return m_SummaryType; } set { m_SummaryType = value; } }
-		public string FieldName { get { return m_FieldName; } }
 		public GridColumn ShowInColumn { get { return m_ShowInColumn; } }
 	}
 }

@@ -10,7 +10,6 @@ namespace DevExpress.XtraEditors.Persistent
 	{
 		private object m_DataSource;
 		private string m_KeyField = "";
-		private string m_DisplayField = "";
 		private LookUpColumnInfoCollection m_ListFields = new LookUpColumnInfoCollection();
 
 		public object DataSource
@@ -23,15 +22,6 @@ namespace DevExpress.XtraEditors.Persistent
 		{
 			get { return m_KeyField; }
 			set { m_KeyField = value; }
-		}
-
-		/// <summary>
-		/// Field whose value the editor shows; when empty, the first listed field or the key.
-		/// </summary>
-		public string DisplayField
-		{
-			get { return m_DisplayField; }
-			set { m_DisplayField = value; }
 		}
 
 		public LookUpColumnInfoCollection ListFields

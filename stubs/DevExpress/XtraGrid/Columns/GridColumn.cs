@@ -209,7 +209,7 @@ namespace DevExpress.XtraGrid.Columns
 		/// </summary>
 		public GridSummaryItem SummaryItem
 		{
-			get { return m_SummaryItem ?? (m_SummaryItem = new GridSummaryItem( SummaryItemType.None, FieldName, this )); }
+			get { return m_SummaryItem ?? (m_SummaryItem = new GridSummaryItem( SummaryItemType.None, this )); }
 		}
 	}
 }

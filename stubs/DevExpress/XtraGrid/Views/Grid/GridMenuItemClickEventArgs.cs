@@ -10,7 +10,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 	/// </summary>
 	public class GridMenuItemClickEventArgs : EventArgs
 	{
-		private GridColumn m_Column;
 		private GridSummaryItem m_SummaryItem;
 		private SummaryItemType m_SummaryType;
 		private string m_SummaryFormat;
@@ -19,13 +18,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public GridMenuItemClickEventArgs( GridColumn column, GridSummaryItems summaryItems, GridSummaryItem summaryItem,
 			SummaryItemType summaryType, string summaryFormat, GridMenuType menuType, MenuItem menuItem )
 		{
-			m_Column = column;
 			m_SummaryItem = summaryItem;
 			m_SummaryType = summaryType;
 			m_SummaryFormat = summaryFormat;
 		}
 
-		public GridColumn Column { get { return m_Column; } }
 		public GridSummaryItem SummaryItem { get { return m_SummaryItem; } }
 		public SummaryItemType SummaryType { get { return m_SummaryType; } }
 		public string SummaryFormat { get { return m_SummaryFormat; } }
