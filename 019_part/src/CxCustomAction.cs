@@ -448,11 +448,9 @@ namespace
       this.Height -= pnDetail.Height;
       pbError.Visible = true;
 
-      // The text must be set before the line count is asked for. Reading Handle creates the
-      // control if it does not exist yet.
+      // The text must be set before the line count is asked for.
       edMessage.Text = errorMessage;
-      int linesCount = CxErrorDialog.SendMessage(edMessage.Handle,
-        EM_GETLINECOUNT, IntPtr.Zero, IntPtr.Zero);
+      int linesCount = edMessage.GetLineFromCharIndex(edMessage.TextLength) + 1;
       // Growth is capped at 20 lines. With a 13 px font, 30 lines need 260 px, so a 75 px box
       // grows by 185 px and the form grows with it.
       int requiredHeight = edMessage.Font.Height * Math.Min(linesCount, 20);

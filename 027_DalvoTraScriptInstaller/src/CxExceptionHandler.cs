@@ -3,6 +3,7 @@ using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
 using DalvoTra.Utils;
+using DalvoTra.DataGenerator.Setup.CustomAction;
 
 namespace DalvoTra.ScriptInstaller
 {

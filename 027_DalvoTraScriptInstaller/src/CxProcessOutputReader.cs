@@ -89,6 +89,15 @@ namespace DalvoTra.ScriptInstaller
 			m_ErrorThread.Start();				
 		}
 
+		/// <summary>
+		/// Waits until both streams are read to their end, once the process has exited.
+		/// </summary>
+		public void WaitForEnd()
+		{
+			m_OutputThread.Join();
+			m_ErrorThread.Join();
+		}
+
         /// <summary>
         /// Returns the text read so far; it is only complete once the process has closed its
         /// output.

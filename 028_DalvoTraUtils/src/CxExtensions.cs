@@ -51,5 +51,15 @@ namespace DalvoTra.Utils
 		{
 			return CxUtils.IsString(type);
 		}
+
+		public static bool ParseBool(this string s)
+		{
+			return CxUtils.ParseBool(s);
+		}
+
+		public static string QuoteString(this string s)
+		{
+			return CxUtils.QuoteString(s);
+		}
 	}
 }
