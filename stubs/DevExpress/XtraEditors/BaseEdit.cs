@@ -126,7 +126,7 @@ namespace DevExpress.XtraEditors
 		}
 
 		/// <summary>
-		/// The value last set by code or stored, before the user changed it.
+		/// The value last set by code, before the user changed it.
 		/// </summary>
 		public object OldEditValue
 		{
@@ -160,14 +160,6 @@ namespace DevExpress.XtraEditors
 				return false;
 			OnValidated( EventArgs.Empty );
 			return true;
-		}
-
-		/// <summary>
-		/// Makes the value the old value, once it is stored.
-		/// </summary>
-		internal void AcceptValue()
-		{
-			m_OldEditValue = m_EditValue;
 		}
 
 		internal void SetEditValue( object value )

@@ -41,6 +41,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private RepositoryItem m_EditorItem;
 		private int m_EditorRow;
 		private GridColumn m_EditorColumn;
+		private object m_EditorStoredValue;
 		private bool m_EditorClosing;
 		private int m_FocusedRow = GridControl.InvalidRowHandle;
 		private bool m_ClickOnCurrent;
@@ -530,6 +531,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_EditorItem = item;
 			m_EditorRow = row;
 			m_EditorColumn = column;
+			m_EditorStoredValue = value;
 			m_EditorClosing = false;
 			m_Grid.Controls.Add( editor );
 			editor.FocusText();
@@ -605,12 +607,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private bool TryPostEditor()
 		{
 			BaseEdit editor = m_ActiveEditor;
-			if ( editor == null || Equals(editor.EditValue, editor.OldEditValue) )
+			if ( editor == null || Equals(editor.EditValue, m_EditorStoredValue) )
 				return true;
 			try
 			{
 				SetCellValue( m_EditorRow, m_EditorColumn, editor.EditValue, false );
-				editor.AcceptValue();
+				m_EditorStoredValue = editor.EditValue;
 				return true;
 			}
 			catch ( Exception ex )
@@ -623,7 +625,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 				if ( e.DisplayError )
 					MessageBox.Show( m_Grid.FindForm(), ex.Message, "Invalid value", MessageBoxButtons.OK, MessageBoxIcon.Error );
 				if ( e.IgnoreValue )
-					editor.EditValue = editor.OldEditValue;
+					editor.EditValue = m_EditorStoredValue;
 				return e.IgnoreValue;
 			}
 		}
