@@ -50,7 +50,17 @@ namespace DevExpress.XtraGrid
 				if ( ! e.Handled )
 					OnKeyDown( e );
 			};
-			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e ) { OnMouseDown( e ); };
+			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
+			{
+				// A handler throws HideException to end the click's handling quietly.
+				try
+				{
+					OnMouseDown( e );
+				}
+				catch ( HideException )
+				{
+				}
+			};
 			m_Grid.DataError += delegate( object sender, DataGridViewDataErrorEventArgs e ) { e.ThrowException = false; };
 			Controls.Add( m_Grid );
 		}
