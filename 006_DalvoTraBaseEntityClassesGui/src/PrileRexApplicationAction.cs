@@ -29,8 +29,17 @@ namespace DalvoTra.BaseEntityClasses.Gui
             DoProjectFolderAction(action);
         }
 
+        /// <summary>
+        /// Shows the registration dialog of the action's application; a changed registration
+        /// refreshes the application.
+        /// </summary>
         public virtual void DoAppRegistration(CxRepositoryAction action)
         {
+            using (PrileRexRegistrationDialog dialog = new PrileRexRegistrationDialog())
+            {
+                if (dialog.ShowDialog(action.Application))
+                    DoOnAppRegistrationChanged(action.Application);
+            }
         }
 
         /// <summary>
