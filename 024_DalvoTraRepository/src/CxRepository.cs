@@ -577,17 +577,8 @@ namespace DalvoTra.Repository
 		}
 
 		/// <summary>
-		/// Adds to the list the console's defaults of the given kind: the values with no
-		/// application, class, action, property class or property.
-		/// </summary>
-		protected void AddConsoleDefaultAttrs(NameValueCollection list, NxConsoleAttrType type)
-		{
-			AddConsoleAttrs(list, type, "", "", "", "", "");
-		}
-
-		/// <summary>
 		/// Class attributes of the class and its ancestors, the nearest winning, then the console's
-		/// defaults.
+		/// defaults (rows of no application and no class).
 		/// </summary>
 		public NameValueCollection GetClassConsoleAttrList(string classCd)
 		{
@@ -599,26 +590,25 @@ namespace DalvoTra.Repository
 				{
 					AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Class, null, cd, null, null, null);
 				}
-				AddConsoleDefaultAttrs(item.ConsoleAttrs, NxConsoleAttrType.Class);
+				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Class, "", "", null, null, null);
 			}
 			return item.ConsoleAttrs;
 		}
 
 		/// <summary>
-		/// Application attributes: class attributes with the application code and no class, then
-		/// the console's defaults.
+		/// Application attributes: class attributes with the application code and no class, then the
+		/// console's defaults.
 		/// </summary>
 		public NameValueCollection GetApplicationConsoleAttrList(string appCd)
 		{
 			NameValueCollection result = new NameValueCollection();
 			AddConsoleAttrs(result, NxConsoleAttrType.Class, appCd, "", null, null, null);
-			AddConsoleDefaultAttrs(result, NxConsoleAttrType.Class);
+			AddConsoleAttrs(result, NxConsoleAttrType.Class, "", "", null, null, null);
 			return result;
 		}
 
 		/// <summary>
-		/// Attributes of the property of the class, then those of its property class, then the
-		/// console's defaults.
+		/// Attributes of the property of the class, then those of its property class.
 		/// </summary>
 		public NameValueCollection GetPropertyConsoleAttrList(string propertyClassCd, string classCd, string propCd)
 		{
@@ -628,14 +618,13 @@ namespace DalvoTra.Repository
 				item.ConsoleAttrs = new NameValueCollection();
 				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Property, null, classCd, null, null, propCd);
 				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Property, null, "", null, propertyClassCd, "");
-				AddConsoleDefaultAttrs(item.ConsoleAttrs, NxConsoleAttrType.Property);
 			}
 			return item.ConsoleAttrs;
 		}
 
 		/// <summary>
 		/// Attributes of the action for the class and its ancestors, then those of the action alone,
-		/// then the console's defaults.
+		/// then the defaults of every action.
 		/// </summary>
 		public NameValueCollection GetClassActionConsoleAttrList(string classCd, string actionCd)
 		{
@@ -648,21 +637,21 @@ namespace DalvoTra.Repository
 					AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Action, null, cd, actionCd, null, null);
 				}
 				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Action, "", "", actionCd, null, null);
-				AddConsoleDefaultAttrs(item.ConsoleAttrs, NxConsoleAttrType.Action);
+				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Action, "", "", "", null, null);
 			}
 			return item.ConsoleAttrs;
 		}
 
 		/// <summary>
 		/// Attributes of the action for the application, then those of the action alone, then the
-		/// console's defaults.
+		/// defaults of every action.
 		/// </summary>
 		public NameValueCollection GetAppActionConsoleAttrList(string appCd, string actionCd)
 		{
 			NameValueCollection result = new NameValueCollection();
 			AddConsoleAttrs(result, NxConsoleAttrType.Action, CxUtils.Nvl(appCd), "", actionCd, null, null);
 			AddConsoleAttrs(result, NxConsoleAttrType.Action, "", "", actionCd, null, null);
-			AddConsoleDefaultAttrs(result, NxConsoleAttrType.Action);
+			AddConsoleAttrs(result, NxConsoleAttrType.Action, "", "", "", null, null);
 			return result;
 		}
 
