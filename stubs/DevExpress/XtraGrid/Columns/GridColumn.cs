@@ -87,7 +87,7 @@ namespace DevExpress.XtraGrid.Columns
 			{
 				m_Options = value;
 				m_Column.Resizable = IsOption( ColumnOptions.CanResized ) ? DataGridViewTriState.True : DataGridViewTriState.False;
-				m_Column.SortMode = IsOption( ColumnOptions.CanSorted ) ? DataGridViewColumnSortMode.Automatic : DataGridViewColumnSortMode.NotSortable;
+				m_Column.SortMode = IsOption( ColumnOptions.CanSorted ) ? DataGridViewColumnSortMode.Programmatic : DataGridViewColumnSortMode.NotSortable;
 			}
 		}
 

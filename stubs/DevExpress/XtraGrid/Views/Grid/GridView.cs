@@ -143,6 +143,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_Grid.KeyPress += OnGridKeyPress;
 			m_Grid.Scroll += delegate { CloseEditor(); };
 			m_Grid.Sorted += OnSorted;
+			// A left click on a header sorts by its column; the other buttons are left to the menus.
+			m_Grid.ColumnHeaderMouseClick += delegate( object sender, DataGridViewCellMouseEventArgs e )
+			{
+				DataGridViewColumn column = m_Grid.Columns[e.ColumnIndex];
+				if ( e.Button == MouseButtons.Left && column.SortMode != DataGridViewColumnSortMode.NotSortable )
+					m_Grid.Sort( column, column == m_Grid.SortedColumn && m_Grid.SortOrder == SortOrder.Ascending
+						? System.ComponentModel.ListSortDirection.Descending : System.ComponentModel.ListSortDirection.Ascending );
+			};
 			gridControl.Leave += delegate { if ( LostFocus != null ) LostFocus( this, EventArgs.Empty ); };
 			LayoutColumns( null );
 			ApplyOptions();
