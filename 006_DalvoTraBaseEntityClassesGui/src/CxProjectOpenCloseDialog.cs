@@ -18,7 +18,7 @@ namespace DalvoTra.BaseEntityClasses.Gui
 
         private System.Windows.Forms.Button btOk;
         private System.Windows.Forms.Button btCancel;
-        private CxObjectDualListFrame ucProjectList;
+        private CxDualListFrame ucProjectList;
         private System.Windows.Forms.ImageList ilProject;
         private System.ComponentModel.IContainer components;
 
@@ -95,7 +95,7 @@ namespace DalvoTra.BaseEntityClasses.Gui
         {
             this.components = new System.ComponentModel.Container();
             System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(CxProjectOpenCloseDialog));
-            this.ucProjectList = new DalvoTra.WinGuiConsole.CxObjectDualListFrame();
+            this.ucProjectList = new DalvoTra.WinGuiConsole.CxDualListFrame();
             this.ilProject = new System.Windows.Forms.ImageList(this.components);
             this.btOk = new System.Windows.Forms.Button();
             this.btCancel = new System.Windows.Forms.Button();

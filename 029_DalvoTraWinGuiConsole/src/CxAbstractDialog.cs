@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
+using ComboBox = System.Windows.Forms.ComboBox;
 using DalvoTra.Utils;
 using DalvoTra.WinUtils;
 

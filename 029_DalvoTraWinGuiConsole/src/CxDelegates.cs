@@ -19,10 +19,6 @@ namespace DalvoTra.WinGuiConsole
     public delegate bool DxIsClearParent(object obj);
     public delegate bool DxIsAllowAddAll(object obj);
     public delegate bool DxIsMayBeSelected(object obj);
-	/// <summary>
-	/// Maps an object to a comparable key, so objects can be ordered by that key.
-	/// </summary>
-	public delegate IComparable DxWrapper(object obj);
     public delegate IList DxGetTreeLevel(object parent);
 
     /// <summary>

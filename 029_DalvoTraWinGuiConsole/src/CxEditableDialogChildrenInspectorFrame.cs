@@ -6,6 +6,7 @@ using DalvoTra.Utils;
 using DalvoTra.WinUtils;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
 using DalvoTra.WinGuiConsole;
 
 namespace DalvoTra.WinGuiConsole

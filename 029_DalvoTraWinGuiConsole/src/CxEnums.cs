@@ -47,6 +47,7 @@ namespace DalvoTra.WinGuiConsole
         ,Closed
         ,Invalid
         ,Warning
+        ,Opened = Normal
     }
 
     public enum NxChangedDirection
@@ -67,7 +68,9 @@ namespace DalvoTra.WinGuiConsole
     public enum NxValidateMode
     {
         UserAction,
-        BeforeSave
+        BeforeSave,
+        Interactive = UserAction,
+        SaveObjects = BeforeSave
     }
 
     /// <summary>
@@ -117,6 +120,8 @@ namespace DalvoTra.WinGuiConsole
     {
     	Error
 	    ,Information
+	    ,ERROR = Error
+	    ,INFO = Information
     }
 
     public enum NxGridEditorOwnerType

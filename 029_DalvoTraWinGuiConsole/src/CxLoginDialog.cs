@@ -324,7 +324,7 @@ namespace DalvoTra.WinGuiConsole
 		{
 			// Index 1 is the second, plain editor button added in InitializeComponent; index 0 is
 			// the drop-down button.
-			if (e.Button == 1)
+			if (cbConnectionList.Properties.Buttons.IndexOf(e.Button) == 1)
 			{
 				CxConnectionManagerDialog connManagerDialog = new CxConnectionManagerDialog();
 				try

@@ -20,7 +20,7 @@ using DalvoTra.Repository;
 
 namespace DalvoTra.WinGuiConsole
 {
-    public class CxObjectListDialog : DalvoTra.WinUtils.PrileRexForm
+    public class CxObjectListDialog : PrileRexForm
     {
         protected System.Collections.IList m_Objects = null;
         protected System.Data.DataTable m_DataTable = null;

@@ -7,7 +7,6 @@ namespace DalvoTra.WinGuiConsole
 	using System.Windows.Forms;
 
 	using DalvoTra.Repository;
-	using DalvoTra.WinUtils.Controls;
 	using DalvoTra.Utils;
 
 	public class CxPropertyInspectorFrame : DalvoTra.WinGuiConsole.CxAbstractPagedInspectorFrame

@@ -9,6 +9,7 @@ using System.Collections.Specialized;
 using DalvoTra.Utils;
 using DalvoTra.WinUtils;
 using DevExpress.XtraEditors;
+using ComboBox = System.Windows.Forms.ComboBox;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraBars;
@@ -22,6 +23,11 @@ namespace DalvoTra.WinGuiConsole
 		public static string REG_SOFTWARE = "Software";
 
 		public static NxStdGridStyle StdGridStyle = NxStdGridStyle.SingleRow;
+
+		/// <summary>
+		/// First window message number free for the application's own messages.
+		/// </summary>
+		public const int WM_USER = 0x0400;
 
 		public class CxWaitCursor : IDisposable
 		{

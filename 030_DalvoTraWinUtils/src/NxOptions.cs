@@ -6,7 +6,8 @@ namespace DalvoTra.WinUtils
     public enum NxStdGridStyle
     {
         None,
-        WinGuiConsole
+        WinGuiConsole,
+        SingleRow = WinGuiConsole
     }
 
     public enum NxDialogIcons

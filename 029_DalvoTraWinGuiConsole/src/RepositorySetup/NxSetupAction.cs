@@ -9,5 +9,6 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
         Connect
         ,Create
         ,Migrate
+        ,Install = Create
     }
 }

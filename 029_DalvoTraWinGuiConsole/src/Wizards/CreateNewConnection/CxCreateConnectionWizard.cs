@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using DalvoTra.Utils;
 using DalvoTra.WinUtils;
 using DalvoTra.Repository;
-using DalvoTra.WinUtils.BaseWin;
 
 namespace DalvoTra.WinGuiConsole.Wizards.CreateNewConnection
 {
