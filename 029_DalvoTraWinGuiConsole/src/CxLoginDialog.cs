@@ -8,6 +8,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DalvoTra;
 using DalvoTra.Utils;
+using DalvoTra.Repository;
 
 namespace DalvoTra.WinGuiConsole
 {
@@ -129,7 +130,10 @@ namespace DalvoTra.WinGuiConsole
             bool ldResult = true;
             try
             {
-                CxUtils.ValidateConnectionString(connectionDefinition.FullConnectionString, true, true);
+                // Mono has no OLE DB: the repository is opened through its reader, over the
+                // provider plug-ins, and must hold the applications table.
+                CxAbstractRepositoryReader reader = CxAbstractRepositoryReader.Create(connectionDefinition.FullConnectionString);
+                try { reader.ExecCommand("select count(*) from Applications", null); } finally { reader.Dispose(); }
             }
             catch(Exception ex)
             {

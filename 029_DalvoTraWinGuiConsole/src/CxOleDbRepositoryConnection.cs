@@ -24,11 +24,12 @@ namespace DalvoTra.WinGuiConsole
     #region Overrides
     public override CxAbstractRepositoryReader GetReader()
       {
+      // The reader type is picked from the connection string kept from Login; the reader opens
+      // the repository through the provider plug-ins (Mono has no OLE DB).
       CxAbstractRepositoryReader lReader = CxAbstractRepositoryReader.Create(
-        m_Connection.ConnectionString );
+        m_FullConnectionString );
 
-      // Only OLE DB readers receive the full connection string kept from Login, since
-      // m_Connection.ConnectionString alone is used to pick the reader type.
+      // Only OLE DB readers receive the full connection string kept from Login.
       if( lReader is CxOleDbRepositoryReader )
         lReader.FullConnectionString = m_FullConnectionString;
 
@@ -82,7 +83,6 @@ namespace DalvoTra.WinGuiConsole
         try
           {
           m_FullConnectionString = lDefinition.FullConnectionString;
-          m_Connection = new OleDbConnection( m_FullConnectionString );
           }
         catch
           {
