@@ -9,7 +9,7 @@ namespace DalvoTra.BaseEntityClasses.Entity
 {
 	public enum NxProductType
 	{
-		None = 0,
+		None = 0, Unknown = None,
 		Demo,
 		Standard,
 		Professional,

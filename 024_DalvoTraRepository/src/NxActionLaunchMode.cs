@@ -4,8 +4,8 @@ namespace DalvoTra.Repository {
   /// </summary>
   public enum NxActionLaunchMode {
     OnDemand, Immediate = OnDemand,
-    BeforeLoad,
-    AfterLoad,
+    BeforeLoad, BeforeLoadApplication = BeforeLoad,
+    AfterLoad, AfterLoadApplication = AfterLoad,
     FromCode
   }
 }

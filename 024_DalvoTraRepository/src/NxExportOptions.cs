@@ -8,7 +8,7 @@ namespace DalvoTra.Repository {
   public enum NxExportOptions {
     None = 0,
     ExportAllProperties = 1,
-    ForClipboard = 2,
+    ForClipboard = 2, ForDependencies = ForClipboard,
     IsPredefinedSetToFalseForPredefinedItems = 4,
   }
 }

@@ -6,7 +6,7 @@ namespace DalvoTra.Repository {
   /// </summary>
   [Flags]
   public enum NxMoveObjectOptions {
-    None = 0,
-    MoveToNonClosed = 1,
+    None = 0, Default = None,
+    MoveToNonClosed = 1, IgnoreClosed = MoveToNonClosed,
   }
 }

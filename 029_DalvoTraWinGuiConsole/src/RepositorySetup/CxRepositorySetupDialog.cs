@@ -250,7 +250,7 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
                 // Name found. Give another name without using a dialog
                 string name = proposedName + " 1";
                 while (table.ContainsKey(CxUtils.ToUpper(name)))
-                    name = CxUtils.IncrementStringSequence(name, 1);
+                    name = CxUtils.IncrementStringSequence(name, 1, 0);
                 return name;
             }
             return proposedName;
@@ -270,7 +270,7 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
 		protected virtual CxHelpLocation GetHelpLocation()
 		{
 			// The help topic depends on the frame currently shown.
-			return m_HelpController.GetHelpLocation(this, m_CurrentFrame);
+			return m_HelpController.GetHelpLocation(this, m_CurrentFrame, null, null);
 		}
 		
 		protected virtual void ShowHelp()

@@ -117,7 +117,7 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
 						cn.Close();
 						// The repository counts as installed only when the Applications table
 						// holds at least one row; a null scalar also gives false.
-						return obj != null ? CxUtils.ParseInt(obj.ToString()) > 0 : false;
+						return obj != null ? CxUtils.ParseInt(obj.ToString(), 0) > 0 : false;
 					}
 				}
 			}
