@@ -1,5 +1,7 @@
 using System;
 
+using DalvoTra.Data;
+
 namespace DalvoTra.WinGuiConsole
 {
 	/// <summary>
@@ -13,6 +15,8 @@ namespace DalvoTra.WinGuiConsole
 		[STAThread]
 		static void Main(string[] args)
 		{
+			// The provider plug-ins are looked up in Connectivity beside DalvoTra.Data.dll, as by 002.
+			CxConnectionImplDesc.ProvidersDirectory = CxConnectionImplDesc.ProvidersDirectory.Replace("DataGenerator\\", "");
 			CxAbstractMainForm.Run(typeof(CxConsoleMainForm), args);
 		}
 	}
