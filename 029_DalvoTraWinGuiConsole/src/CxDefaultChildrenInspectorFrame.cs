@@ -53,6 +53,10 @@ namespace DalvoTra.WinGuiConsole
 		/// The inspected object's children table; released in Dispose.
 		/// </summary>
 		protected CxRepositoryObjectsTable m_ChildrenTable;
+		/// <summary>
+		/// The children table's data table (reading CxRepositoryObjectsTable.DataTable refreshes it).
+		/// </summary>
+		protected DataTable m_DataTable;
 		protected DataView m_DataView;
 		protected GridColumn m_StateImageColumn;
 		protected CxRepositoryObject m_LastFocusedObject;
@@ -120,7 +124,8 @@ namespace DalvoTra.WinGuiConsole
 				return;
 			}
 			m_ChildrenTable = Object.CreateChildrenTable();
-			DataTable table = m_ChildrenTable.DataTable;
+			m_DataTable = m_ChildrenTable.DataTable;
+			DataTable table = m_DataTable;
 			if (table == null)
 			{
 				return;
@@ -139,15 +144,16 @@ namespace DalvoTra.WinGuiConsole
 		{
 			if (m_ChildrenTable != null)
 			{
-				if (m_ChildrenTable.DataTable != null)
+				if (m_DataTable != null)
 				{
-					m_ChildrenTable.DataTable.RowChanged -= new DataRowChangeEventHandler(DoOnChildrenTableRowChanged);
+					m_DataTable.RowChanged -= new DataRowChangeEventHandler(DoOnChildrenTableRowChanged);
 				}
 				if (Object.Repository != null)
 				{
 					Object.Repository.ObjectStateChanged -= new CxRepositoryObjectStateChangeHandler(DoOnObjectStateChanged);
 				}
 				m_ChildrenTable = null;
+				m_DataTable = null;
 				m_DataView = null;
 				Object.DisposeChildrenTable();
 			}
@@ -294,7 +300,6 @@ namespace DalvoTra.WinGuiConsole
 				try
 				{
 					row[STATE_IMAGE_FIELD_NAME] = index;
-					row.AcceptChanges();
 				}
 				finally
 				{
@@ -305,9 +310,9 @@ namespace DalvoTra.WinGuiConsole
 
 		protected void UpdateStateImages()
 		{
-			if (m_ChildrenTable != null && m_ChildrenTable.DataTable != null)
+			if (m_DataTable != null)
 			{
-				foreach (DataRow row in m_ChildrenTable.DataTable.Rows)
+				foreach (DataRow row in m_DataTable.Rows)
 				{
 					UpdateStateImage(row);
 				}
@@ -324,9 +329,9 @@ namespace DalvoTra.WinGuiConsole
 
 		private void DoOnObjectStateChanged(object sender, CxRepositoryObjectStateChangeEventArgs e)
 		{
-			if (e.Object != null && e.Object.Parent == Object && m_ChildrenTable != null && m_ChildrenTable.DataTable != null)
+			if (e.Object != null && e.Object.Parent == Object && m_DataTable != null)
 			{
-				DataRow row = Object.Repository.FindObjectDataRow(m_ChildrenTable.DataTable, e.Object);
+				DataRow row = Object.Repository.FindObjectDataRow(m_DataTable, e.Object);
 				if (row != null)
 				{
 					UpdateStateImage(row);
