@@ -9,7 +9,7 @@ namespace DalvoTra.BaseEntityClasses.Entity
 {
 	public enum NxProductType
 	{
-		None = 0, Unknown = None,
+		None = 0,
 		Demo,
 		Standard,
 		Professional,
@@ -29,7 +29,7 @@ namespace DalvoTra.BaseEntityClasses.Entity
 	
 	public enum NxProductSubType
 	{
-		None = 0,
+		None = 0, Unknown = None,
 		Demo,
 		// Subtypes of the data generator's keys.
 		Trial,
