@@ -30,10 +30,11 @@ namespace DalvoTra.WinGuiConsole
 		/// </summary>
 		public const string STATE_IMAGE_FIELD_NAME = "SYS_ObjectStateImage";
 		/// <summary>
-		/// Image indexes of ilObjectState: valid and invalid (or warning) child.
+		/// Image indexes of ilObjectState (see CxImages): invalid child and child with warnings; a valid
+		/// child shows no image.
 		/// </summary>
-		public const int STATE_IMAGE_VALID = 0;
-		public const int STATE_IMAGE_INVALID = 1;
+		public const int STATE_IMAGE_INVALID = 0;
+		public const int STATE_IMAGE_WARNING = 1;
 
 		protected System.Windows.Forms.Panel pnMain;
 		protected DevExpress.XtraGrid.GridControl gdMain;
@@ -99,6 +100,10 @@ namespace DalvoTra.WinGuiConsole
 		protected override void FrameLoad()
 		{
 			base.FrameLoad();
+			if (ilObjectState.Images.Count == 0)
+			{
+				CxImages.LoadObjectStatusImages(ilObjectState);
+			}
 			gdMain.BeginUpdate();
 			try
 			{
@@ -249,7 +254,7 @@ namespace DalvoTra.WinGuiConsole
 			foreach (DataColumn dataColumn in dataColumns)
 			{
 				string name = dataColumn.ColumnName;
-				if (name.StartsWith("SYS_") || (name == "Description" && !showDesc) ||
+				if (name.StartsWith("SYS_") || name == "ClassDescription" || (name == "Description" && !showDesc) ||
 					((name == "CreationDate" || name == "ModificationDate") && !showDates))
 				{
 					continue;
@@ -281,9 +286,13 @@ namespace DalvoTra.WinGuiConsole
 		/// <summary>
 		/// Image index showing the child's state.
 		/// </summary>
-		protected virtual int GetStateImageIndex(CxRepositoryObject obj)
+		protected virtual object GetStateImageIndex(CxRepositoryObject obj)
 		{
-			return (obj == null || (obj.IsValid && !obj.IsWarning)) ? STATE_IMAGE_VALID : STATE_IMAGE_INVALID;
+			if (obj != null && !obj.IsValid)
+			{
+				return STATE_IMAGE_INVALID;
+			}
+			return (obj != null && obj.IsWarning) ? (object) STATE_IMAGE_WARNING : DBNull.Value;
 		}
 
 		protected void UpdateStateImage(DataRow row)
@@ -621,8 +630,8 @@ namespace DalvoTra.WinGuiConsole
 			this.rpcbObjectStateImage.Properties.BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.NoBorder;
 			this.rpcbObjectStateImage.Properties.ReadOnly = true;
 			this.rpcbObjectStateImage.Properties.SmallImages = this.ilObjectState;
-			this.rpcbObjectStateImage.Properties.Items.Add(new DevExpress.XtraEditors.Controls.PickImageItem("", new System.Int32?(STATE_IMAGE_VALID), STATE_IMAGE_VALID));
 			this.rpcbObjectStateImage.Properties.Items.Add(new DevExpress.XtraEditors.Controls.PickImageItem("", new System.Int32?(STATE_IMAGE_INVALID), STATE_IMAGE_INVALID));
+			this.rpcbObjectStateImage.Properties.Items.Add(new DevExpress.XtraEditors.Controls.PickImageItem("", new System.Int32?(STATE_IMAGE_WARNING), STATE_IMAGE_WARNING));
 			this.rpcbObjectStateImage.Name = "rpcbObjectStateImage";
 			//
 			// gvMain
