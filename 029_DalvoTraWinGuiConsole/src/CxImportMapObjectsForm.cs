@@ -113,7 +113,7 @@ namespace DalvoTra.WinGuiConsole
 
 		protected virtual string GetObjectText(CxRepositoryObject obj)
 		{
-			return obj == null ? "" : CxUtils.Nvl(obj.ClassCaption, "").ToString() + " " + obj.ToString();
+			return obj == null ? "" : obj.GetDisplayPath();
 		}
 
 		/// <summary>
