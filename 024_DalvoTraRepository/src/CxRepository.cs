@@ -577,7 +577,8 @@ namespace DalvoTra.Repository
 		}
 
 		/// <summary>
-		/// Class attributes of the class and its ancestors, the nearest winning.
+		/// Class attributes of the class and its ancestors, the nearest winning, then the console's
+		/// defaults (rows of no application and no class).
 		/// </summary>
 		public NameValueCollection GetClassConsoleAttrList(string classCd)
 		{
@@ -589,17 +590,20 @@ namespace DalvoTra.Repository
 				{
 					AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Class, null, cd, null, null, null);
 				}
+				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Class, "", "", null, null, null);
 			}
 			return item.ConsoleAttrs;
 		}
 
 		/// <summary>
-		/// Application attributes: class attributes with the application code and no class.
+		/// Application attributes: class attributes with the application code and no class, then the
+		/// console's defaults.
 		/// </summary>
 		public NameValueCollection GetApplicationConsoleAttrList(string appCd)
 		{
 			NameValueCollection result = new NameValueCollection();
 			AddConsoleAttrs(result, NxConsoleAttrType.Class, appCd, "", null, null, null);
+			AddConsoleAttrs(result, NxConsoleAttrType.Class, "", "", null, null, null);
 			return result;
 		}
 
@@ -619,7 +623,8 @@ namespace DalvoTra.Repository
 		}
 
 		/// <summary>
-		/// Attributes of the action for the class and its ancestors, then those of the action alone.
+		/// Attributes of the action for the class and its ancestors, then those of the action alone,
+		/// then the defaults of every action.
 		/// </summary>
 		public NameValueCollection GetClassActionConsoleAttrList(string classCd, string actionCd)
 		{
@@ -632,18 +637,21 @@ namespace DalvoTra.Repository
 					AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Action, null, cd, actionCd, null, null);
 				}
 				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Action, "", "", actionCd, null, null);
+				AddConsoleAttrs(item.ConsoleAttrs, NxConsoleAttrType.Action, "", "", "", null, null);
 			}
 			return item.ConsoleAttrs;
 		}
 
 		/// <summary>
-		/// Attributes of the action for the application, then those of the action alone.
+		/// Attributes of the action for the application, then those of the action alone, then the
+		/// defaults of every action.
 		/// </summary>
 		public NameValueCollection GetAppActionConsoleAttrList(string appCd, string actionCd)
 		{
 			NameValueCollection result = new NameValueCollection();
 			AddConsoleAttrs(result, NxConsoleAttrType.Action, CxUtils.Nvl(appCd), "", actionCd, null, null);
 			AddConsoleAttrs(result, NxConsoleAttrType.Action, "", "", actionCd, null, null);
+			AddConsoleAttrs(result, NxConsoleAttrType.Action, "", "", "", null, null);
 			return result;
 		}
 
