@@ -104,7 +104,7 @@ namespace DalvoTra.WinGuiConsole
 
 		/// <summary>
 		/// The class named by a folder, assembly and class name of console attributes. Classes of the
-		/// console itself (no assembly, or this assembly's file) are taken from this assembly, wherever
+		/// console itself (no assembly, or this assembly's name) are taken from this assembly, wherever
 		/// it was started from.
 		/// </summary>
 		public static Type GetConsoleType(string folderName, string assemblyName, string className)
@@ -112,7 +112,7 @@ namespace DalvoTra.WinGuiConsole
 			Assembly ownAssembly = typeof(CxAbstractInspectorFrame).Assembly;
 			Type type;
 			if (CxUtils.IsEmpty(assemblyName) ||
-				String.Compare(assemblyName, System.IO.Path.GetFileName(ownAssembly.Location), true) == 0)
+				String.Compare(System.IO.Path.GetFileNameWithoutExtension(assemblyName), ownAssembly.GetName().Name, true) == 0)
 			{
 				type = ownAssembly.GetType(className);
 			}
