@@ -106,12 +106,6 @@ namespace DalvoTra.WinGuiConsole
 			return true;
 		}
 
-		public override void PostChanges()
-		{
-			gvMain.PostEditor();
-			base.PostChanges();
-		}
-
 		protected override void GridControlKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode == Keys.Delete && e.Modifiers == Keys.None && gvMain.ActiveEditor == null)
