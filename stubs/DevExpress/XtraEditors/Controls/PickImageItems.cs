@@ -18,6 +18,12 @@ namespace DevExpress.XtraEditors.Controls
 			return List.Add( item );
 		}
 
+		public void AddRange( object[] items )
+		{
+			foreach ( PickImageItem item in items )
+				List.Add( item );
+		}
+
 		/// <summary>
 		/// The item holding the value, or null.
 		/// </summary>

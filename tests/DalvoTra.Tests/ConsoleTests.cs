@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using DalvoTra.Utils;
+using DalvoTra.WinGuiConsole;
+using Xunit;
+
+namespace DalvoTra.Tests
+{
+	/// <summary>
+	/// The console (029) started as its Main starts it, over a repository on the SQL Server stand-in
+	/// named by a connection definition in the program's INI file.
+	/// </summary>
+	public class ConsoleTests : IClassFixture<SqlServerFixture>
+	{
+		readonly SqlServerFixture m_Server;
+
+		public ConsoleTests(SqlServerFixture server)
+		{
+			m_Server = server;
+		}
+
+		[Fact]
+		public void MainWindowListsTheRepositorysApplicationsInItsTree()
+		{
+			string iniFile = CxIniFile.GetAppIniFileName();
+			File.WriteAllLines(iniFile, new string[] {
+				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Test",
+				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
+				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
+			List<string> nodes = new List<string>();
+			Exception error = null;
+			// Run shows the main window; once it is idle, its tree is read and the message loop ended
+			// (a close would ask the user to confirm).
+			EventHandler onIdle = delegate
+			{
+				Form form = CxConsoleMainForm.Instance;
+				if (form == null || !form.Visible || nodes.Count > 0) return;
+				foreach (TreeNode node in ((TreeView)form.Controls.Find("tvMain", true)[0]).Nodes)
+					nodes.Add(node.Text);
+				Application.ExitThread();
+			};
+			Thread ui = new Thread(delegate()
+			{
+				Application.ThreadException += delegate(object sender, ThreadExceptionEventArgs e) { error = e.Exception; Application.ExitThread(); };
+				Application.Idle += onIdle;
+				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				Application.Idle -= onIdle;
+			});
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
+			try
+			{
+				ui.Start();
+				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The main window did not show.");
+			}
+			finally
+			{
+				File.Delete(iniFile);
+			}
+			Assert.Null(error);
+			Assert.Equal(new string[] { "DataGenerator" }, nodes);
+		}
+	}
+}
