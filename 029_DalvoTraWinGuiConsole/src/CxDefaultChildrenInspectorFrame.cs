@@ -17,9 +17,10 @@ using DalvoTra.WinUtils;
 namespace DalvoTra.WinGuiConsole
 {
 	/// <summary>
-	/// Children inspector: a grid with one row per child of the inspected object and one column per
-	/// property of the child class, led by an image column showing each child's state. The rows come
-	/// from the object's shared children table, so they follow every change of the children. Actions
+	/// Children inspector: a grid with one row per child of the inspected object (or top object of the
+	/// inspected application) and one column per property of the child class, led by an image column
+	/// showing each child's state. The rows come from the object's shared children table, so they
+	/// follow every change of the children. Actions
 	/// started in the grid apply to the focused child (or to the inspected object for actions aimed
 	/// at the grid's parent); its popup menu offers the focused child's actions.
 	/// </summary>
@@ -120,15 +121,24 @@ namespace DalvoTra.WinGuiConsole
 		}
 
 		/// <summary>
-		/// Takes the children table of the inspected object and adds the state image column to it.
+		/// Takes the children table of the inspected object (a table of the top objects for a loaded
+		/// application) and adds the state image column to it.
 		/// </summary>
 		protected virtual void InitDataTable()
 		{
-			if (Object == null)
+			CxRepositoryApplication app = m_Displayable as CxRepositoryApplication;
+			if (Object != null)
+			{
+				m_ChildrenTable = Object.CreateChildrenTable();
+			}
+			else if (app != null && app.IsLoaded)
+			{
+				m_ChildrenTable = new CxRepositoryObjectsTable(app.Repository, app.Objects);
+			}
+			else
 			{
 				return;
 			}
-			m_ChildrenTable = Object.CreateChildrenTable();
 			m_DataTable = m_ChildrenTable.DataTable;
 			DataTable table = m_DataTable;
 			if (table == null)
@@ -140,7 +150,7 @@ namespace DalvoTra.WinGuiConsole
 				table.Columns.Add(STATE_IMAGE_FIELD_NAME, typeof(int));
 			}
 			table.RowChanged += new DataRowChangeEventHandler(DoOnChildrenTableRowChanged);
-			Object.Repository.ObjectStateChanged += new CxRepositoryObjectStateChangeHandler(DoOnObjectStateChanged);
+			GetRepository().ObjectStateChanged += new CxRepositoryObjectStateChangeHandler(DoOnObjectStateChanged);
 			UpdateStateImages();
 			m_DataView = table.DefaultView;
 		}
@@ -153,15 +163,23 @@ namespace DalvoTra.WinGuiConsole
 				{
 					m_DataTable.RowChanged -= new DataRowChangeEventHandler(DoOnChildrenTableRowChanged);
 				}
-				if (Object.Repository != null)
-				{
-					Object.Repository.ObjectStateChanged -= new CxRepositoryObjectStateChangeHandler(DoOnObjectStateChanged);
-				}
+				GetRepository().ObjectStateChanged -= new CxRepositoryObjectStateChangeHandler(DoOnObjectStateChanged);
 				m_ChildrenTable = null;
 				m_DataTable = null;
 				m_DataView = null;
-				Object.DisposeChildrenTable();
+				if (Object != null)
+				{
+					Object.DisposeChildrenTable();
+				}
 			}
+		}
+
+		/// <summary>
+		/// The repository of the inspected object or application.
+		/// </summary>
+		protected CxRepository GetRepository()
+		{
+			return Object != null ? Object.Repository : ((CxRepositoryApplication) m_Displayable).Repository;
 		}
 
 		/// <summary>
@@ -236,7 +254,7 @@ namespace DalvoTra.WinGuiConsole
 		{
 			DataColumnCollection dataColumns = m_DataView.Table.Columns;
 			ArrayList names = new ArrayList();
-			string list = Object.FindConsoleAttr("ChildrenInspectorColumnNames");
+			string list = FindConsoleAttr(m_Displayable, "ChildrenInspectorColumnNames");
 			if (CxUtils.NotEmpty(list))
 			{
 				foreach (string name in list.Split(',', ';'))
@@ -248,8 +266,8 @@ namespace DalvoTra.WinGuiConsole
 				}
 				return names;
 			}
-			bool showDesc = Object.FindConsoleAttr("ShowDescInChildInspector") == "Y";
-			bool showDates = Object.FindConsoleAttr("ShowObjectDateInChildInspector") == "Y";
+			bool showDesc = FindConsoleAttr(m_Displayable, "ShowDescInChildInspector") == "Y";
+			bool showDates = FindConsoleAttr(m_Displayable, "ShowObjectDateInChildInspector") == "Y";
 			ArrayList orders = new ArrayList();
 			foreach (DataColumn dataColumn in dataColumns)
 			{
@@ -278,7 +296,7 @@ namespace DalvoTra.WinGuiConsole
 
 		protected virtual bool GetIsStateImageShown()
 		{
-			return Object.FindConsoleAttr("ShowStateImageInChildInspector") != "N";
+			return FindConsoleAttr(m_Displayable, "ShowStateImageInChildInspector") != "N";
 		}
 		#endregion
 
@@ -340,7 +358,7 @@ namespace DalvoTra.WinGuiConsole
 		{
 			if (e.Object != null && e.Object.Parent == Object && m_DataTable != null)
 			{
-				DataRow row = Object.Repository.FindObjectDataRow(m_DataTable, e.Object);
+				DataRow row = GetRepository().FindObjectDataRow(m_DataTable, e.Object);
 				if (row != null)
 				{
 					UpdateStateImage(row);
@@ -535,7 +553,7 @@ namespace DalvoTra.WinGuiConsole
 		protected virtual bool SynchronizePopupMenu()
 		{
 			CxActionController controller = GetActionController();
-			if (controller == null || Object == null || Object.FindConsoleAttr("ChildrenInspectorPopupMenu") == "N")
+			if (controller == null || Object == null || FindConsoleAttr(m_Displayable, "ChildrenInspectorPopupMenu") == "N")
 			{
 				return false;
 			}
