@@ -1,6 +1,9 @@
+using System.Data.SqlClient;
 using System.Windows.Forms;
 using DalvoTra.Repository;
+using DalvoTra.Utils;
 using DalvoTra.WinGuiConsole;
+using DalvoTra.WinGuiConsole.UserControls;
 using DevExpress.XtraEditors.Repository;
 using Xunit;
 
@@ -8,7 +11,8 @@ namespace DalvoTra.Tests
 {
 	/// <summary>
 	/// The console's inspectors over a repository of the stand-in server: created from the class
-	/// metadata, the children grid following the children, the grid editor's choice of editors.
+	/// metadata, the children grid following the children, the grid editor's choice of editors; and
+	/// the data view of a table.
 	/// </summary>
 	public class InspectorTests : IClassFixture<SqlServerFixture>
 	{
@@ -103,6 +107,35 @@ namespace DalvoTra.Tests
 				editor.Dispose();
 			}
 			repository.Dispose();
+		}
+
+		/// <summary>
+		/// The rows a data view frame shows.
+		/// </summary>
+		class DataViewProbe : CxDataViewFrame
+		{
+			public int RowCount { get { return gvMain.RowCount; } }
+		}
+
+		[Fact]
+		public void DataViewShowsTheFirstRowsOfATable()
+		{
+			string connectionString = CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "sa", m_Server.Database, NxSqlAuthMode.Sql);
+			int count;
+			using (SqlConnection c = new SqlConnection(CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "sa", m_Server.Database, NxSqlAuthMode.Sql, NxConnectStringOptions.NoProvider)))
+			{
+				c.Open();
+				count = (int)new SqlCommand("SELECT COUNT(*) FROM Classes", c).ExecuteScalar();
+			}
+			using (DataViewProbe frame = new DataViewProbe())
+			{
+				frame.ConnectionString = "Service=MSSQL2005;Technology=Native;" + connectionString;
+				frame.TableName = "Classes";
+				frame.InitialRecordNumber = 3;
+				frame.LoadData();
+				Assert.Equal(3, frame.RowCount);
+				Assert.Equal(count, frame.TotalRecords);
+			}
 		}
 	}
 }

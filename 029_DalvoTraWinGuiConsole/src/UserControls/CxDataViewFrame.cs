@@ -1,18 +1,19 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Data.OleDb;
 using System.Windows.Forms;
 
 using DevExpress.XtraGrid.Columns;
 
+using DalvoTra.Data;
 using DalvoTra.Utils;
 
 namespace DalvoTra.WinGuiConsole.UserControls
 {
 	/// <summary>
-	/// Shows the first rows of a table (all or the listed columns) or of a query, read through an OLE DB
-	/// connection string. With IsInforming the frame tells how many of the records it shows; with
+	/// Shows the first rows of a table (all or the listed columns) or of a query, read through the
+	/// data provider the connection string names (Service and Technology, or an OLE DB provider). With
+	/// IsInforming the frame tells how many of the records it shows; with
 	/// IsFilterUsed the user can narrow the rows shown with a filter expression on their columns.
 	/// </summary>
 	public class CxDataViewFrame : PrileRexFrame
@@ -108,9 +109,9 @@ namespace DalvoTra.WinGuiConsole.UserControls
 			return "SELECT COUNT(*) FROM " + TableName;
 		}
 
-		protected virtual IDbConnection CreateConnection()
+		protected virtual CxAbstractConnection CreateConnection()
 		{
-			return new OleDbConnection(ConnectionString);
+			return CxConnectionImplDesc.CreateByConnectionString(ConnectionString);
 		}
 
 		/// <summary>
@@ -121,28 +122,28 @@ namespace DalvoTra.WinGuiConsole.UserControls
 			DataTable table = new DataTable();
 			using (new PrileRexForm.CxWaitCursor())
 			{
-				using (IDbConnection connection = CreateConnection())
+				CxAbstractConnection connection = CreateConnection();
+				try
 				{
-					connection.Open();
-					using (IDbCommand command = connection.CreateCommand())
+					using (IDataReader reader = connection.OpenReader(GetSelectStatement()))
 					{
-						command.CommandText = GetSelectStatement();
-						using (IDataReader reader = command.ExecuteReader())
+						table.BeginLoadData();
+						for (int i = 0; i < reader.FieldCount; i++)
 						{
-							table.BeginLoadData();
-							for (int i = 0; i < reader.FieldCount; i++)
-							{
-								table.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
-							}
-							object[] values = new object[reader.FieldCount];
-							while (table.Rows.Count < InitialRecordNumber && reader.Read())
-							{
-								reader.GetValues(values);
-								table.Rows.Add(values);
-							}
-							table.EndLoadData();
+							table.Columns.Add(reader.GetName(i), reader.GetFieldType(i));
 						}
+						object[] values = new object[reader.FieldCount];
+						while (table.Rows.Count < InitialRecordNumber && reader.Read())
+						{
+							reader.GetValues(values);
+							table.Rows.Add(values);
+						}
+						table.EndLoadData();
 					}
+				}
+				finally
+				{
+					connection.Close();
 				}
 			}
 			SetDataTable(table);
@@ -186,14 +187,17 @@ namespace DalvoTra.WinGuiConsole.UserControls
 		/// </summary>
 		protected virtual int CountRecords()
 		{
-			using (IDbConnection connection = CreateConnection())
+			CxAbstractConnection connection = CreateConnection();
+			try
 			{
-				connection.Open();
-				using (IDbCommand command = connection.CreateCommand())
+				using (IDataReader reader = connection.OpenReader(GetCountStatement()))
 				{
-					command.CommandText = GetCountStatement();
-					return Convert.ToInt32(command.ExecuteScalar());
+					return reader.Read() ? Convert.ToInt32(reader.GetValue(0)) : 0;
 				}
+			}
+			finally
+			{
+				connection.Close();
 			}
 		}
 
