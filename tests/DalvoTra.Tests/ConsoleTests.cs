@@ -42,12 +42,14 @@ namespace DalvoTra.Tests
 					nodes.Add(node.Text);
 				Application.ExitThread();
 			};
+			ThreadExceptionEventHandler onError = delegate(object sender, ThreadExceptionEventArgs e) { error = e.Exception; Application.ExitThread(); };
 			Thread ui = new Thread(delegate()
 			{
-				Application.ThreadException += delegate(object sender, ThreadExceptionEventArgs e) { error = e.Exception; Application.ExitThread(); };
+				Application.ThreadException += onError;
 				Application.Idle += onIdle;
 				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
 				Application.Idle -= onIdle;
+				Application.ThreadException -= onError;
 			});
 			ui.SetApartmentState(ApartmentState.STA);
 			ui.IsBackground = true;
