@@ -376,11 +376,6 @@ namespace DalvoTra.WinGuiConsole
 			return m_Object;
 		}
 
-		public IxDisplayable Displayable
-		{
-			get { return m_Displayable; }
-		}
-
 		/// <summary>
 		/// The object whose children grid hosts this inspector, if any.
 		/// </summary>
