@@ -553,13 +553,13 @@ namespace DalvoTra.WinGuiConsole
 		protected virtual bool SynchronizePopupMenu()
 		{
 			CxActionController controller = GetActionController();
-			if (controller == null || Object == null || FindConsoleAttr(m_Displayable, "ChildrenInspectorPopupMenu") == "N")
+			CxRepositoryObject selected = GetSelectedObject();
+			IxRepositoryActionOwner owner = selected != null ? selected : m_Displayable as IxRepositoryActionOwner;
+			if (controller == null || owner == null || FindConsoleAttr(m_Displayable, "ChildrenInspectorPopupMenu") == "N")
 			{
 				return false;
 			}
-			CxRepositoryObject selected = GetSelectedObject();
-			controller.FillPopupMenu(selected != null ? (IxRepositoryActionOwner) selected : Object, pmGrid,
-				selected != null ? NxPopupMenuTarget.Grid : NxPopupMenuTarget.Object, Object);
+			controller.FillPopupMenu(owner, pmGrid, selected != null ? NxPopupMenuTarget.Grid : NxPopupMenuTarget.Object, Object);
 			return pmGrid.ItemLinks.Count > 0;
 		}
 
@@ -625,8 +625,7 @@ namespace DalvoTra.WinGuiConsole
 			this.gdMain.Name = "gdMain";
 			this.gdMain.Size = new System.Drawing.Size(312, 344);
 			this.gdMain.TabIndex = 0;
-			this.gdMain.DoubleClick += new System.EventHandler(this.gdMain_DoubleClick);
-			this.gdMain.MouseUp += new System.Windows.Forms.MouseEventHandler(this.gdMain_MouseUp);
+			this.gdMain.MouseDown += new System.Windows.Forms.MouseEventHandler(this.gdMain_MouseDown);
 			//
 			// rpGridMain
 			//
@@ -707,14 +706,17 @@ namespace DalvoTra.WinGuiConsole
 			e.Cancel = !GetIsCellEditable(gvMain.FocusedRowHandle, gvMain.FocusedColumn);
 		}
 
-		private void gdMain_DoubleClick(object sender, System.EventArgs e)
+		/// <summary>
+		/// A double click runs the focused child's default action; the right button opens the popup
+		/// menu.
+		/// </summary>
+		private void gdMain_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
-			DoOnDoubleClick();
-		}
-
-		private void gdMain_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
-		{
-			if (e.Button == MouseButtons.Right && SynchronizePopupMenu())
+			if (e.Button == MouseButtons.Left && e.Clicks >= 2)
+			{
+				DoOnDoubleClick();
+			}
+			else if (e.Button == MouseButtons.Right && SynchronizePopupMenu())
 			{
 				pmGrid.ShowPopup(Control.MousePosition);
 			}
