@@ -34,11 +34,25 @@ namespace DevExpress.Utils
 		}
 
 		/// <summary>
-		/// The style of the name, or null.
+		/// The style of the name; a part whose style was never set has an empty one, kept from
+		/// then on under its name.
 		/// </summary>
 		public ViewStyle this[string name]
 		{
-			get { return (ViewStyle)m_Styles[name]; }
+			get
+			{
+				if ( ! m_Styles.Contains(name) )
+					m_Styles[name] = new ViewStyle( name );
+				return (ViewStyle)m_Styles[name];
+			}
+		}
+
+		/// <summary>
+		/// The style set under the name, or null.
+		/// </summary>
+		internal ViewStyle Find( string name )
+		{
+			return (ViewStyle)m_Styles[name];
 		}
 	}
 }

@@ -65,10 +65,18 @@ namespace DevExpress.XtraGrid.Columns
 			set { m_Column.HeaderText = value; }
 		}
 
+		/// <summary>
+		/// The field shown; a column already shown with the data is bound to its new field.
+		/// </summary>
 		public string FieldName
 		{
 			get { return m_Column.DataPropertyName; }
-			set { m_Column.DataPropertyName = value; }
+			set
+			{
+				m_Column.DataPropertyName = value;
+				if ( m_View is GridView && m_Column.DataGridView != null && m_Column.DataGridView.DataSource != null )
+					((GridView)m_View).Rebind();
+			}
 		}
 
 		/// <summary>
@@ -152,8 +160,14 @@ namespace DevExpress.XtraGrid.Columns
 		/// </summary>
 		public void BestFit()
 		{
-			if ( m_Column.DataGridView != null )
-				Width = m_Column.GetPreferredWidth( DataGridViewAutoSizeColumnMode.AllCells, true );
+			DataGridView grid = m_Column.DataGridView;
+			if ( grid == null )
+				return;
+			// Measured here, as the DataGridView of Mono gives no preferred width.
+			int width = TextRenderer.MeasureText( Caption, grid.ColumnHeadersDefaultCellStyle.Font ?? grid.Font ).Width;
+			foreach ( DataGridViewRow row in grid.Rows )
+				width = Math.Max( width, TextRenderer.MeasureText( Convert.ToString(row.Cells[m_Column.Index].FormattedValue), grid.Font ).Width );
+			Width = width + 8;
 		}
 
 		public ColumnSortOrder SortOrder

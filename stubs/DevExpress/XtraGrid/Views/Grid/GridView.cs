@@ -47,6 +47,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private bool m_ClickOnCurrent;
 		private int m_UpdateCount;
 		private ArrayList m_PendingDeletes = new ArrayList();
+		private ArrayList m_PopulatedColumns = new ArrayList();
 
 		public event CalcPreviewTextEventHandler CalcPreviewText;
 		public event CellValueChangedEventHandler CellValueChanging;
@@ -193,7 +194,17 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 
 		/// <summary>
-		/// Makes a column for each field of the source, when the view has none.
+		/// Binds the rows anew, after a column's field changed.
+		/// </summary>
+		internal void Rebind()
+		{
+			m_Grid.DataSource = null;
+			Bind();
+		}
+
+		/// <summary>
+		/// Makes a column for each field of the source, when the view has none; they give way to
+		/// the first column of the view's own.
 		/// </summary>
 		private void PopulateColumns( object list )
 		{
@@ -206,11 +217,19 @@ namespace DevExpress.XtraGrid.Views.Grid
 				column.StoredVisibleIndex = columns.Count;
 				columns.Add( column );
 			}
+			m_PopulatedColumns.AddRange( columns );
 			Columns.AddRange( (GridColumn[])columns.ToArray(typeof(GridColumn)) );
 		}
 
 		internal override void OnColumnAdded( GridColumn column )
 		{
+			if ( m_PopulatedColumns.Count > 0 && ! m_PopulatedColumns.Contains(column) )
+			{
+				ArrayList populated = m_PopulatedColumns;
+				m_PopulatedColumns = new ArrayList();
+				foreach ( GridColumn old in populated )
+					((IList)Columns).Remove( old );
+			}
 			if ( m_Grid != null && ! m_Grid.Columns.Contains(column.Column) )
 			{
 				m_Grid.Columns.Add( column.Column );
@@ -748,13 +767,13 @@ namespace DevExpress.XtraGrid.Views.Grid
 			ViewStyles styles = GridControl.Styles;
 			DataGridViewCell current = m_Grid.CurrentCell;
 			bool selected = m_Grid.Rows[e.RowIndex].Selected;
-			ViewStyle style = styles["Row"];
+			ViewStyle style = styles.Find( "Row" );
 			if ( style != null )
 				style.ApplyTo( e.CellStyle, false );
 			if ( current != null && current.RowIndex == e.RowIndex )
-				style = (current.ColumnIndex == e.ColumnIndex ? styles["FocusedCell"] : null) ?? styles["FocusedRow"] ?? style;
+				style = (current.ColumnIndex == e.ColumnIndex ? styles.Find("FocusedCell") : null) ?? styles.Find( "FocusedRow" ) ?? style;
 			else if ( selected )
-				style = styles["SelectedRow"] ?? style;
+				style = styles.Find( "SelectedRow" ) ?? style;
 			if ( RowCellStyle != null )
 			{
 				ViewStyle copy = new ViewStyle();
