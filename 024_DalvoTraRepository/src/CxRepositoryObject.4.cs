@@ -503,7 +503,7 @@ namespace DalvoTra.Repository
 			
 			foreach (CxAbstractProperty p in m_Properties)
 			{
-				if (!p.IsHidden && !p.IsCalculated)
+				if (!p.IsHidden && !p.IsCalculated && p.IsStorable)
 				{
 					res.Add(p.Name, p.StorableValue);
 				}
