@@ -74,6 +74,11 @@ namespace DalvoTra.WinGuiConsole
 				editor = CreateEditor(prop);
 				m_Editors[prop] = editor;
 			}
+			else if (GetPropertyEditor(prop.Owner) != null)
+			{
+				// The property may have become editable since, e.g. its project was opened.
+				GetPropertyEditor(prop.Owner).UpdateReadOnlyState(prop, editor, this);
+			}
 			return editor;
 		}
 

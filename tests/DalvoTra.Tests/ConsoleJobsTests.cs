@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using DalvoTra.Repository;
+using DalvoTra.Utils;
+using DalvoTra.WinGuiConsole;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
+using Xunit;
+
+namespace DalvoTra.Tests
+{
+	/// <summary>
+	/// Jobs done in the running console (029) over a repository on the SQL Server stand-in: the
+	/// tree, the object inspector with a save, the options kept in the registry.
+	/// </summary>
+	public class ConsoleJobsTests : IClassFixture<SqlServerFixture>
+	{
+		readonly SqlServerFixture m_Server;
+
+		public ConsoleJobsTests(SqlServerFixture server)
+		{
+			m_Server = server;
+			CxRepository repository = m_Server.OpenRepository();
+			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
+			app.Load();
+			if (app.FindObjectByName("Projects") == null)
+			{
+				app.AddChild("DGProjectsFolder").Name = "Projects";
+				app.AddChild("DGDefaultConnectionsFolder").Name = "Default Connections";
+				app.FindObjectByName("Projects").AddChild("DGProject").Name = "Alpha";
+				repository.Save();
+			}
+			repository.Dispose();
+		}
+
+		/// <summary>
+		/// Starts the console as its Main does, runs the job on its window once idle, and ends the
+		/// message loop.
+		/// </summary>
+		void RunConsole(Action<CxConsoleMainForm> job)
+		{
+			string iniFile = CxIniFile.GetAppIniFileName();
+			File.WriteAllLines(iniFile, new string[] {
+				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Jobs",
+				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
+				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
+			Exception error = null;
+			bool started = false;
+			EventHandler onIdle = delegate
+			{
+				CxConsoleMainForm form = CxConsoleMainForm.Instance;
+				if (form == null || !form.Visible || started) return;
+				started = true;
+				try { job(form); }
+				catch (Exception e) { error = e; }
+				Application.ExitThread();
+			};
+			Thread ui = new Thread(delegate()
+			{
+				Application.Idle += onIdle;
+				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				Application.Idle -= onIdle;
+			});
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
+			try
+			{
+				ui.Start();
+				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The console did not end.");
+			}
+			finally
+			{
+				File.Delete(iniFile);
+			}
+			if (error != null)
+				throw new Exception("The job failed in the console.", error);
+		}
+
+		/// <summary>
+		/// The project Alpha, in a repository with its application loaded.
+		/// </summary>
+		CxRepositoryObject OpenAlpha(out CxRepository repository)
+		{
+			repository = m_Server.OpenRepository();
+			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
+			app.Load();
+			foreach (CxRepositoryObject project in app.FindObjectByName("Projects").Objects)
+				if (project.Name == "Alpha")
+					return project;
+			return null;
+		}
+
+		static TreeNode FindNode(TreeNodeCollection nodes, string text)
+		{
+			foreach (TreeNode node in nodes)
+				if (node.Text == text)
+					return node;
+			throw new Exception("No node " + text);
+		}
+
+		[Fact]
+		public void TreeShowsTheApplicationsFolders()
+		{
+			List<string> folders = new List<string>();
+			RunConsole(delegate(CxConsoleMainForm form)
+			{
+				TreeNode app = ((TreeView)form.Controls.Find("tvMain", true)[0]).Nodes[0];
+				app.Expand();
+				foreach (TreeNode node in app.Nodes)
+					folders.Add(node.Text);
+			});
+			Assert.Equal(new string[] { "Projects", "Default Connections" }, folders);
+		}
+
+		[Fact]
+		public void ObjectEditedInTheInspectorAndSavedIsThereAfterAReload()
+		{
+			RunConsole(delegate(CxConsoleMainForm form)
+			{
+				TreeView tree = (TreeView)form.Controls.Find("tvMain", true)[0];
+				tree.Nodes[0].Expand();
+				TreeNode projects = FindNode(tree.Nodes[0].Nodes, "Projects");
+				projects.Expand();
+				TreeNode alpha = FindNode(projects.Nodes, "Alpha");
+				tree.SelectedNode = alpha;
+				// A project is edited once opened, as by its popup menu's Open Project.
+				CxDefaultAction.DoAction(((CxRepositoryObject)CxTreeNodeTag.GetTag(alpha).Displayable).FindAction("ProjectOpen"));
+				Application.DoEvents();
+				// The preceding script's value cell of the object inspector, edited as a user does.
+				GridControl grid = (GridControl)form.Controls.Find("pnObjInsp", true)[0].Controls.Find("gdMain", true)[0];
+				GridView view = (GridView)grid.MainView;
+				DataGridView cells = (DataGridView)grid.Controls[0];
+				int row = 0;
+				while (view.GetDataRow(row)["SYS_PropertyName"].ToString() != "PrecedingScript")
+					row++;
+				foreach (DataGridViewColumn column in cells.Columns)
+					if (column.DataPropertyName == "SYS_PropertyValue")
+						cells.CurrentCell = cells.Rows[row].Cells[column.Index];
+				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+				view.ActiveEditor.EditValue = "SELECT 1";
+				view.CloseEditor();
+				form.SaveRepository();
+			});
+			CxRepository repository;
+			Assert.Equal("SELECT 1", OpenAlpha(out repository)["PrecedingScript"]);
+			repository.Dispose();
+		}
+
+		[Fact]
+		public void OptionsWrittenAreReadBack()
+		{
+			RunConsole(delegate(CxConsoleMainForm form)
+			{
+				CxRepositoryObject options = CxConsoleOptions.OptionsObject;
+				bool kept = CxConsoleOptions.GetInstanceBoolOption("AutoSaveOnExit", false);
+				options["AutoSaveOnExit"] = !kept;
+				form.WriteOptions();
+				options["AutoSaveOnExit"] = kept;
+				form.ReadOptions();
+				bool read = CxConsoleOptions.GetInstanceBoolOption("AutoSaveOnExit", kept);
+				options["AutoSaveOnExit"] = kept;
+				form.WriteOptions();
+				Assert.Equal(!kept, read);
+			});
+		}
+
+		[Fact]
+		public void EmptyMandatoryPropertyIsRefusedInThePropertiesTable()
+		{
+			CxRepository repository;
+			CxRepositoryObject project = OpenAlpha(out repository);
+			DataView properties = project.GetPropertiesDataTableView(null);
+			properties.RowFilter = "SYS_PropertyName = 'Name'";
+			Exception refused = Assert.Throws<ExRepositoryPropertyMandatoryException>(delegate { properties[0]["SYS_PropertyValue"] = ""; });
+			Assert.Equal("Property \"Name\" could not be empty.", refused.Message);
+			Assert.Equal("Alpha", project.Name);
+			repository.Dispose();
+		}
+	}
+}
