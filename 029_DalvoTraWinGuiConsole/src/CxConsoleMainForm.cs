@@ -2413,6 +2413,10 @@ namespace DalvoTra.WinGuiConsole
 		{
 			base.DoOnFocusedControlChanged(oldControl, newControl);
 			PostSynchronizeClipboardActionsMessage();
+			// The actions follow the tree's selection only while the tree has the focus, which it
+			// may get after they were synchronized (the first activation on Mono).
+			if (newControl == tvMain)
+				PostSynchronizeActionsMessage();
 		}
 
 		/// <summary>
