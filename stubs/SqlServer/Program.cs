@@ -102,6 +102,33 @@ namespace SqlServer
 			return c;
 		}
 
+		/// <summary>
+		/// The password of a login as CREATE or ALTER LOGIN .. WITH PASSWORD set it, kept in master;
+		/// null for a login never given one.
+		/// </summary>
+		public static string GetPassword(string login)
+		{
+			return (string)Logins("SELECT password FROM sql_logins WHERE name = @n", login, null);
+		}
+
+		public static void SetPassword(string login, string password)
+		{
+			Logins("INSERT OR REPLACE INTO sql_logins VALUES (@n, @p)", login, password);
+		}
+
+		static object Logins(string sql, string login, string password)
+		{
+			lock (s_FileLock)
+				using (SqliteConnection c = Open("master"))
+				using (SqliteCommand cmd = c.CreateCommand())
+				{
+					cmd.CommandText = "CREATE TABLE IF NOT EXISTS sql_logins (name TEXT PRIMARY KEY COLLATE NOCASE, password TEXT NOT NULL); " + sql;
+					cmd.Parameters.Add(new SqliteParameter("@n", login));
+					cmd.Parameters.Add(new SqliteParameter("@p", password));
+					return cmd.ExecuteScalar();
+				}
+		}
+
 		public static void CreateDb(string name)
 		{
 			if (name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || name.Trim() == "")

@@ -142,6 +142,8 @@ namespace SqlServer
 				Server.CreateDb(Unquote(m.Groups[1].Value));
 			else if ((m = Regex.Match(s, @"^DROP\s+DATABASE\s+(" + Name + ")$", I)).Success)
 				Server.DropDb(Unquote(m.Groups[1].Value), Session);
+			else if ((m = Regex.Match(s, @"^(?:CREATE|ALTER)\s+LOGIN\s+(" + Name + @")\s+WITH\s+PASSWORD\s*=\s*(\S+)", I)).Success)
+				Server.SetPassword(Unquote(m.Groups[1].Value), Value(m.Groups[2].Value, lits, args));
 			else if ((m = Regex.Match(s, @"^KILL\s+(\d+)$", I)).Success)
 				Server.Kill(int.Parse(m.Groups[1].Value));
 			else if (Is(s, @"^BEGIN\s+TRAN(SACTION)?\b"))

@@ -170,7 +170,8 @@ namespace SqlServer
 		}
 
 		/// <summary>
-		/// Any user and password are taken; the database asked for must exist.
+		/// A login whose password was set (CREATE or ALTER LOGIN) needs that password, any other
+		/// takes any; the database asked for must exist.
 		/// </summary>
 		bool Login(byte[] d)
 		{
@@ -181,13 +182,19 @@ namespace SqlServer
 			UserName = field(40);
 			AppName = field(48);
 			string db = field(68);
+			// The client sends the password's bytes with their halves swapped and XORed with 0xA5.
+			for (int i = BitConverter.ToUInt16(d, 44), end = i + 2 * BitConverter.ToUInt16(d, 46); i < end; i++)
+				d[i] = (byte)(((d[i] ^ 0xA5) << 4 | (d[i] ^ 0xA5) >> 4) & 0xFF);
+			string password = Server.GetPassword(UserName);
 			try
 			{
+				if (password != null && password != field(44))
+					throw new SqlError(18456, "Login failed for user '" + UserName + "'.", 14);
 				Engine.Use(db == "" ? "master" : db);
 			}
 			catch (SqlError e)
 			{
-				Error(new SqlError(4060, "Cannot open database \"" + db + "\" requested by the login. The login failed. " + e.Message, 11));
+				Error(e.Number == 18456 ? e : new SqlError(4060, "Cannot open database \"" + db + "\" requested by the login. The login failed. " + e.Message, 11));
 				Done(DONE, 2, 0, 0);
 				Send();
 				return false;
