@@ -131,8 +131,9 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
 		#endregion
 
 		/// <summary>
-		/// Returns null when no subclass is found or the user does not finish with Success set. The
-		/// dialog is disposed on every path, including when loading or showing throws.
+		/// Shows the subclass found in a GUI plug-in, or this dialog when there is none; returns null
+		/// when the user does not finish with Success set. The dialog is disposed on every path,
+		/// including when loading or showing throws.
 		/// </summary>
 		public static CxRepositoryConnectionDefinition CreateRepository(CxRepositoryConnectionDefinition sourceConnection, ICollection usedConnectionNames)
 		{
@@ -163,11 +164,7 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
 		protected static CxRepositorySetupDialog GetSetupDialog()
 		{
 			Type setupDialogType = GetSetupDialogType();
-			if (setupDialogType != null)
-			{
-				return (CxRepositorySetupDialog)CxUtils.CreateInstance(setupDialogType);
-			}
-			return null;
+			return (CxRepositorySetupDialog)CxUtils.CreateInstance(setupDialogType != null ? setupDialogType : typeof(CxRepositorySetupDialog));
 		}
 
 		/// <summary>

@@ -105,20 +105,21 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
 			// server, bad credentials and a missing Applications table all give false.
 			try
 			{
-				using(System.Data.OleDb.OleDbConnection cn =
-					new System.Data.OleDb.OleDbConnection(connectionString))
+				// Opened through the provider plug-ins (Mono has no OLE DB).
+				DalvoTra.Data.CxAbstractConnection cn = DalvoTra.Data.CxConnectionImplDesc.CreateByConnectionString(connectionString);
+				try
 				{
-					cn.Open();
 					string sql = "SELECT COUNT(*) FROM Applications";
-					using(System.Data.OleDb.OleDbCommand cmd =
-						new System.Data.OleDb.OleDbCommand(sql, cn))
+					using(System.Data.IDataReader reader = cn.OpenReader(sql))
 					{
-						object obj = cmd.ExecuteScalar();
-						cn.Close();
 						// The repository counts as installed only when the Applications table
 						// holds at least one row; a null scalar also gives false.
-						return obj != null ? CxUtils.ParseInt(obj.ToString(), 0) > 0 : false;
+						return reader.Read() && CxUtils.ParseInt(reader[0].ToString(), 0) > 0;
 					}
+				}
+				finally
+				{
+					cn.Close();
 				}
 			}
 			catch{}
