@@ -52,8 +52,9 @@ namespace DalvoTra.BaseEntityClasses.Gui
         protected bool TestConnection(CxDbConnection connection, CxRepositoryAction action)
         {
             string errorString = "";
-            bool connectionOk = CxOleDbUtils.IsValidConnection((string)connection["ConnectionString"],
-                out errorString);
+            // Through the provider plug-ins (Mono has no OLE DB).
+            bool connectionOk = DalvoTra.Data.CxConnectionImplDesc.CreateByConnectionString(
+                (string)connection["ConnectionString"]).IsValidConnection(out errorString);
             if (connectionOk)
                 ShowValidationResult(action, true);
             else

@@ -418,21 +418,11 @@ namespace DalvoTra.WinUtils
 					return false;
 				try
 				{
-					OleDbConnection connection = new OleDbConnection( connectionString );
 					string msg = "";
-					try
-					{
-						// Only a real Open proves the string works. The connection is closed and
-						// released right away, since it is used only for this test.
-						connection.Open();
-						connection.Close();
-						connection.Dispose();
+					// Only a real open proves the string works; it is opened through the provider
+					// plug-ins (Mono has no OLE DB) and closed right away.
+					if ( DalvoTra.Data.CxConnectionImplDesc.CreateByConnectionString( connectionString ).IsValidConnection( out msg ) )
 						return true;
-					}
-					catch ( Exception exc )
-					{
-						msg = exc.Message;
-					}
 					// When the string carries no saved password, the message also tells the user
 					// how to keep the password in the string.
 					if ( ! CxUtils.CheckConnectionPassword(connectionString) )

@@ -105,8 +105,10 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
 			// server, bad credentials and a missing Applications table all give false.
 			try
 			{
-				// Opened through the provider plug-ins (Mono has no OLE DB).
-				DalvoTra.Data.CxAbstractConnection cn = DalvoTra.Data.CxConnectionImplDesc.CreateByConnectionString(connectionString);
+				// Opened through the provider plug-ins (Mono has no OLE DB), for the server version
+				// chosen in the setup.
+				DalvoTra.Data.CxAbstractConnection cn = DalvoTra.Data.CxConnectionImplDesc.CreateByConnectionString(
+					"Service=" + CxSetup.Variables["Service"] + ";Technology=" + CxSetup.Variables["Technology"] + ";" + connectionString);
 				try
 				{
 					string sql = "SELECT COUNT(*) FROM Applications";
