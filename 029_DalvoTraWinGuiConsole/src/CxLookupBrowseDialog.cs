@@ -77,6 +77,7 @@ namespace DalvoTra.WinGuiConsole
         public virtual bool Browse (DalvoTra.Repository.CxObjectReferenceProperty prop, DalvoTra.Repository.CxRepositoryObject selectedItem)
         {
             m_Property = prop;
+            m_Application = prop.Owner.Application;
             
             return base.Browse (selectedItem);
         }
