@@ -21,7 +21,7 @@ namespace DalvoTra.WinGuiConsole
 	/// <summary>
 	/// Summary description for CxObjectMultiEditDialog.
 	/// </summary>
-	public class CxObjectMultiEditDialog : CxAbstractDialog, IxMultiObjectActionDialog
+	public class CxObjectMultiEditDialog : CxAbstractDialog, IxMultiObjectActionDialog, IxObjectActionDialog
 	{
 		private CxRepository m_Repository;
 
@@ -71,6 +71,14 @@ namespace DalvoTra.WinGuiConsole
 			CxRepositoryObject obj = (CxRepositoryObject)m_ObjectsToEdit[0];
 			Controller = new CxObjectDialogController(this, obj, action);
 			return Edit(obj);
+		}
+
+		/// <summary>
+		/// One object is edited as a list of one.
+		/// </summary>
+		public virtual bool Edit(CxRepositoryObject obj, CxRepositoryAction action)
+		{
+			return Edit(new object[] { obj }, action);
 		}
 
 		protected override void DoBeforeEdit()
