@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using DalvoTra.Repository;
+using DalvoTra.Utils;
+using DalvoTra.WinGuiConsole;
+using Xunit;
+
+namespace DalvoTra.Tests
+{
+	/// <summary>
+	/// The console's object and project actions, started through their repository actions as its
+	/// menus start them, with their dialogs answered as a user answers them.
+	/// </summary>
+	public class ConsoleActionsTests : IClassFixture<SqlServerFixture>
+	{
+		readonly SqlServerFixture m_Server;
+		/// <summary>Answers to the dialogs the script opens, each taken by the first open form it accepts.</summary>
+		readonly List<Func<Form, bool>> m_Answers = new List<Func<Form, bool>>();
+		/// <summary>The windows no answer took, closed.</summary>
+		readonly List<string> m_Unexpected = new List<string>();
+
+		public ConsoleActionsTests(SqlServerFixture server)
+		{
+			m_Server = server;
+		}
+
+		/// <summary>
+		/// A projects folder with one project, saved by another repository connection.
+		/// </summary>
+		void AddProject(string folderName, string projectName)
+		{
+			CxRepository repository = m_Server.OpenRepository();
+			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
+			app.Load();
+			CxRepositoryObject folder = app.AddChild("DGProjectsFolder");
+			folder.Name = folderName;
+			folder.AddChild("DGProject").Name = projectName;
+			repository.Save();
+			repository.Dispose();
+		}
+
+		/// <summary>The projects of the folder as saved, read by another connection.</summary>
+		string[] SavedProjectNames(string folderName)
+		{
+			CxRepository repository = m_Server.OpenRepository();
+			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
+			app.Load();
+			string[] names = Array.ConvertAll(app.FindObjectByName(folderName).ActiveObjects, o => o.Name);
+			repository.Dispose();
+			return names;
+		}
+
+		/// <summary>
+		/// Starts the console over the fixture's repository and, once its window is idle, runs the
+		/// script on its thread; the dialogs the script opens are answered from a timer.
+		/// </summary>
+		void RunConsole(Action<CxConsoleMainForm> script)
+		{
+			string iniFile = CxIniFile.GetAppIniFileName();
+			File.WriteAllLines(iniFile, new string[] {
+				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Test",
+				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
+				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
+			Exception error = null;
+			bool started = false;
+			EventHandler onIdle = delegate
+			{
+				CxConsoleMainForm form = CxConsoleMainForm.Instance;
+				if (started || form == null || !form.Visible) return;
+				started = true;
+				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+				timer.Interval = 100;
+				timer.Tick += delegate { AnswerDialogs(form); };
+				timer.Start();
+				try { script(form); }
+				catch (Exception e) { error = e; }
+				timer.Dispose();
+				Application.ExitThread();
+			};
+			ThreadExceptionEventHandler onError = delegate(object sender, ThreadExceptionEventArgs e) { error = error ?? e.Exception; };
+			Thread ui = new Thread(delegate()
+			{
+				Application.ThreadException += onError;
+				Application.Idle += onIdle;
+				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				Application.Idle -= onIdle;
+				Application.ThreadException -= onError;
+			});
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
+			try
+			{
+				ui.Start();
+				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The console did not finish.");
+			}
+			finally
+			{
+				File.Delete(iniFile);
+			}
+			Assert.Empty(m_Unexpected);
+			Assert.Null(error);
+			Assert.Empty(m_Answers);
+		}
+
+		void AnswerDialogs(Form mainForm)
+		{
+			foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+			{
+				if (form == mainForm || !form.Visible) continue;
+				Func<Form, bool> answer = m_Answers.FirstOrDefault(a => a(form));
+				if (answer != null)
+				{
+					m_Answers.Remove(answer);
+					continue;
+				}
+				m_Unexpected.Add(form.Text + ": " + string.Join(" ", AllControls(form).Select(c => c.Text)));
+				form.Close();
+			}
+		}
+
+		static IEnumerable<Control> AllControls(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				yield return c;
+				foreach (Control child in AllControls(c))
+					yield return child;
+			}
+		}
+
+		static void Click(Form form, string text)
+		{
+			AllControls(form).OfType<Button>().First(b => b.Text.Replace("&", "") == text).PerformClick();
+		}
+
+		/// <summary>The next dialog of the type is answered by the handler.</summary>
+		void Answer<T>(Action<T> handler) where T : Form
+		{
+			m_Answers.Add(f => { if (!(f is T)) return false; handler((T)f); return true; });
+		}
+
+		/// <summary>The next message box (the framework's or the console's) is answered with the button.</summary>
+		void AnswerMessage(string button, List<string> texts = null)
+		{
+			m_Answers.Add(f =>
+			{
+				if (f.GetType().Name != "MessageBoxForm" && !(f is DalvoTra.WinUtils.CxMessageDialog)) return false;
+				if (texts != null) texts.Add(string.Join("\n", AllControls(f).Select(c => c.Text).Concat(new[] { f.Text })));
+				Click(f, button);
+				return true;
+			});
+		}
+
+		/// <summary>The next file dialog gets the file name and is accepted.</summary>
+		void AnswerFile(string fileName, string button)
+		{
+			m_Answers.Add(f =>
+			{
+				if (f.GetType().Name != "DialogForm") return false;
+				AllControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+				Click(f, button);
+				return true;
+			});
+		}
+
+		static CxRepositoryObject FindObject(CxConsoleMainForm form, string folderName, string projectName = null)
+		{
+			CxRepositoryApplication app = form.Repository.Applications.Find("DataGenerator");
+			form.LoadApplication(app);
+			CxRepositoryObject folder = app.FindObjectByName(folderName);
+			return projectName == null ? folder : folder.Objects[projectName];
+		}
+
+		[Fact]
+		public void NewChildThroughItsActionIsSaved()
+		{
+			AddProject("New", "First");
+			RunConsole(form =>
+			{
+				CxRepositoryObject folder = FindObject(form, "New");
+				Answer<CxNewObjectDialog>(d =>
+				{
+					d.Controls.Find("edName", true)[0].Text = "Second";
+					Click(d, "OK");
+				});
+				CxDefaultAction.DoAction(folder.FindAction("NewChild"));
+				form.SaveRepository();
+			});
+			Assert.Equal(new[] { "First", "Second" }, SavedProjectNames("New"));
+		}
+
+		[Fact]
+		public void ProjectHeldByAnotherWorkstationOpensReadOnlyAndCannotBeDeleted()
+		{
+			AddProject("Locked", "Held");
+			CxRepository theirs = m_Server.OpenRepository("OtherWorkstation");
+			List<string> messages = new List<string>();
+			try
+			{
+				theirs.Applications.Find("DataGenerator").Load();
+				theirs.Applications.Find("DataGenerator").FindObjectByName("Locked").Objects["Held"].LockExclusive();
+				RunConsole(form =>
+				{
+					CxRepositoryObject project = FindObject(form, "Locked", "Held");
+					AnswerMessage("Open Read-Only", messages);
+					CxDefaultAction.DoAction(project.FindAction("ProjectOpen"));
+					Assert.False(project.IsClosed);
+					Assert.True(project.IsLockedByAnotherUser);
+					Assert.True(project.FindAction("Delete").IsDisabled);
+					Assert.True(project.FindAction("Rename").IsDisabled);
+				});
+			}
+			finally
+			{
+				theirs.Dispose();
+			}
+			Assert.Contains("workstation 'OtherWorkstation'", Assert.Single(messages));
+			Assert.Contains("Override Lock", messages[0]);
+		}
+
+		[Fact]
+		public void ExportedProjectIsImportedBack()
+		{
+			AddProject("Exchange", "Traded");
+			string file = Path.Combine(Path.GetTempPath(), "traded-" + Guid.NewGuid().ToString("N") + ".xml");
+			try
+			{
+				RunConsole(form =>
+				{
+					CxRepositoryObject project = FindObject(form, "Exchange", "Traded");
+					AnswerFile(file, "Save");
+					CxDefaultAction.DoAction(project.FindAction("Export"));
+					Assert.True(File.Exists(file));
+					AnswerMessage("OK");
+					CxDefaultAction.DoAction(project.FindAction("Delete"));
+					Assert.Empty(FindObject(form, "Exchange").ActiveObjects);
+					AnswerFile(file, "Open");
+					CxDefaultAction.DoAction(FindObject(form, "Exchange").FindAction("Import"));
+					form.SaveRepository();
+				});
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+			Assert.Equal(new[] { "Traded" }, SavedProjectNames("Exchange"));
+		}
+
+		[Fact]
+		public void OpenCloseDialogClosesAProject()
+		{
+			AddProject("Shelf", "Opened");
+			RunConsole(form =>
+			{
+				CxRepositoryObject project = FindObject(form, "Shelf", "Opened");
+				CxDefaultAction.DoAction(project.FindAction("ProjectOpen"));
+				Assert.False(project.IsClosed);
+				Answer<DalvoTra.BaseEntityClasses.Gui.CxProjectOpenCloseDialog>(d =>
+				{
+					AllControls(d).OfType<CxDualListFrame>().Single().RemoveFromSelected(0);
+					Click(d, "OK");
+				});
+				CxDefaultAction.DoAction(FindObject(form, "Shelf").FindAction("ProjectOpenClose"));
+				Assert.True(project.IsClosed);
+			});
+		}
+	}
+}
