@@ -289,8 +289,9 @@ namespace DalvoTra.WinGuiConsole
 		{
 			// Tabs are not freed: only the frame inside is disposed, and the next selection builds
 			// a fresh one.
+			// The index may come from a saved state while the frame never loaded its tabs.
 			int oldIdx = m_SelectedIndex;
-			if (oldIdx >= 0)
+			if (oldIdx >= 0 && oldIdx < tcMain.TabPages.Count)
 			{
 				TabPage tab = tcMain.TabPages[oldIdx];
 

@@ -268,5 +268,23 @@ namespace DalvoTra.Tests
 				Assert.True(project.IsClosed);
 			});
 		}
+		[Fact]
+		public void EditShowsTheObjectInItsDialog()
+		{
+			AddProject("Edited", "Shown");
+			RunConsole(form =>
+			{
+				CxRepositoryObject project = FindObject(form, "Edited", "Shown");
+				CxDefaultAction.DoAction(project.FindAction("ProjectOpen"));
+				CxRepositoryObject shown = null;
+				Answer<CxObjectMultiEditDialog>(d =>
+				{
+					shown = AllControls(d).OfType<CxAbstractInspectorFrame>().First().Object as CxRepositoryObject;
+					Click(d, "Close");
+				});
+				CxDefaultAction.DoAction(project.FindAction("Edit"));
+				Assert.Same(project, shown);
+			});
+		}
 	}
 }
