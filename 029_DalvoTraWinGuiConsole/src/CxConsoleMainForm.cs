@@ -3609,11 +3609,8 @@ namespace DalvoTra.WinGuiConsole
 			// The layout is saved before confirmation, so it is kept even when the user cancels
 			// the exit.
 			SaveLayout();
-			if (!ConfirmApplicationExit())
-			{
-				return;
-			}
-			System.Windows.Forms.Application.Exit();
+			// Closing asks for the confirmation once, in FormCanClose.
+			Close();
 		}
 
 		/// <summary>
