@@ -314,5 +314,28 @@ namespace DalvoTra.Tests
 			Assert.Equal(2, asked.Count);
 			Assert.Contains("Are you sure you want to quit?", asked[1]);
 		}
+		/// <summary>
+		/// New is offered only where the metadata's child class can be created: a class the code
+		/// declares abstract can't be the child of a visible NewChild action.
+		/// </summary>
+		[Fact]
+		public void NewChildIsOfferedOnlyForAChildClassThatCanBeCreated()
+		{
+			List<string> offered = new List<string>();
+			using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection(CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "sa", m_Server.Database, NxSqlAuthMode.Sql, NxConnectStringOptions.NoProvider)))
+			{
+				c.Open();
+				System.Data.SqlClient.SqlDataReader reader = new System.Data.SqlClient.SqlCommand(
+					"SELECT p.Class_Cd, c.Class_Name, c.Class_Assembly FROM Class_Actions a JOIN Classes p ON p.Class_Cd = a.Class_Cd JOIN Classes c ON c.Class_Cd = p.Child_Class_Cd " +
+					"WHERE a.Action_Cd = 'NewChild' AND a.Is_Action_Hidden = 'N'", c).ExecuteReader();
+				while (reader.Read())
+				{
+					Type type = System.Reflection.Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(CxConsoleMainForm).Assembly.Location), reader.GetString(2))).GetType(reader.GetString(1), true);
+					Assert.False(type.IsAbstract, reader.GetString(0) + " offers New of the abstract " + type.Name);
+					offered.Add(reader.GetString(0));
+				}
+			}
+			Assert.Contains("DGProjectsFolder", offered);
+		}
 	}
 }
