@@ -65,6 +65,8 @@ namespace DalvoTra.Tests
 				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Test",
 				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
 				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
+			// The definitions are read once a process: the next read takes the file just written.
+			CxRepositoryConnectionDefinitionList.Cancel();
 			Exception error = null;
 			bool started = false;
 			EventHandler onIdle = delegate

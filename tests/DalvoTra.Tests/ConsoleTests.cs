@@ -30,6 +30,8 @@ namespace DalvoTra.Tests
 				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Test",
 				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
 				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
+			// The definitions are read once a process: the next read takes the file just written.
+			CxRepositoryConnectionDefinitionList.Cancel();
 			List<string> nodes = new List<string>();
 			Exception error = null;
 			// Run shows the main window; once it is idle, its tree is read and the message loop ended
