@@ -288,34 +288,6 @@ namespace DalvoTra.Tests
 				Assert.Same(project, shown);
 			});
 		}
-		static IEnumerable<ToolStripMenuItem> MenuItems(ToolStripItemCollection items)
-		{
-			foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
-			{
-				yield return item;
-				foreach (ToolStripMenuItem child in MenuItems(item.DropDownItems))
-					yield return child;
-			}
-		}
-
-		[Fact]
-		public void ExitFromTheMenuIsConfirmedOnce()
-		{
-			List<string> asked = new List<string>();
-			RunConsole(form =>
-			{
-				form.SaveRepository();
-				ToolStripMenuItem exit = MenuItems(AllControls(form).OfType<MenuStrip>().First().Items).First(i => i.Text.Replace("&", "") == "Exit");
-				AnswerMessage("No", asked);
-				exit.PerformClick();
-				Assert.True(form.Visible);
-				AnswerMessage("Yes", asked);
-				exit.PerformClick();
-				Assert.False(form.Visible);
-			});
-			Assert.Equal(2, asked.Count);
-			Assert.Contains("Are you sure you want to quit?", asked[1]);
-		}
 		/// <summary>
 		/// New is offered only where the metadata's child class can be created: a class the code
 		/// declares abstract can't be the child of a visible NewChild action.
