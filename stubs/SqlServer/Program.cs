@@ -108,25 +108,30 @@ namespace SqlServer
 		/// </summary>
 		public static string GetPassword(string login)
 		{
-			return (string)Logins("SELECT password FROM sql_logins WHERE name = @n", login, null);
+			// Read only: every login asks, and a write to master would make logins wait on each other.
+			return (string)Logins("SELECT password FROM sql_logins WHERE name = @n", login, null,
+				"SELECT count(*) FROM sqlite_master WHERE name = 'sql_logins'");
 		}
 
 		public static void SetPassword(string login, string password)
 		{
-			Logins("INSERT OR REPLACE INTO sql_logins VALUES (@n, @p)", login, password);
+			Logins("CREATE TABLE IF NOT EXISTS sql_logins (name TEXT PRIMARY KEY COLLATE NOCASE, password TEXT NOT NULL); "
+				+ "INSERT OR REPLACE INTO sql_logins VALUES (@n, @p)", login, password, null);
 		}
 
-		static object Logins(string sql, string login, string password)
+		static object Logins(string sql, string login, string password, string exists)
 		{
-			lock (s_FileLock)
-				using (SqliteConnection c = Open("master"))
-				using (SqliteCommand cmd = c.CreateCommand())
-				{
-					cmd.CommandText = "CREATE TABLE IF NOT EXISTS sql_logins (name TEXT PRIMARY KEY COLLATE NOCASE, password TEXT NOT NULL); " + sql;
-					cmd.Parameters.Add(new SqliteParameter("@n", login));
-					cmd.Parameters.Add(new SqliteParameter("@p", password));
-					return cmd.ExecuteScalar();
-				}
+			using (SqliteConnection c = Open("master"))
+			using (SqliteCommand cmd = c.CreateCommand())
+			{
+				cmd.CommandText = exists;
+				if (exists != null && Convert.ToInt64(cmd.ExecuteScalar()) == 0)
+					return null;
+				cmd.CommandText = sql;
+				cmd.Parameters.Add(new SqliteParameter("@n", login));
+				cmd.Parameters.Add(new SqliteParameter("@p", password));
+				return cmd.ExecuteScalar();
+			}
 		}
 
 		public static void CreateDb(string name)

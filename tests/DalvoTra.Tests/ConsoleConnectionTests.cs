@@ -34,7 +34,8 @@ namespace DalvoTra.Tests
 
 		static T Find<T>(string name) where T : Control
 		{
-			foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+			// Forms of this thread only: another test's forms may still be open.
+			foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray())
 				foreach (Control c in form.Controls.Find(name, true))
 					if (c is T && c.Visible)
 						return (T)c;
@@ -43,7 +44,7 @@ namespace DalvoTra.Tests
 
 		static T Open<T>() where T : Form
 		{
-			return Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+			return Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !f.InvokeRequired);
 		}
 
 		static bool Click(Button b)
