@@ -72,7 +72,7 @@ namespace DalvoTra.Tests
 			EventHandler onIdle = delegate
 			{
 				CxConsoleMainForm form = CxConsoleMainForm.Instance;
-				if (started || form == null || !form.Visible) return;
+				if (started || form == null || form.InvokeRequired || !form.Visible) return;
 				started = true;
 				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 				timer.Interval = 100;
@@ -88,7 +88,7 @@ namespace DalvoTra.Tests
 			{
 				Application.ThreadException += onError;
 				Application.Idle += onIdle;
-				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				ConsoleTests.RunConsole();
 				Application.Idle -= onIdle;
 				Application.ThreadException -= onError;
 			});
@@ -110,7 +110,7 @@ namespace DalvoTra.Tests
 
 		void AnswerDialogs(Form mainForm)
 		{
-			foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+			foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray())
 			{
 				if (form == mainForm || !form.Visible) continue;
 				Func<Form, bool> answer = m_Answers.FirstOrDefault(a => a(form));

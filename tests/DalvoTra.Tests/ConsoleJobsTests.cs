@@ -55,7 +55,7 @@ namespace DalvoTra.Tests
 			EventHandler onIdle = delegate
 			{
 				CxConsoleMainForm form = CxConsoleMainForm.Instance;
-				if (form == null || !form.Visible || started) return;
+				if (form == null || form.InvokeRequired || !form.Visible || started) return;
 				started = true;
 				try { job(form); }
 				catch (Exception e) { error = e; }
@@ -64,7 +64,7 @@ namespace DalvoTra.Tests
 			Thread ui = new Thread(delegate()
 			{
 				Application.Idle += onIdle;
-				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				ConsoleTests.RunConsole();
 				Application.Idle -= onIdle;
 			});
 			ui.SetApartmentState(ApartmentState.STA);

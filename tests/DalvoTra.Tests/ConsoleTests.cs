@@ -22,6 +22,20 @@ namespace DalvoTra.Tests
 			m_Server = server;
 		}
 
+		/// <summary>
+		/// Runs the console as its Main does, then takes off the error handler Run attached, so that
+		/// later tests of this process report their errors to their own handlers.
+		/// </summary>
+		internal static void RunConsole()
+		{
+			CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+			System.Reflection.FieldInfo field = typeof(Application).GetField("ThreadException", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+			if (field != null && field.GetValue(null) != null)
+				foreach (Delegate handler in ((Delegate)field.GetValue(null)).GetInvocationList())
+					if (handler.Target is CxExceptionHandler)
+						field.SetValue(null, Delegate.Remove((Delegate)field.GetValue(null), handler));
+		}
+
 		[Fact]
 		public void MainWindowListsTheRepositorysApplicationsInItsTree()
 		{
@@ -39,7 +53,7 @@ namespace DalvoTra.Tests
 			EventHandler onIdle = delegate
 			{
 				Form form = CxConsoleMainForm.Instance;
-				if (form == null || !form.Visible || nodes.Count > 0) return;
+				if (form == null || form.InvokeRequired || !form.Visible || nodes.Count > 0) return;
 				foreach (TreeNode node in ((TreeView)form.Controls.Find("tvMain", true)[0]).Nodes)
 					nodes.Add(node.Text);
 				Application.ExitThread();
@@ -49,7 +63,7 @@ namespace DalvoTra.Tests
 			{
 				Application.ThreadException += onError;
 				Application.Idle += onIdle;
-				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				ConsoleTests.RunConsole();
 				Application.Idle -= onIdle;
 				Application.ThreadException -= onError;
 			});

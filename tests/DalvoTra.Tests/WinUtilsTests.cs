@@ -31,7 +31,7 @@ namespace DalvoTra.Tests
 			timer.Tick += delegate
 			{
 				foreach (Form form in Application.OpenForms)
-					if (form.Modal && form.Visible)
+					if (form.Modal && form.Visible && !form.InvokeRequired)
 					{
 						timer.Dispose();
 						act(form);
