@@ -23,12 +23,15 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>
-		/// Runs the console as its Main does, then takes off the error handler Run attached, so that
-		/// later tests of this process report their errors to their own handlers.
+		/// Runs the console as its Main does, then takes off what the ended run leaves to the rest of
+		/// the process (its program would end there): the error handler Run attached, so that later
+		/// tests report their errors to their own handlers, and its main window, still the top form.
 		/// </summary>
 		internal static void RunConsole()
 		{
 			CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+			DalvoTra.WinUtils.CxWinUtils.MainForm = null;
+			((System.Collections.Stack)typeof(DalvoTra.WinUtils.CxAbstractForm).GetField("m_FormStack", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 			System.Reflection.FieldInfo field = typeof(Application).GetField("ThreadException", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
 			if (field != null && field.GetValue(null) != null)
 				foreach (Delegate handler in ((Delegate)field.GetValue(null)).GetInvocationList())
