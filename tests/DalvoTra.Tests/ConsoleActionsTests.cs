@@ -288,6 +288,28 @@ namespace DalvoTra.Tests
 				Assert.Same(project, shown);
 			});
 		}
+		[Fact]
+		public void RegistrationDialogOpensUnregisteredAndRefusesAKey()
+		{
+			string status = null, refusal = null;
+			RunConsole(form =>
+			{
+				CxRepositoryApplication app = form.Repository.Applications.Find("DataGenerator");
+				form.LoadApplication(app);
+				Answer<DalvoTra.BaseEntityClasses.Gui.PrileRexRegistrationDialog>(d =>
+				{
+					status = d.Controls.Find("lbStatus", true)[0].Text;
+					foreach (Control box in AllControls(d).Where(c => c.Name.StartsWith("edSN_")))
+						box.Text = "ABCD";
+					try { Click(d, "Register"); }
+					catch (ExValidationException e) { refusal = e.Message; }
+					Click(d, "Close");
+				});
+				CxDefaultAction.DoAction(app.FindAction("AppRegistration"));
+			});
+			Assert.Contains("Unregistered", status);
+			Assert.Equal("Registration code is invalid", refusal);
+		}
 		/// <summary>
 		/// New is offered only where the metadata's child class can be created: a class the code
 		/// declares abstract can't be the child of a visible NewChild action.
