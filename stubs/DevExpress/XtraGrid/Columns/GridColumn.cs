@@ -188,7 +188,7 @@ namespace DevExpress.XtraGrid.Columns
 		public int GroupIndex
 		{
 			get { return m_GroupIndex; }
-			set { m_GroupIndex = value; if ( m_View is GridView ) ((GridView)m_View).ApplySortAndFilter(); }
+			set { m_GroupIndex = value; if ( m_View is GridView ) { ((GridView)m_View).ApplySortAndFilter(); ((GridView)m_View).LayoutColumns( null ); } }
 		}
 
 		public ColumnFilterInfo FilterInfo

@@ -255,7 +255,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		/// <summary>
 		/// Shows the columns with a visible index in its order, the changed column before one of
-		/// the same index, and hides the others.
+		/// the same index, and hides the others and the grouped ones.
 		/// </summary>
 		internal void LayoutColumns( GridColumn changed )
 		{
@@ -277,7 +277,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			int displayIndex = 0;
 			foreach ( GridColumn column in shown )
 			{
-				column.Column.Visible = true;
+				// A grouped column shows in its group rows, not among the cells.
+				column.Column.Visible = column.GroupIndex < 0;
 				column.Column.DisplayIndex = displayIndex++;
 			}
 			foreach ( GridColumn column in Columns )
