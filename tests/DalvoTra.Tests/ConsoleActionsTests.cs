@@ -252,6 +252,62 @@ namespace DalvoTra.Tests
 			Assert.Equal(new[] { "Traded" }, SavedProjectNames("Exchange"));
 		}
 
+		/// <summary>
+		/// A project exported as the export action writes it, whose run writes into the shared
+		/// Dictionaries folder, imported where that folder is gone: after the warning the map form
+		/// lists the run's unresolved reference, and the object picked there is what the run refers to.
+		/// </summary>
+		[Fact]
+		public void ImportMapsAReferenceItCouldNotResolveToTheObjectPicked()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "mapped-" + Guid.NewGuid().ToString("N") + ".xml");
+			AddProject("Mapped", "Source");
+			CxRepository repository = m_Server.OpenRepository();
+			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
+			app.Load();
+			CxRepositoryObject project = app.FindObjectByName("Mapped").Objects["Source"];
+			CxRepositoryObject dictionaries = app.AddChild("DGDictionariesFolder");
+			dictionaries.Name = "Dictionaries";
+			project.AddChild("DGDbConnectionsFolder").AddChild("DGDbConnection").Name = "Shop";
+			project.AddChild("DGBatchesFolder").AddChild("DGBatch").AddChild("DGRun").FindProperty("TargetConnection").Value = dictionaries;
+			repository.Save();
+			repository.SaveExportDataToFile(project.GetXml(), file);
+			project.Delete();
+			dictionaries.Delete();
+			repository.Save();
+			repository.Dispose();
+			string[] row = null;
+			string refersTo = null;
+			CxObjectReferenceProperty mapped = null;
+			try
+			{
+				RunConsole(form =>
+				{
+					AnswerFile(file, "Open");
+					// The warning that the folder's location is not there.
+					AnswerMessage("OK");
+					Answer<CxImportMapObjectsForm>(d =>
+					{
+						ListViewItem item = AllControls(d).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single();
+						row = item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
+						mapped = ((CxImportObjectToMap)item.Tag).Property;
+						ComboBox objects = AllControls(d).OfType<ComboBox>().Single();
+						objects.SelectedItem = objects.Items.Cast<object>().Single(o => o.ToString() == "Shop");
+						Click(d, "OK");
+					});
+					CxDefaultAction.DoAction(FindObject(form, "Mapped").FindAction("Import"));
+					// Read before the console ends, which drops what was not saved.
+					refersTo = mapped.Object == null ? null : mapped.Object.GetDisplayPath();
+				});
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+			Assert.Equal(new[] { "Target Connection", "Dictionaries", "(no object)" }, row.Skip(1));
+			Assert.Equal(@"Mapped\Source\Connections\Shop", refersTo);
+		}
+
 		[Fact]
 		public void OpenCloseDialogClosesAProject()
 		{
