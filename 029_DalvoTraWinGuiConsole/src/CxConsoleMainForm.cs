@@ -2029,7 +2029,10 @@ namespace DalvoTra.WinGuiConsole
 		{
 			bool mustBeSelected = false;
 
-			if (Form.ActiveForm == this)
+			// Under X11 (Mono) the owner of a dialog just closed is activated later, by the window
+			// manager, so no form is active yet: then this form counts as active when it is the
+			// top of the console's form stack (no other dialog of the console is open).
+			if (Form.ActiveForm == this || (Form.ActiveForm == null && CxAbstractForm.TopForm == this))
 			{
 				CxAbstractInspectorFrame frame = GetFocusedInspector();
 				if (frame != null)

@@ -184,12 +184,16 @@ namespace DalvoTra.Tests
 			RunConsole(form =>
 			{
 				CxRepositoryObject folder = FindObject(form, "New");
+				form.SelectObjectNode(folder);
 				Answer<CxNewObjectDialog>(d =>
 				{
 					d.Controls.Find("edName", true)[0].Text = "Second";
 					Click(d, "OK");
 				});
 				CxDefaultAction.DoAction(folder.FindAction("NewChild"));
+				// The new object is selected in the tree.
+				TreeView tree = (TreeView)form.Controls.Find("tvMain", true)[0];
+				Assert.Equal("Second", tree.SelectedNode.Text);
 				form.SaveRepository();
 			});
 			Assert.Equal(new[] { "First", "Second" }, SavedProjectNames("New"));
