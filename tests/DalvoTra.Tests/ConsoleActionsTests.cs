@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using DalvoTra.Repository;
 using DalvoTra.Utils;
@@ -55,54 +54,20 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>
-		/// Starts the console over the fixture's repository and, once its window is idle, runs the
-		/// script on its thread; the dialogs the script opens are answered from a timer.
+		/// Runs the script on the console's window (ConsoleTests.RunConsole); the dialogs it opens
+		/// are answered from a timer.
 		/// </summary>
 		void RunConsole(Action<CxConsoleMainForm> script)
 		{
-			string iniFile = CxIniFile.GetAppIniFileName();
-			File.WriteAllLines(iniFile, new string[] {
-				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Test",
-				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
-				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
-			// The definitions are read once a process: the next read takes the file just written.
-			CxRepositoryConnectionDefinitionList.Cancel();
-			Exception error = null;
-			bool started = false;
-			EventHandler onIdle = delegate
+			Exception error = ConsoleTests.RunConsole(m_Server, form =>
 			{
-				CxConsoleMainForm form = CxConsoleMainForm.Instance;
-				if (started || form == null || form.InvokeRequired || !form.Visible) return;
-				started = true;
 				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 				timer.Interval = 100;
 				timer.Tick += delegate { AnswerDialogs(form); };
 				timer.Start();
 				try { script(form); }
-				catch (Exception e) { error = e; }
-				timer.Dispose();
-				Application.ExitThread();
-			};
-			ThreadExceptionEventHandler onError = delegate(object sender, ThreadExceptionEventArgs e) { error = error ?? e.Exception; };
-			Thread ui = new Thread(delegate()
-			{
-				Application.ThreadException += onError;
-				Application.Idle += onIdle;
-				ConsoleTests.RunConsole();
-				Application.Idle -= onIdle;
-				Application.ThreadException -= onError;
+				finally { timer.Dispose(); }
 			});
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.IsBackground = true;
-			try
-			{
-				ui.Start();
-				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The console did not finish.");
-			}
-			finally
-			{
-				File.Delete(iniFile);
-			}
 			Assert.Empty(m_Unexpected);
 			Assert.Null(error);
 			Assert.Empty(m_Answers);

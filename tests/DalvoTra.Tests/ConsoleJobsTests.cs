@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using DalvoTra.Repository;
 using DalvoTra.Utils;
@@ -38,46 +36,11 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>
-		/// Starts the console as its Main does, runs the job on its window once idle, and ends the
-		/// message loop.
+		/// Runs the job on the console's window (ConsoleTests.RunConsole).
 		/// </summary>
 		void RunConsole(Action<CxConsoleMainForm> job)
 		{
-			string iniFile = CxIniFile.GetAppIniFileName();
-			File.WriteAllLines(iniFile, new string[] {
-				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Jobs",
-				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
-				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
-			// The definitions are read once a process; another test's are dropped.
-			CxRepositoryConnectionDefinitionList.Cancel();
-			Exception error = null;
-			bool started = false;
-			EventHandler onIdle = delegate
-			{
-				CxConsoleMainForm form = CxConsoleMainForm.Instance;
-				if (form == null || form.InvokeRequired || !form.Visible || started) return;
-				started = true;
-				try { job(form); }
-				catch (Exception e) { error = e; }
-				Application.ExitThread();
-			};
-			Thread ui = new Thread(delegate()
-			{
-				Application.Idle += onIdle;
-				ConsoleTests.RunConsole();
-				Application.Idle -= onIdle;
-			});
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.IsBackground = true;
-			try
-			{
-				ui.Start();
-				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The console did not end.");
-			}
-			finally
-			{
-				File.Delete(iniFile);
-			}
+			Exception error = ConsoleTests.RunConsole(m_Server, job);
 			if (error != null)
 				throw new Exception("The job failed in the console.", error);
 		}

@@ -23,13 +23,67 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>
-		/// Runs the console as its Main does, then takes off what the ended run leaves to the rest of
-		/// the process (its program would end there): the error handler Run attached, so that later
-		/// tests report their errors to their own handlers, and its main window, still the top form.
+		/// Starts the console as its Main does over the server's repository, named by a connection
+		/// definition in the program's INI file, runs the script on its window once it is idle and
+		/// ends the message loop (a close would ask the user to confirm). Returns the script's error,
+		/// or the first the code reported through the thread exception handler (one before the window
+		/// shows ends the run).
 		/// </summary>
-		internal static void RunConsole()
+		internal static Exception RunConsole(SqlServerFixture server, Action<CxConsoleMainForm> script)
 		{
-			CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+			string iniFile = CxIniFile.GetAppIniFileName();
+			File.WriteAllLines(iniFile, new string[] {
+				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Test",
+				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + server.Server + ";Initial Catalog=" + server.Database + ";",
+				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
+			// The definitions are read once a process: the next read takes the file just written.
+			CxRepositoryConnectionDefinitionList.Cancel();
+			Exception error = null;
+			bool started = false;
+			EventHandler onIdle = delegate
+			{
+				CxConsoleMainForm form = CxConsoleMainForm.Instance;
+				if (started || form == null || form.InvokeRequired || !form.Visible) return;
+				started = true;
+				try { script(form); }
+				catch (Exception e) { error = e; }
+				Application.ExitThread();
+			};
+			ThreadExceptionEventHandler onError = delegate(object sender, ThreadExceptionEventArgs e)
+			{
+				error = error ?? e.Exception;
+				if (!started) Application.ExitThread();
+			};
+			Thread ui = new Thread(delegate()
+			{
+				Application.ThreadException += onError;
+				Application.Idle += onIdle;
+				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				Application.Idle -= onIdle;
+				Application.ThreadException -= onError;
+				ClearRun();
+			});
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.IsBackground = true;
+			try
+			{
+				ui.Start();
+				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The console did not end.");
+			}
+			finally
+			{
+				File.Delete(iniFile);
+			}
+			return error;
+		}
+
+		/// <summary>
+		/// Takes off what an ended run leaves to the rest of the process (its program would end
+		/// there): the error handler Run attached, so that later tests report their errors to their
+		/// own handlers, and its main window, still the top form.
+		/// </summary>
+		static void ClearRun()
+		{
 			DalvoTra.WinUtils.CxWinUtils.MainForm = null;
 			((System.Collections.Stack)typeof(DalvoTra.WinUtils.CxAbstractForm).GetField("m_FormStack", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 			System.Reflection.FieldInfo field = typeof(Application).GetField("ThreadException", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
@@ -42,45 +96,12 @@ namespace DalvoTra.Tests
 		[Fact]
 		public void MainWindowListsTheRepositorysApplicationsInItsTree()
 		{
-			string iniFile = CxIniFile.GetAppIniFileName();
-			File.WriteAllLines(iniFile, new string[] {
-				"[ConnectionsCount]", "ConnectionsCount=1", "[Connection0]", "ConnectionName=Test",
-				"ConnectionString=Service=MSSQL2005;Technology=Native;Provider=SQLOLEDB;Data Source=" + m_Server.Server + ";Initial Catalog=" + m_Server.Database + ";",
-				"Username=sa", "Default=Yes", "IsPasswordRequestRequired=No" });
-			// The definitions are read once a process: the next read takes the file just written.
-			CxRepositoryConnectionDefinitionList.Cancel();
 			List<string> nodes = new List<string>();
-			Exception error = null;
-			// Run shows the main window; once it is idle, its tree is read and the message loop ended
-			// (a close would ask the user to confirm).
-			EventHandler onIdle = delegate
+			Exception error = RunConsole(m_Server, form =>
 			{
-				Form form = CxConsoleMainForm.Instance;
-				if (form == null || form.InvokeRequired || !form.Visible || nodes.Count > 0) return;
 				foreach (TreeNode node in ((TreeView)form.Controls.Find("tvMain", true)[0]).Nodes)
 					nodes.Add(node.Text);
-				Application.ExitThread();
-			};
-			ThreadExceptionEventHandler onError = delegate(object sender, ThreadExceptionEventArgs e) { error = e.Exception; Application.ExitThread(); };
-			Thread ui = new Thread(delegate()
-			{
-				Application.ThreadException += onError;
-				Application.Idle += onIdle;
-				ConsoleTests.RunConsole();
-				Application.Idle -= onIdle;
-				Application.ThreadException -= onError;
 			});
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.IsBackground = true;
-			try
-			{
-				ui.Start();
-				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The main window did not show.");
-			}
-			finally
-			{
-				File.Delete(iniFile);
-			}
 			Assert.Null(error);
 			Assert.Equal(new string[] { "DataGenerator" }, nodes);
 		}
