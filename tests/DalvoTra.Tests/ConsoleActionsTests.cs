@@ -14,17 +14,29 @@ namespace DalvoTra.Tests
 	/// The console's object and project actions, started through their repository actions as its
 	/// menus start them, with their dialogs answered as a user answers them.
 	/// </summary>
-	public class ConsoleActionsTests : IClassFixture<SqlServerFixture>
+	public class ConsoleActionsTests : IClassFixture<SqlServerFixture>, IDisposable
 	{
 		readonly SqlServerFixture m_Server;
-		/// <summary>Answers to the dialogs the script opens, each taken by the first open form it accepts.</summary>
-		readonly List<Func<Form, bool>> m_Answers = new List<Func<Form, bool>>();
+		/// <summary>
+		/// Answers to the dialogs the script opens, each taken by the first open form it accepts
+		/// (null: not its form; false: its form, not answered yet).
+		/// </summary>
+		readonly List<Func<Form, bool?>> m_Answers = new List<Func<Form, bool?>>();
 		/// <summary>The windows no answer took, closed.</summary>
 		readonly List<string> m_Unexpected = new List<string>();
+
+		/// <summary>The test's own folder for the files its file dialogs answer: nothing else changes there.</summary>
+		readonly string m_Folder = Path.Combine(Path.GetTempPath(), "dalvotra-files-" + Guid.NewGuid().ToString("N"));
 
 		public ConsoleActionsTests(SqlServerFixture server)
 		{
 			m_Server = server;
+			Directory.CreateDirectory(m_Folder);
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(m_Folder, true);
 		}
 
 		/// <summary>
@@ -78,10 +90,11 @@ namespace DalvoTra.Tests
 			foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray())
 			{
 				if (form == mainForm || !form.Visible) continue;
-				Func<Form, bool> answer = m_Answers.FirstOrDefault(a => a(form));
+				bool? answered = null;
+				Func<Form, bool?> answer = m_Answers.FirstOrDefault(a => (answered = a(form)) != null);
 				if (answer != null)
 				{
-					m_Answers.Remove(answer);
+					if (answered == true) m_Answers.Remove(answer);
 					continue;
 				}
 				m_Unexpected.Add(form.Text + ": " + string.Join(" ", AllControls(form).Select(c => c.Text)));
@@ -89,7 +102,7 @@ namespace DalvoTra.Tests
 			}
 		}
 
-		static IEnumerable<Control> AllControls(Control parent)
+		internal static IEnumerable<Control> AllControls(Control parent)
 		{
 			foreach (Control c in parent.Controls)
 			{
@@ -107,7 +120,7 @@ namespace DalvoTra.Tests
 		/// <summary>The next dialog of the type is answered by the handler.</summary>
 		void Answer<T>(Action<T> handler) where T : Form
 		{
-			m_Answers.Add(f => { if (!(f is T)) return false; handler((T)f); return true; });
+			m_Answers.Add(f => { if (!(f is T)) return null; handler((T)f); return true; });
 		}
 
 		/// <summary>The next message box (the framework's or the console's) is answered with the button.</summary>
@@ -115,19 +128,36 @@ namespace DalvoTra.Tests
 		{
 			m_Answers.Add(f =>
 			{
-				if (f.GetType().Name != "MessageBoxForm" && !(f is DalvoTra.WinUtils.CxMessageDialog)) return false;
+				if (f.GetType().Name != "MessageBoxForm" && !(f is DalvoTra.WinUtils.CxMessageDialog)) return null;
 				if (texts != null) texts.Add(string.Join("\n", AllControls(f).Select(c => c.Text).Concat(new[] { f.Text })));
 				Click(f, button);
 				return true;
 			});
 		}
 
-		/// <summary>The next file dialog gets the file name and is accepted.</summary>
+		/// <summary>
+		/// The next file dialog, opened in the test's folder, gets the file name and is accepted. It is
+		/// answered at the tick after Mono's dialog has listed its folder, once the list is shown, so
+		/// that nothing of its listing reaches the dialog once it is closed.
+		/// </summary>
 		void AnswerFile(string fileName, string button)
 		{
+			// Mono's file dialog opens in the last folder it was in.
+			typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig").GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", m_Folder });
+			bool listed = false;
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 			m_Answers.Add(f =>
 			{
-				if (f.GetType().Name != "DialogForm") return false;
+				if (f.GetType().Name != "DialogForm") return null;
+				Control view = AllControls(f).Single(c => c.GetType().Name == "MWFFileView");
+				object files = view.GetType().GetField("vfs", flags).GetValue(view);
+				System.Threading.Thread worker = (System.Threading.Thread)files.GetType().GetField("worker", flags).GetValue(files);
+				bool listing = worker != null && worker.IsAlive;
+				if (listing || !listed)
+				{
+					listed = !listing;
+					return false;
+				}
 				AllControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
 				Click(f, button);
 				return true;
@@ -197,27 +227,20 @@ namespace DalvoTra.Tests
 		public void ExportedProjectIsImportedBack()
 		{
 			AddProject("Exchange", "Traded");
-			string file = Path.Combine(Path.GetTempPath(), "traded-" + Guid.NewGuid().ToString("N") + ".xml");
-			try
+			string file = Path.Combine(m_Folder, "traded.xml");
+			RunConsole(form =>
 			{
-				RunConsole(form =>
-				{
-					CxRepositoryObject project = FindObject(form, "Exchange", "Traded");
-					AnswerFile(file, "Save");
-					CxDefaultAction.DoAction(project.FindAction("Export"));
-					Assert.True(File.Exists(file));
-					AnswerMessage("OK");
-					CxDefaultAction.DoAction(project.FindAction("Delete"));
-					Assert.Empty(FindObject(form, "Exchange").ActiveObjects);
-					AnswerFile(file, "Open");
-					CxDefaultAction.DoAction(FindObject(form, "Exchange").FindAction("Import"));
-					form.SaveRepository();
-				});
-			}
-			finally
-			{
-				File.Delete(file);
-			}
+				CxRepositoryObject project = FindObject(form, "Exchange", "Traded");
+				AnswerFile(file, "Save");
+				CxDefaultAction.DoAction(project.FindAction("Export"));
+				Assert.True(File.Exists(file));
+				AnswerMessage("OK");
+				CxDefaultAction.DoAction(project.FindAction("Delete"));
+				Assert.Empty(FindObject(form, "Exchange").ActiveObjects);
+				AnswerFile(file, "Open");
+				CxDefaultAction.DoAction(FindObject(form, "Exchange").FindAction("Import"));
+				form.SaveRepository();
+			});
 			Assert.Equal(new[] { "Traded" }, SavedProjectNames("Exchange"));
 		}
 
@@ -229,7 +252,7 @@ namespace DalvoTra.Tests
 		[Fact]
 		public void ImportMapsAReferenceItCouldNotResolveToTheObjectPicked()
 		{
-			string file = Path.Combine(Path.GetTempPath(), "mapped-" + Guid.NewGuid().ToString("N") + ".xml");
+			string file = Path.Combine(m_Folder, "mapped.xml");
 			AddProject("Mapped", "Source");
 			CxRepository repository = m_Server.OpenRepository();
 			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
@@ -248,31 +271,24 @@ namespace DalvoTra.Tests
 			string[] row = null;
 			string refersTo = null;
 			CxObjectReferenceProperty mapped = null;
-			try
+			RunConsole(form =>
 			{
-				RunConsole(form =>
+				AnswerFile(file, "Open");
+				// The warning that the folder's location is not there.
+				AnswerMessage("OK");
+				Answer<CxImportMapObjectsForm>(d =>
 				{
-					AnswerFile(file, "Open");
-					// The warning that the folder's location is not there.
-					AnswerMessage("OK");
-					Answer<CxImportMapObjectsForm>(d =>
-					{
-						ListViewItem item = AllControls(d).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single();
-						row = item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
-						mapped = ((CxImportObjectToMap)item.Tag).Property;
-						ComboBox objects = AllControls(d).OfType<ComboBox>().Single();
-						objects.SelectedItem = objects.Items.Cast<object>().Single(o => o.ToString() == "Shop");
-						Click(d, "OK");
-					});
-					CxDefaultAction.DoAction(FindObject(form, "Mapped").FindAction("Import"));
-					// Read before the console ends, which drops what was not saved.
-					refersTo = mapped.Object == null ? null : mapped.Object.GetDisplayPath();
+					ListViewItem item = AllControls(d).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single();
+					row = item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
+					mapped = ((CxImportObjectToMap)item.Tag).Property;
+					ComboBox objects = AllControls(d).OfType<ComboBox>().Single();
+					objects.SelectedItem = objects.Items.Cast<object>().Single(o => o.ToString() == "Shop");
+					Click(d, "OK");
 				});
-			}
-			finally
-			{
-				File.Delete(file);
-			}
+				CxDefaultAction.DoAction(FindObject(form, "Mapped").FindAction("Import"));
+				// Read before the console ends, which drops what was not saved.
+				refersTo = mapped.Object == null ? null : mapped.Object.GetDisplayPath();
+			});
 			Assert.Equal(new[] { "Target Connection", "Dictionaries", "(no object)" }, row.Skip(1));
 			Assert.Equal(@"Mapped\Source\Connections\Shop", refersTo);
 		}

@@ -70,7 +70,15 @@ namespace DalvoTra.Tests
 			{
 				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 				timer.Interval = 200;
-				timer.Tick += delegate { if (step < steps.Length && steps[step]()) step++; };
+				DateTime deadline = DateTime.Now.AddSeconds(90);
+				timer.Tick += delegate
+				{
+					if (step < steps.Length && steps[step]()) step++;
+					// Past its time the run's windows are closed, so that it ends and holds up no later test.
+					else if (DateTime.Now > deadline)
+						foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray())
+							form.Close();
+				};
 				ThreadExceptionEventHandler onError = delegate(object sender, ThreadExceptionEventArgs e) { m_Errors.Add(e.Exception); };
 				Application.ThreadException += onError;
 				timer.Start();

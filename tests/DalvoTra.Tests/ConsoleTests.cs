@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using DalvoTra.Utils;
@@ -27,7 +28,8 @@ namespace DalvoTra.Tests
 		/// definition in the program's INI file, runs the script on its window once it is idle and
 		/// ends the message loop (a close would ask the user to confirm). Returns the script's error,
 		/// or the first the code reported through the thread exception handler (one before the window
-		/// shows ends the run).
+		/// shows ends the run). A window still open after the script, or once its time is up, is
+		/// closed and is the run's error, so that the run always ends and leaves no window behind.
 		/// </summary>
 		internal static Exception RunConsole(SqlServerFixture server, Action<CxConsoleMainForm> script)
 		{
@@ -39,36 +41,64 @@ namespace DalvoTra.Tests
 			// The definitions are read once a process: the next read takes the file just written.
 			CxRepositoryConnectionDefinitionList.Cancel();
 			Exception error = null;
-			bool started = false;
+			bool started = false, ended = false;
+			DateTime deadline = DateTime.Now.AddMinutes(2);
+			Func<Form[]> otherWindows = () => Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired && f != CxConsoleMainForm.Instance).ToArray();
 			EventHandler onIdle = delegate
 			{
+				// Ended once nothing is left to come: a message still queued may open a window.
+				if (ended && otherWindows().Length == 0)
+					Application.ExitThread();
 				CxConsoleMainForm form = CxConsoleMainForm.Instance;
 				if (started || form == null || form.InvokeRequired || !form.Visible) return;
 				started = true;
 				try { script(form); }
 				catch (Exception e) { error = e; }
-				Application.ExitThread();
+				ended = true;
 			};
 			ThreadExceptionEventHandler onError = delegate(object sender, ThreadExceptionEventArgs e)
 			{
 				error = error ?? e.Exception;
 				if (!started) Application.ExitThread();
 			};
+			EventHandler onTick = delegate
+			{
+				if (!ended && DateTime.Now < deadline) return;
+				foreach (Form window in otherWindows())
+				{
+					error = error ?? new Exception((ended ? "A window opened after the script: " : "The script did not end in time: ") + window.Text + ": " + string.Join(" ", ConsoleActionsTests.AllControls(window).Select(c => c.Text)));
+					window.Close();
+				}
+			};
 			Thread ui = new Thread(delegate()
 			{
+				System.Windows.Forms.Timer guard = new System.Windows.Forms.Timer();
+				guard.Interval = 500;
+				guard.Tick += onTick;
+				guard.Start();
 				Application.ThreadException += onError;
 				Application.Idle += onIdle;
-				CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
-				Application.Idle -= onIdle;
-				Application.ThreadException -= onError;
-				ClearRun();
+				try
+				{
+					CxAbstractMainForm.Run(typeof(CxConsoleMainForm), new string[0]);
+				}
+				finally
+				{
+					Application.Idle -= onIdle;
+					Application.ThreadException -= onError;
+					guard.Dispose();
+					ClearRun();
+				}
 			});
 			ui.SetApartmentState(ApartmentState.STA);
 			ui.IsBackground = true;
 			try
 			{
 				ui.Start();
-				Assert.True(ui.Join(TimeSpan.FromMinutes(2)), "The console did not end.");
+				bool done = ui.Join(TimeSpan.FromMinutes(3));
+				// A run that can't end is ended, so that it holds up no later test.
+				if (!done) ui.Abort();
+				Assert.True(done, "The console did not end.");
 			}
 			finally
 			{
@@ -79,11 +109,13 @@ namespace DalvoTra.Tests
 
 		/// <summary>
 		/// Takes off what an ended run leaves to the rest of the process (its program would end
-		/// there): the error handler Run attached, so that later tests report their errors to their
-		/// own handlers, and its main window, still the top form.
+		/// there): its windows, the error handler Run attached, so that later tests report their
+		/// errors to their own handlers, and its main window, still the top form.
 		/// </summary>
 		static void ClearRun()
 		{
+			foreach (Form window in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToArray())
+				window.Dispose();
 			DalvoTra.WinUtils.CxWinUtils.MainForm = null;
 			((System.Collections.Stack)typeof(DalvoTra.WinUtils.CxAbstractForm).GetField("m_FormStack", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null)).Clear();
 			System.Reflection.FieldInfo field = typeof(Application).GetField("ThreadException", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
