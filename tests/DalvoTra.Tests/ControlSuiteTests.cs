@@ -15,7 +15,7 @@ namespace DalvoTra.Tests
 		/// <summary>
 		/// A grid on a shown form, bound to a table of a count and a name, the count column first.
 		/// </summary>
-		private static GridView CreateGrid(Form form, DataTable table)
+		internal static GridView CreateGrid(Form form, DataTable table)
 		{
 			GridControl grid = new GridControl();
 			GridView view = new GridView();

@@ -1,5 +1,7 @@
+using System;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DalvoTra.Utils;
@@ -8,6 +10,7 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Menu;
 using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using Xunit;
 
 namespace DalvoTra.Tests
@@ -17,51 +20,78 @@ namespace DalvoTra.Tests
 		private const int WM_RBUTTONDOWN = 0x0204;
 		private const int MK_RBUTTON = 0x0002;
 
+		/// <summary>
+		/// The control suite's grid of a count and a name, with a third row, given the menus.
+		/// </summary>
+		private static GridView ShowGrid(Form form, XtraGridMenus menus)
+		{
+			DataTable table = new DataTable();
+			GridView view = ControlSuiteTests.CreateGrid(form, table);
+			table.Rows.Add(3, "a");
+			menus.GridControl = view.GridControl;
+			Application.DoEvents();
+			return view;
+		}
+
+		/// <summary>
+		/// The right button goes down on the first point of the grid whose hit matches; gives the
+		/// menu then open (xCMenu, the column menu, or xPMenu, the group panel's).
+		/// </summary>
+		private static ContextMenuStrip RightClick(XtraGridMenus menus, GridView view, Func<GridHitInfo, bool> match, string menu)
+		{
+			GridControl grid = view.GridControl;
+			Point point = Point.Empty;
+			for (int y = 2; y < grid.Height && point.IsEmpty; y += 2)
+				for (int x = 2; x < grid.Width && point.IsEmpty; x += 2)
+					if (match(view.CalcHitInfo(new Point(x, y))))
+						point = new Point(x, y);
+			Assert.False(point.IsEmpty);
+			Control under = grid.GetChildAtPoint(point) ?? grid;
+			point.Offset(-under.Left, -under.Top);
+			CxImports.SendMessage(under.Handle, WM_RBUTTONDOWN, (uint)MK_RBUTTON, (uint)(point.Y << 16 | point.X));
+
+			PopupMenu popup = (PopupMenu)typeof(XtraGridMenus).GetField(menu, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menus);
+			ContextMenuStrip shown = (ContextMenuStrip)typeof(PopupMenu).GetProperty("Strip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup, null);
+			Assert.True(shown.Visible);
+			return shown;
+		}
+
+		private static ToolStripItem Item(ContextMenuStrip menu, string caption)
+		{
+			return menu.Items.Cast<ToolStripItem>().Single(item => item.Text == caption);
+		}
+
 		[Fact]
 		public void ColumnMenuSortsTheGridByTheRightClickedColumn()
 		{
 			using (Form form = new Form())
 			{
-				GridControl grid = new GridControl();
-				GridView view = new GridView();
-				GridColumn count = new GridColumn();
-				GridColumn name = new GridColumn();
-				count.FieldName = "Count";
-				name.FieldName = "Name";
-				view.Columns.AddRange(new GridColumn[] { count, name });
-				grid.MainView = view;
-				count.VisibleIndex = 0;
-				name.VisibleIndex = 1;
-				grid.Dock = DockStyle.Fill;
-				form.Controls.Add(grid);
-				DataTable table = new DataTable();
-				table.Columns.Add("Count", typeof(int));
-				table.Columns.Add("Name", typeof(string));
-				table.Rows.Add(1, "b");
-				table.Rows.Add(2, "c");
-				table.Rows.Add(3, "a");
-				grid.DataSource = table;
 				XtraGridMenus menus = new XtraGridMenus();
-				form.Show();
-				menus.GridControl = grid;
-				Application.DoEvents();
+				GridView view = ShowGrid(form, menus);
+				GridColumn count = view.Columns[0], name = view.Columns[1];
 
-				// The right button goes down on the Name column's header.
-				Point header = Point.Empty;
-				for (int x = 0; x < grid.Width && header.IsEmpty; x++)
-					if (view.CalcHitInfo(new Point(x, 8)).Column == name)
-						header = new Point(x + 8, 8);
-				Control under = grid.GetChildAtPoint(header) ?? grid;
-				CxImports.SendMessage(under.Handle, WM_RBUTTONDOWN, (uint)MK_RBUTTON, (uint)(header.Y << 16 | header.X));
-
-				PopupMenu columnMenu = (PopupMenu)typeof(XtraGridMenus).GetField("xCMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menus);
-				ContextMenuStrip shown = (ContextMenuStrip)typeof(PopupMenu).GetProperty("Strip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(columnMenu, null);
-				Assert.True(shown.Visible);
-				shown.Items[0].PerformClick();
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == name, "xCMenu"), "Sort Ascending").PerformClick();
 
 				Assert.Equal(ColumnSortOrder.Ascending, name.SortOrder);
 				Assert.Equal("3", view.GetRowCellDisplayText(0, count));
 				Assert.Equal("2", view.GetRowCellDisplayText(2, count));
+			}
+		}
+
+		[Fact]
+		public void ColumnMenuOpensOnTheHeadersCornerWithItsSortItemsDisabled()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+
+				ContextMenuStrip shown = RightClick(menus, view, hit => hit.InColumnPanel, "xCMenu");
+				Application.DoEvents();
+
+				Assert.False(Item(shown, "Sort Ascending").Enabled);
+				Assert.False(Item(shown, "Sort Descending").Enabled);
+				Assert.True(form.Visible);
 			}
 		}
 	}

@@ -39,14 +39,17 @@ namespace DevExpress.XtraGrid.Views.Base
 		/// </summary>
 		public abstract void UpdateCurrentRow();
 
+		/// <summary>
+		/// No column (the column menu opened on the headers' corner) can be sorted.
+		/// </summary>
 		public bool CanSortColumn( GridColumn column )
 		{
-			return column.IsOption( ColumnOptions.CanSorted );
+			return column != null && column.IsOption( ColumnOptions.CanSorted );
 		}
 
 		public bool CanGroupColumn( GridColumn column )
 		{
-			return column.IsOption( ColumnOptions.CanGrouped );
+			return column != null && column.IsOption( ColumnOptions.CanGrouped );
 		}
 
 		internal abstract void OnColumnAdded( GridColumn column );

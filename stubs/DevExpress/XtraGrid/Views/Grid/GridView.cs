@@ -841,12 +841,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		public bool CanResizeColumn( GridColumn column )
 		{
-			return column.IsOption( ColumnOptions.CanResized );
+			return column != null && column.IsOption( ColumnOptions.CanResized );
 		}
 
 		public bool CanShowFilterButton( GridColumn column )
 		{
-			return column.IsOption( ColumnOptions.CanFiltered );
+			return column != null && column.IsOption( ColumnOptions.CanFiltered );
 		}
 
 		public int GroupedColumnCount
