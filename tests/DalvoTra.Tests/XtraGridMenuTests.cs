@@ -94,5 +94,27 @@ namespace DalvoTra.Tests
 				Assert.True(form.Visible);
 			}
 		}
+
+		[Fact]
+		public void ColumnsGroupedAndThenUngroupedInTheGroupPanelAreBackAmongTheCells()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+				GridColumn count = view.Columns[0], name = view.Columns[1];
+
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == name, "xCMenu"), "Group By This Field").PerformClick();
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == count, "xCMenu"), "Group By This Field").PerformClick();
+				Assert.Equal(0, view.VisibleColumnCount);
+				// Count's caption in the group panel, then the panel itself.
+				Item(RightClick(menus, view, hit => hit.InGroupColumn && hit.Column == count, "xCMenu"), "UnGroup").PerformClick();
+				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Clear Grouping").PerformClick();
+
+				Assert.Equal(0, view.GroupedColumnCount);
+				Assert.Equal(0, count.VisibleIndex);
+				Assert.Equal(1, name.VisibleIndex);
+			}
+		}
 	}
 }

@@ -21,6 +21,7 @@ namespace DevExpress.XtraGrid
 		public const int InvalidRowHandle = -999999;
 
 		private DataGridView m_Grid = new DataGridView();
+		private Panel m_GroupPanel = new Panel();
 		private object m_DataSource;
 		private BaseView m_MainView;
 		private BaseViewCollection m_Views = new BaseViewCollection();
@@ -50,24 +51,43 @@ namespace DevExpress.XtraGrid
 				if ( ! e.Handled )
 					OnKeyDown( e );
 			};
-			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
-			{
-				// A handler throws HideException to end the click's handling quietly.
-				try
-				{
-					OnMouseDown( e );
-				}
-				catch ( HideException )
-				{
-				}
-			};
+			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e ) { OnPartMouseDown( m_Grid, e ); };
 			m_Grid.DataError += delegate( object sender, DataGridViewDataErrorEventArgs e ) { e.ThrowException = false; };
+			m_GroupPanel.Dock = DockStyle.Top;
+			m_GroupPanel.Height = Font.Height + 16;
+			m_GroupPanel.BackColor = SystemColors.ControlDark;
+			m_GroupPanel.Visible = false;
+			m_GroupPanel.MouseDown += delegate( object sender, MouseEventArgs e ) { OnPartMouseDown( m_GroupPanel, e ); };
 			Controls.Add( m_Grid );
+			Controls.Add( m_GroupPanel );
+		}
+
+		/// <summary>
+		/// A press on the cells or the group panel is the grid control's, at its point of the
+		/// control; a handler throws HideException to end the click's handling quietly.
+		/// </summary>
+		private void OnPartMouseDown( Control part, MouseEventArgs e )
+		{
+			try
+			{
+				OnMouseDown( new MouseEventArgs(e.Button, e.Clicks, e.X + part.Left, e.Y + part.Top, e.Delta) );
+			}
+			catch ( HideException )
+			{
+			}
 		}
 
 		internal DataGridView Grid
 		{
 			get { return m_Grid; }
+		}
+
+		/// <summary>
+		/// The strip above the column headers, where the view draws its grouped columns.
+		/// </summary>
+		internal Panel GroupPanel
+		{
+			get { return m_GroupPanel; }
 		}
 
 		public object DataSource

@@ -25,9 +25,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 	public class GridView : ColumnView, ISupportInitialize
 	{
 		private DataGridView m_Grid;
+		private Panel m_GroupPanel;
+		private ListBox m_CustomizationList;
 		private DataView m_BoundView;
 		private ViewOptionsFlags m_ViewOptions = ViewOptionsFlags.ShowColumnHeaders | ViewOptionsFlags.ShowHorzLines
-			| ViewOptionsFlags.ShowVertLines | ViewOptionsFlags.ShowIndicator;
+			| ViewOptionsFlags.ShowVertLines | ViewOptionsFlags.ShowIndicator | ViewOptionsFlags.ShowGroupPanel;
 		private BehaviorOptionsFlags m_BehaviorOptions = BehaviorOptionsFlags.Default;
 		private MenuOptionsFlags m_MenuOptions;
 		private ShowButtonModeEnum m_ShowButtonMode;
@@ -116,6 +118,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 		{
 			base.Attach( gridControl );
 			m_Grid = gridControl.Grid;
+			m_GroupPanel = gridControl.GroupPanel;
+			m_GroupPanel.Paint += OnGroupPanelPaint;
 			m_Grid.Columns.Clear();
 			foreach ( GridColumn column in Columns )
 				m_Grid.Columns.Add( column.Column );
@@ -167,6 +171,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			bool horz = (m_ViewOptions & ViewOptionsFlags.ShowHorzLines) != 0;
 			bool vert = (m_ViewOptions & ViewOptionsFlags.ShowVertLines) != 0;
 			m_Grid.ColumnHeadersVisible = (m_ViewOptions & ViewOptionsFlags.ShowColumnHeaders) != 0;
+			m_GroupPanel.Visible = (m_ViewOptions & ViewOptionsFlags.ShowGroupPanel) != 0;
 			m_Grid.RowHeadersVisible = (m_ViewOptions & ViewOptionsFlags.ShowIndicator) != 0;
 			m_Grid.CellBorderStyle = horz && vert ? DataGridViewCellBorderStyle.Single
 				: horz ? DataGridViewCellBorderStyle.SingleHorizontal
@@ -244,13 +249,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 
 		/// <summary>
-		/// Takes the visible indexes from the screen, before one of them changes.
+		/// Takes the visible indexes from the screen, before one of them changes; a grouped
+		/// column, not on the screen, keeps its own.
 		/// </summary>
 		internal void SaveVisibleIndexes()
 		{
 			if ( m_Grid != null )
 				foreach ( GridColumn column in Columns )
-					column.StoredVisibleIndex = column.VisibleIndex;
+					if ( column.GroupIndex < 0 )
+						column.StoredVisibleIndex = column.VisibleIndex;
 		}
 
 		/// <summary>
@@ -287,6 +294,38 @@ namespace DevExpress.XtraGrid.Views.Grid
 					column.Column.Visible = false;
 					column.Column.DisplayIndex = displayIndex++;
 				}
+			m_GroupPanel.Invalidate();
+		}
+
+		/// <summary>
+		/// The captions of the grouped columns in the group panel, left to right by group level.
+		/// </summary>
+		private List<KeyValuePair<GridColumn, Rectangle>> GetGroupPanelCaptions()
+		{
+			List<GridColumn> grouped = new List<GridColumn>();
+			foreach ( GridColumn column in Columns )
+				if ( column.GroupIndex >= 0 )
+					grouped.Add( column );
+			grouped.Sort( delegate( GridColumn a, GridColumn b ) { return a.GroupIndex.CompareTo( b.GroupIndex ); } );
+			List<KeyValuePair<GridColumn, Rectangle>> captions = new List<KeyValuePair<GridColumn, Rectangle>>();
+			int x = 6, height = m_GroupPanel.Font.Height + 6;
+			foreach ( GridColumn column in grouped )
+			{
+				int width = TextRenderer.MeasureText( column.Caption, m_GroupPanel.Font ).Width + 12;
+				captions.Add( new KeyValuePair<GridColumn, Rectangle>( column, new Rectangle(x, (m_GroupPanel.Height - height) / 2, width, height) ) );
+				x += width + 6;
+			}
+			return captions;
+		}
+
+		private void OnGroupPanelPaint( object sender, PaintEventArgs e )
+		{
+			foreach ( KeyValuePair<GridColumn, Rectangle> caption in GetGroupPanelCaptions() )
+			{
+				ControlPaint.DrawButton( e.Graphics, caption.Value, ButtonState.Normal );
+				TextRenderer.DrawText( e.Graphics, caption.Key.Caption, m_GroupPanel.Font, caption.Value, SystemColors.ControlText,
+					TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter );
+			}
 		}
 
 		/// <summary>
@@ -829,9 +868,20 @@ namespace DevExpress.XtraGrid.Views.Grid
 			e.Handled = true;
 		}
 
+		/// <summary>
+		/// The part of the view at a point of the grid control: the group panel or a grouped
+		/// column's caption in it, a column header, the headers' corner, a cell.
+		/// </summary>
 		public GridHitInfo CalcHitInfo( Point point )
 		{
-			DataGridView.HitTestInfo hit = m_Grid.HitTest( point.X, point.Y );
+			if ( m_GroupPanel.Visible && m_GroupPanel.Bounds.Contains(point) )
+			{
+				foreach ( KeyValuePair<GridColumn, Rectangle> caption in GetGroupPanelCaptions() )
+					if ( caption.Value.Contains( point.X - m_GroupPanel.Left, point.Y - m_GroupPanel.Top ) )
+						return new GridHitInfo( GridHitTest.GroupPanelColumn, caption.Key );
+				return new GridHitInfo( GridHitTest.GroupPanel, null );
+			}
+			DataGridView.HitTestInfo hit = m_Grid.HitTest( point.X - m_Grid.Left, point.Y - m_Grid.Top );
 			GridColumn column = hit.ColumnIndex >= 0 ? m_Grid.Columns[hit.ColumnIndex].Tag as GridColumn : null;
 			GridHitTest test = hit.Type == DataGridViewHitTestType.ColumnHeader ? GridHitTest.Column
 				: hit.Type == DataGridViewHitTestType.Cell ? GridHitTest.RowCell
@@ -879,10 +929,44 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 
 		/// <summary>
-		/// There is no column customization window; the columns menu entry does nothing.
+		/// Opens the customization window, the hidden columns by caption; a column double-clicked
+		/// there is shown again, after the others.
 		/// </summary>
 		public void ColumnsCustomization()
 		{
+			Form window = m_CustomizationList != null ? m_CustomizationList.FindForm() : null;
+			if ( window == null || window.IsDisposed )
+			{
+				m_CustomizationList = new ListBox();
+				m_CustomizationList.Dock = DockStyle.Fill;
+				m_CustomizationList.DisplayMember = "Caption";
+				m_CustomizationList.DoubleClick += delegate
+				{
+					if ( m_CustomizationList.SelectedItem != null )
+						((GridColumn)m_CustomizationList.SelectedItem).VisibleIndex = Columns.Count;
+					FillCustomizationList();
+				};
+				Point corner = GridControl.PointToScreen( new Point(GridControl.Width, GridControl.Height) );
+				window = new Form();
+				window.Text = "Customization";
+				window.FormBorderStyle = FormBorderStyle.SizableToolWindow;
+				window.ShowInTaskbar = false;
+				window.StartPosition = FormStartPosition.Manual;
+				window.Bounds = new Rectangle( corner.X - 170, corner.Y - 210, 160, 200 );
+				window.Owner = GridControl.FindForm();
+				window.Controls.Add( m_CustomizationList );
+			}
+			FillCustomizationList();
+			window.Show();
+			window.Activate();
+		}
+
+		private void FillCustomizationList()
+		{
+			m_CustomizationList.Items.Clear();
+			foreach ( GridColumn column in Columns )
+				if ( column.StoredVisibleIndex < 0 && column.IsOption(ColumnOptions.ShowInCustomizationForm) )
+					m_CustomizationList.Items.Add( column );
 		}
 
 		/// <summary>

@@ -23,8 +23,8 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 		public bool InColumnPanel { get { return m_HitTest == GridHitTest.ColumnPanel; } }
 
 		/// <summary>
-		/// On a column in the group panel; columns are not shown there.
+		/// On a grouped column's caption in the group panel.
 		/// </summary>
-		public bool InGroupColumn { get { return false; } }
+		public bool InGroupColumn { get { return m_HitTest == GridHitTest.GroupPanelColumn; } }
 	}
 }

@@ -14,6 +14,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 		ColumnPanel,
 		Footer,
 		GroupFooter,
-		GroupPanel
+		GroupPanel,
+		GroupPanelColumn
 	}
 }
