@@ -148,7 +148,17 @@ namespace DalvoTra.WinGuiConsole
 
 		private void btOk_Click(object sender, System.EventArgs e)
 		{
-			DoOnOkButtonClick();
+			// A refusal (a name in use, an empty mandatory value) is reported and the dialog stays
+			// open to be answered again. Under Mono an OK given with the Enter key would otherwise
+			// carry the error out of the dialog's message loop, leaving its owner disabled.
+			try
+			{
+				DoOnOkButtonClick();
+			}
+			catch (Exception ex)
+			{
+				Application.OnThreadException(ex);
+			}
 		}
 
 		protected virtual void DoOnOkButtonClick()

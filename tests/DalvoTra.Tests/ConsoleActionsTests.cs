@@ -358,5 +358,38 @@ namespace DalvoTra.Tests
 			}
 			Assert.Contains("DGProjectsFolder", offered);
 		}
+
+		/// <summary>
+		/// A new project under a name already in use is refused with its message and the name
+		/// dialog is asked again: the refusal is the error the code reports, and the name given
+		/// then is saved. Each step answers the dialog that the step before it opens, from that
+		/// dialog's own message loop.
+		/// </summary>
+		[Fact]
+		public void NewProjectUnderANameInUseIsRefusedAndAskedAgain()
+		{
+			AddProject("Named", "Taken");
+			Exception refusal = ConsoleTests.RunConsole(m_Server, form =>
+			{
+				CxRepositoryObject folder = FindObject(form, "Named");
+				form.SelectObjectNode(folder);
+				Action<string, MethodInvoker> name = (text, next) => form.BeginInvoke((MethodInvoker)delegate
+				{
+					CxNewObjectDialog d = Application.OpenForms.OfType<CxNewObjectDialog>().Single();
+					d.Controls.Find("edName", true)[0].Text = text;
+					if (next != null) form.BeginInvoke(next);
+					Click(d, "OK");
+				});
+				name("Taken", delegate
+				{
+					Click(Application.OpenForms.OfType<CxErrorDialog>().Single(), "OK");
+					name("Other", null);
+				});
+				CxDefaultAction.DoAction(folder.FindAction("NewChild"));
+				form.SaveRepository();
+			});
+			Assert.Equal("Project with name \"Taken\" already exists in Projects \"Named\".", refusal.Message);
+			Assert.Equal(new[] { "Taken", "Other" }, SavedProjectNames("Named"));
+		}
 	}
 }
