@@ -1624,7 +1624,16 @@ namespace DalvoTra.WinGuiConsole
 			TreeNode node = CxTreeNodeTag.FindNode(e.Object, tvMain);
 			if (node != null)
 			{
+				// The tree selects the node after a removed selected one, and the inspectors follow
+				// it; Mono's tree selects none when the removed one was the last node shown, and
+				// then its parent is selected.
+				bool selected = node.IsSelected;
+				TreeNode parent = node.Parent;
 				node.Remove();
+				if (selected && tvMain.SelectedNode == null)
+				{
+					tvMain.SelectedNode = parent;
+				}
 			}
 		}
 

@@ -391,5 +391,23 @@ namespace DalvoTra.Tests
 			Assert.Equal("Project with name \"Taken\" already exists in Projects \"Named\".", refusal.Message);
 			Assert.Equal(new[] { "Taken", "Other" }, SavedProjectNames("Named"));
 		}
+
+		/// <summary>
+		/// The selected object deleted, here the last node of the tree, the tree selects another
+		/// node and the inspectors show its object.
+		/// </summary>
+		[Fact]
+		public void AfterADeleteTheInspectorShowsAnotherObject()
+		{
+			AddProject("Pruned", "Dropped");
+			RunConsole(form =>
+			{
+				CxRepositoryObject dropped = FindObject(form, "Pruned", "Dropped");
+				form.SelectObjectNode(dropped);
+				AnswerMessage("OK");
+				CxDefaultAction.DoAction(dropped.FindAction("Delete"));
+				Assert.Same(FindObject(form, "Pruned"), form.GetActiveObjectInspector().Object);
+			});
+		}
 	}
 }
