@@ -121,12 +121,14 @@ namespace DalvoTra.WinGuiConsole
 		}
 
 		/// <summary>
-		/// A property is read-only when it is read-only or calculated itself, or when the sender (a
-		/// grid editor owner, a grid editor, or a control inside a read-only owner) is read-only.
+		/// A property is read-only when it is read-only or calculated itself, when its object is
+		/// read-only (its own setting, or a lock another user holds on it or an ancestor), or when the
+		/// sender (a grid editor owner, a grid editor, or a control inside a read-only owner) is
+		/// read-only.
 		/// </summary>
 		public static bool IsPropertyReadOnly(object sender, CxAbstractProperty prop)
 		{
-			if (prop == null || prop.IsReadOnly || prop.IsCalculated)
+			if (prop == null || prop.IsReadOnly || prop.IsCalculated || prop.Owner.IsReadOnly)
 			{
 				return true;
 			}

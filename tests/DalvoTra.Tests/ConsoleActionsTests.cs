@@ -409,5 +409,45 @@ namespace DalvoTra.Tests
 				Assert.Same(FindObject(form, "Pruned"), form.GetActiveObjectInspector().Object);
 			});
 		}
+
+		/// <summary>
+		/// A project opened read-only while another workstation holds its lock: its name cell in
+		/// the object inspector opens no editor, and Save All writes nothing for it.
+		/// </summary>
+		[Fact]
+		public void EditOfAReadOnlyProjectIsRefusedAndNotSaved()
+		{
+			AddProject("Guarded", "Kept");
+			CxRepository theirs = m_Server.OpenRepository("OtherWorkstation");
+			CxRepositoryApplication their = theirs.Applications.Find("DataGenerator");
+			their.Load();
+			their.FindObjectByName("Guarded").Objects["Kept"].LockExclusive();
+			try
+			{
+				RunConsole(form =>
+				{
+					CxRepositoryObject project = FindObject(form, "Guarded", "Kept");
+					AnswerMessage("Open Read-Only");
+					CxDefaultAction.DoAction(project.FindAction("ProjectOpen"));
+					form.SelectObjectNode(project);
+					DataGridView cells = (DataGridView)form.Controls.Find("pnObjInsp", true)[0].Controls.Find("gdMain", true)[0].Controls[0];
+					DevExpress.XtraGrid.Views.Grid.GridView view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)cells.Parent).MainView;
+					int row = Enumerable.Range(0, view.RowCount).First(i => view.GetDataRow(i)["SYS_PropertyName"].ToString() == "Name");
+					cells.CurrentCell = cells.Rows[row].Cells.Cast<DataGridViewCell>().First(c => c.OwningColumn.DataPropertyName == "SYS_PropertyValue");
+					view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+					if (view.ActiveEditor != null)
+					{
+						view.ActiveEditor.EditValue = "Taken over";
+						view.CloseEditor();
+					}
+					form.SaveRepository();
+				});
+			}
+			finally
+			{
+				theirs.Dispose();
+			}
+			Assert.Equal(new[] { "Kept" }, SavedProjectNames("Guarded"));
+		}
 	}
 }
