@@ -449,5 +449,33 @@ namespace DalvoTra.Tests
 			}
 			Assert.Equal(new[] { "Kept" }, SavedProjectNames("Guarded"));
 		}
+
+		/// <summary>
+		/// The application's options object, added at each first load, is no change to save and is
+		/// never stored, after the Options dialog too; the application's children list shows what the
+		/// tree shows.
+		/// </summary>
+		[Fact]
+		public void SessionThatOpensOptionsAndSavesStoresNoOptionsObject()
+		{
+			RunConsole(form =>
+			{
+				CxRepositoryApplication app = form.Repository.Applications.Find("DataGenerator");
+				form.LoadApplication(app);
+				Assert.False(form.Repository.IsModified);
+				Answer<CxOptionsForm>(d => Click(d, "OK"));
+				CxOptionsForm.Execute();
+				form.SaveRepository();
+				form.SelectApplicationNode(app);
+				TreeNode node = ((TreeView)form.Controls.Find("tvMain", true)[0]).SelectedNode;
+				DevExpress.XtraGrid.Views.Grid.GridView children = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)form.Controls.Find("pnChildInsp", true)[0].Controls.Find("gdMain", true)[0]).MainView;
+				Assert.Equal(node.Nodes.Cast<TreeNode>().Select(n => n.Text), Enumerable.Range(0, children.RowCount).Select(i => children.GetDataRow(i)["Name"].ToString()));
+			});
+			using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection(CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "sa", m_Server.Database, NxSqlAuthMode.Sql, NxConnectStringOptions.NoProvider)))
+			{
+				c.Open();
+				Assert.Equal(0, Convert.ToInt32(new System.Data.SqlClient.SqlCommand("SELECT COUNT(*) FROM Objects WHERE Class_Cd = 'DGOptions'", c).ExecuteScalar()));
+			}
+		}
 	}
 }

@@ -84,34 +84,38 @@ namespace DalvoTra.Tests
 		[Fact]
 		public void ObjectEditedInTheInspectorAndSavedIsThereAfterAReload()
 		{
+			CxRepository repository;
+			OpenAlpha(out repository).Parent.AddChild("DGProject").Name = "Edited";
+			repository.Save();
+			repository.Dispose();
 			RunConsole(delegate(CxConsoleMainForm form)
 			{
 				TreeView tree = (TreeView)form.Controls.Find("tvMain", true)[0];
 				tree.Nodes[0].Expand();
 				TreeNode projects = FindNode(tree.Nodes[0].Nodes, "Projects");
 				projects.Expand();
-				TreeNode alpha = FindNode(projects.Nodes, "Alpha");
-				tree.SelectedNode = alpha;
+				TreeNode edited = FindNode(projects.Nodes, "Edited");
+				tree.SelectedNode = edited;
 				// A project is edited once opened, as by its popup menu's Open Project.
-				CxDefaultAction.DoAction(((CxRepositoryObject)CxTreeNodeTag.GetTag(alpha).Displayable).FindAction("ProjectOpen"));
+				CxDefaultAction.DoAction(((CxRepositoryObject)CxTreeNodeTag.GetTag(edited).Displayable).FindAction("ProjectOpen"));
 				Application.DoEvents();
-				// The preceding script's value cell of the object inspector, edited as a user does.
+				// The name's value cell of the object inspector (the registration check hides the
+				// project's other properties), edited as a user does.
 				GridControl grid = (GridControl)form.Controls.Find("pnObjInsp", true)[0].Controls.Find("gdMain", true)[0];
 				GridView view = (GridView)grid.MainView;
 				DataGridView cells = (DataGridView)grid.Controls[0];
 				int row = 0;
-				while (view.GetDataRow(row)["SYS_PropertyName"].ToString() != "PrecedingScript")
+				while (view.GetDataRow(row)["SYS_PropertyName"].ToString() != "Name")
 					row++;
 				foreach (DataGridViewColumn column in cells.Columns)
 					if (column.DataPropertyName == "SYS_PropertyValue")
 						cells.CurrentCell = cells.Rows[row].Cells[column.Index];
 				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
-				view.ActiveEditor.EditValue = "SELECT 1";
+				view.ActiveEditor.EditValue = "Renamed";
 				view.CloseEditor();
 				form.SaveRepository();
 			});
-			CxRepository repository;
-			Assert.Equal("SELECT 1", OpenAlpha(out repository)["PrecedingScript"]);
+			Assert.True(OpenAlpha(out repository).Parent.Objects.Contains("Renamed"));
 			repository.Dispose();
 		}
 

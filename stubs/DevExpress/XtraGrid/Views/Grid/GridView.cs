@@ -26,6 +26,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 	{
 		private DataGridView m_Grid;
 		private DataView m_BoundView;
+		/// <summary>
+		/// The bound view's own row filter, set by its owner, which the column filters narrow.
+		/// </summary>
+		private string m_SourceFilter = "";
+		/// <summary>
+		/// The row filter last written to the bound view.
+		/// </summary>
+		private string m_AppliedFilter;
 		private ViewOptionsFlags m_ViewOptions = ViewOptionsFlags.ShowColumnHeaders | ViewOptionsFlags.ShowHorzLines
 			| ViewOptionsFlags.ShowVertLines | ViewOptionsFlags.ShowIndicator;
 		private BehaviorOptionsFlags m_BehaviorOptions = BehaviorOptionsFlags.Default;
@@ -291,7 +299,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		/// <summary>
 		/// Sorts the rows by the grouped, then the sorted columns, and keeps only the rows that
-		/// pass the column filters. Needs a DataTable or DataView source.
+		/// pass the view's own filter and the column filters. Needs a DataTable or DataView source.
 		/// </summary>
 		internal void ApplySortAndFilter()
 		{
@@ -319,7 +327,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 			foreach ( GridColumn column in sorted )
 				sort.Add( "[" + column.FieldName.Replace( "]", "\\]" ) + "]" + (column.SortOrder == ColumnSortOrder.Descending ? " DESC" : "") );
 			m_BoundView.Sort = String.Join( ", ", sort.ToArray() );
-			m_BoundView.RowFilter = String.Join( " AND ", filters.ToArray() );
+			if ( m_BoundView.RowFilter != m_AppliedFilter )
+				m_SourceFilter = m_BoundView.RowFilter;
+			if ( m_SourceFilter != "" )
+				filters.Insert( 0, "(" + m_SourceFilter + ")" );
+			m_BoundView.RowFilter = m_AppliedFilter = String.Join( " AND ", filters.ToArray() );
 		}
 
 		internal void OnFilterChanged()
