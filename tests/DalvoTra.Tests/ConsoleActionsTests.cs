@@ -374,5 +374,124 @@ namespace DalvoTra.Tests
 			}
 			Assert.Contains("DGProjectsFolder", offered);
 		}
+
+		/// <summary>
+		/// A new project under a name already in use is refused with its message and the name
+		/// dialog is asked again: the refusal is the error the code reports, and the name given
+		/// then is saved. Each step answers the dialog that the step before it opens, from that
+		/// dialog's own message loop.
+		/// </summary>
+		[Fact]
+		public void NewProjectUnderANameInUseIsRefusedAndAskedAgain()
+		{
+			AddProject("Named", "Taken");
+			Exception refusal = ConsoleTests.RunConsole(m_Server, form =>
+			{
+				CxRepositoryObject folder = FindObject(form, "Named");
+				form.SelectObjectNode(folder);
+				Action<string, MethodInvoker> name = (text, next) => form.BeginInvoke((MethodInvoker)delegate
+				{
+					CxNewObjectDialog d = Application.OpenForms.OfType<CxNewObjectDialog>().Single();
+					d.Controls.Find("edName", true)[0].Text = text;
+					if (next != null) form.BeginInvoke(next);
+					Click(d, "OK");
+				});
+				name("Taken", delegate
+				{
+					Click(Application.OpenForms.OfType<CxErrorDialog>().Single(), "OK");
+					name("Other", null);
+				});
+				CxDefaultAction.DoAction(folder.FindAction("NewChild"));
+				form.SaveRepository();
+			});
+			Assert.Equal("Project with name \"Taken\" already exists in Projects \"Named\".", refusal.Message);
+			Assert.Equal(new[] { "Taken", "Other" }, SavedProjectNames("Named"));
+		}
+
+		/// <summary>
+		/// The selected object deleted, here the last node of the tree, the tree selects another
+		/// node and the inspectors show its object.
+		/// </summary>
+		[Fact]
+		public void AfterADeleteTheInspectorShowsAnotherObject()
+		{
+			AddProject("Pruned", "Dropped");
+			RunConsole(form =>
+			{
+				CxRepositoryObject dropped = FindObject(form, "Pruned", "Dropped");
+				form.SelectObjectNode(dropped);
+				AnswerMessage("OK");
+				CxDefaultAction.DoAction(dropped.FindAction("Delete"));
+				Assert.Same(FindObject(form, "Pruned"), form.GetActiveObjectInspector().Object);
+			});
+		}
+
+		/// <summary>
+		/// A project opened read-only while another workstation holds its lock: its name cell in
+		/// the object inspector opens no editor, and Save All writes nothing for it.
+		/// </summary>
+		[Fact]
+		public void EditOfAReadOnlyProjectIsRefusedAndNotSaved()
+		{
+			AddProject("Guarded", "Kept");
+			CxRepository theirs = m_Server.OpenRepository("OtherWorkstation");
+			CxRepositoryApplication their = theirs.Applications.Find("DataGenerator");
+			their.Load();
+			their.FindObjectByName("Guarded").Objects["Kept"].LockExclusive();
+			try
+			{
+				RunConsole(form =>
+				{
+					CxRepositoryObject project = FindObject(form, "Guarded", "Kept");
+					AnswerMessage("Open Read-Only");
+					CxDefaultAction.DoAction(project.FindAction("ProjectOpen"));
+					form.SelectObjectNode(project);
+					DataGridView cells = (DataGridView)form.Controls.Find("pnObjInsp", true)[0].Controls.Find("gdMain", true)[0].Controls[0];
+					DevExpress.XtraGrid.Views.Grid.GridView view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)cells.Parent).MainView;
+					int row = Enumerable.Range(0, view.RowCount).First(i => view.GetDataRow(i)["SYS_PropertyName"].ToString() == "Name");
+					cells.CurrentCell = cells.Rows[row].Cells.Cast<DataGridViewCell>().First(c => c.OwningColumn.DataPropertyName == "SYS_PropertyValue");
+					view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+					if (view.ActiveEditor != null)
+					{
+						view.ActiveEditor.EditValue = "Taken over";
+						view.CloseEditor();
+					}
+					form.SaveRepository();
+				});
+			}
+			finally
+			{
+				theirs.Dispose();
+			}
+			Assert.Equal(new[] { "Kept" }, SavedProjectNames("Guarded"));
+		}
+
+		/// <summary>
+		/// The application's options object, added at each first load, is no change to save and is
+		/// never stored, after the Options dialog too; the application's children list shows what the
+		/// tree shows.
+		/// </summary>
+		[Fact]
+		public void SessionThatOpensOptionsAndSavesStoresNoOptionsObject()
+		{
+			RunConsole(form =>
+			{
+				CxRepositoryApplication app = form.Repository.Applications.Find("DataGenerator");
+				form.LoadApplication(app);
+				Assert.False(form.Repository.IsModified);
+				Answer<CxOptionsForm>(d => Click(d, "OK"));
+				CxOptionsForm.Execute();
+				form.SaveRepository();
+				form.SelectApplicationNode(app);
+				TreeNode node = ((TreeView)form.Controls.Find("tvMain", true)[0]).SelectedNode;
+				DevExpress.XtraGrid.Views.Grid.GridView children = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)form.Controls.Find("pnChildInsp", true)[0].Controls.Find("gdMain", true)[0]).MainView;
+				Assert.Equal(node.Nodes.Cast<TreeNode>().Select(n => n.Text), Enumerable.Range(0, children.RowCount).Select(i => children.GetDataRow(i)["Name"].ToString()));
+			});
+			using (System.Data.SqlClient.SqlConnection c = new System.Data.SqlClient.SqlConnection(CxSqlUtils.GetConnectionString(m_Server.Server, "sa", "sa", m_Server.Database, NxSqlAuthMode.Sql, NxConnectStringOptions.NoProvider)))
+			{
+				c.Open();
+				Assert.Equal(0, Convert.ToInt32(new System.Data.SqlClient.SqlCommand("SELECT COUNT(*) FROM Objects WHERE Class_Cd = 'DGOptions'", c).ExecuteScalar()));
+			}
+		}
 	}
 }
