@@ -446,11 +446,7 @@ namespace DalvoTra.Tests
 					AnswerMessage("Open Read-Only");
 					CxDefaultAction.DoAction(project.FindAction("ProjectOpen"));
 					form.SelectObjectNode(project);
-					DataGridView cells = (DataGridView)form.Controls.Find("pnObjInsp", true)[0].Controls.Find("gdMain", true)[0].Controls[0];
-					DevExpress.XtraGrid.Views.Grid.GridView view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)cells.Parent).MainView;
-					int row = Enumerable.Range(0, view.RowCount).First(i => view.GetDataRow(i)["SYS_PropertyName"].ToString() == "Name");
-					cells.CurrentCell = cells.Rows[row].Cells.Cast<DataGridViewCell>().First(c => c.OwningColumn.DataPropertyName == "SYS_PropertyValue");
-					view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+					DevExpress.XtraGrid.Views.Grid.GridView view = ConsoleTests.ShowInspectorEditor(form, "Name");
 					if (view.ActiveEditor != null)
 					{
 						view.ActiveEditor.EditValue = "Taken over";

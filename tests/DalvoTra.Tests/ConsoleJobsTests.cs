@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using DalvoTra.Repository;
 using DalvoTra.Utils;
 using DalvoTra.WinGuiConsole;
-using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using Xunit;
 
@@ -101,16 +100,7 @@ namespace DalvoTra.Tests
 				Application.DoEvents();
 				// The name's value cell of the object inspector (the registration check hides the
 				// project's other properties), edited as a user does.
-				GridControl grid = (GridControl)form.Controls.Find("pnObjInsp", true)[0].Controls.Find("gdMain", true)[0];
-				GridView view = (GridView)grid.MainView;
-				DataGridView cells = (DataGridView)grid.Controls[0];
-				int row = 0;
-				while (view.GetDataRow(row)["SYS_PropertyName"].ToString() != "Name")
-					row++;
-				foreach (DataGridViewColumn column in cells.Columns)
-					if (column.DataPropertyName == "SYS_PropertyValue")
-						cells.CurrentCell = cells.Rows[row].Cells[column.Index];
-				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+				GridView view = ConsoleTests.ShowInspectorEditor(form, "Name");
 				view.ActiveEditor.EditValue = "Renamed";
 				view.CloseEditor();
 				form.SaveRepository();

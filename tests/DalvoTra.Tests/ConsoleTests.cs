@@ -125,6 +125,21 @@ namespace DalvoTra.Tests
 						field.SetValue(null, Delegate.Remove((Delegate)field.GetValue(null), handler));
 		}
 
+		/// <summary>
+		/// Opens the editor of the property's value cell in the object inspector, as F2 on the cell
+		/// does; the view's active editor stays null where the value can't be changed.
+		/// </summary>
+		internal static DevExpress.XtraGrid.Views.Grid.GridView ShowInspectorEditor(CxConsoleMainForm form, string propertyName)
+		{
+			DevExpress.XtraGrid.GridControl grid = (DevExpress.XtraGrid.GridControl)form.Controls.Find("pnObjInsp", true)[0].Controls.Find("gdMain", true)[0];
+			DevExpress.XtraGrid.Views.Grid.GridView view = (DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView;
+			DataGridView cells = (DataGridView)grid.Controls[0];
+			int row = Enumerable.Range(0, view.RowCount).First(i => view.GetDataRow(i)["SYS_PropertyName"].ToString() == propertyName);
+			cells.CurrentCell = cells.Rows[row].Cells.Cast<DataGridViewCell>().First(c => c.OwningColumn.DataPropertyName == "SYS_PropertyValue");
+			view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+			return view;
+		}
+
 		[Fact]
 		public void MainWindowListsTheRepositorysApplicationsInItsTree()
 		{
