@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -40,16 +41,17 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>
-		/// A projects folder with one project, saved by another repository connection.
+		/// A projects folder with its projects, saved by another repository connection.
 		/// </summary>
-		void AddProject(string folderName, string projectName)
+		void AddProject(string folderName, params string[] projectNames)
 		{
 			CxRepository repository = m_Server.OpenRepository();
 			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
 			app.Load();
 			CxRepositoryObject folder = app.AddChild("DGProjectsFolder");
 			folder.Name = folderName;
-			folder.AddChild("DGProject").Name = projectName;
+			foreach (string projectName in projectNames)
+				folder.AddChild("DGProject").Name = projectName;
 			repository.Save();
 			repository.Dispose();
 		}
@@ -129,7 +131,8 @@ namespace DalvoTra.Tests
 			m_Answers.Add(f =>
 			{
 				if (f.GetType().Name != "MessageBoxForm" && !(f is DalvoTra.WinUtils.CxMessageDialog)) return null;
-				if (texts != null) texts.Add(string.Join("\n", AllControls(f).Select(c => c.Text).Concat(new[] { f.Text })));
+				object message = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(f);
+				if (texts != null) texts.Add(string.Join("\n", AllControls(f).Select(c => c.Text).Concat(new[] { f.Text, (string)message })));
 				Click(f, button);
 				return true;
 			});
@@ -424,6 +427,30 @@ namespace DalvoTra.Tests
 				CxDefaultAction.DoAction(dropped.FindAction("Delete"));
 				Assert.Same(FindObject(form, "Pruned"), form.GetActiveObjectInspector().Object);
 			});
+		}
+
+		/// <summary>
+		/// A click on a row's indicator in the children list focuses that row, so Edit > Delete
+		/// asks about its object.
+		/// </summary>
+		[Fact]
+		public void DeleteAfterAClickOnAChildsRowIndicatorAsksAboutThatChild()
+		{
+			AddProject("Listed", "Alpha", "Beta");
+			List<string> texts = new List<string>();
+			RunConsole(form =>
+			{
+				form.SelectObjectNode(FindObject(form, "Listed"));
+				DataGridView cells = (DataGridView)form.Controls.Find("pnChildInsp", true)[0].Controls.Find("gdMain", true)[0].Controls[0];
+				Rectangle row = cells.GetRowDisplayRectangle(1, false);
+				CxImports.SendMessage(cells.Handle, 0x0201, 1, (uint)((row.Y + 5) << 16 | 5));
+				CxImports.SendMessage(cells.Handle, 0x0202, 0, (uint)((row.Y + 5) << 16 | 5));
+				Application.DoEvents();
+				AnswerMessage("Cancel", texts);
+				ToolStripMenuItem edit = AllControls(form).OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>().Single(i => i.Text.Replace("&", "") == "Edit");
+				edit.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text.Replace("&", "") == "Delete").PerformClick();
+			});
+			Assert.Contains("\"Beta\"", Assert.Single(texts));
 		}
 
 		/// <summary>

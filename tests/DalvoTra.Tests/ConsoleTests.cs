@@ -135,7 +135,9 @@ namespace DalvoTra.Tests
 			DevExpress.XtraGrid.Views.Grid.GridView view = (DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView;
 			DataGridView cells = (DataGridView)grid.Controls[0];
 			int row = Enumerable.Range(0, view.RowCount).First(i => view.GetDataRow(i)["SYS_PropertyName"].ToString() == propertyName);
-			cells.CurrentCell = cells.Rows[row].Cells.Cast<DataGridViewCell>().First(c => c.OwningColumn.DataPropertyName == "SYS_PropertyValue");
+			// The inspector's rows follow their group rows.
+			view.FocusedRowHandle = row;
+			cells.CurrentCell = cells.CurrentRow.Cells.Cast<DataGridViewCell>().First(c => c.OwningColumn.DataPropertyName == "SYS_PropertyValue");
 			view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
 			return view;
 		}

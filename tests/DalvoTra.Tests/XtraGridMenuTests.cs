@@ -19,6 +19,9 @@ namespace DalvoTra.Tests
 	{
 		private const int WM_RBUTTONDOWN = 0x0204;
 		private const int MK_RBUTTON = 0x0002;
+		private const int WM_LBUTTONDOWN = 0x0201;
+		private const int WM_LBUTTONUP = 0x0202;
+		private const int MK_LBUTTON = 0x0001;
 
 		/// <summary>
 		/// The control suite's grid of a count and a name, with a third row, given the menus.
@@ -75,6 +78,9 @@ namespace DalvoTra.Tests
 				Assert.Equal(ColumnSortOrder.Ascending, name.SortOrder);
 				Assert.Equal("3", view.GetRowCellDisplayText(0, count));
 				Assert.Equal("2", view.GetRowCellDisplayText(2, count));
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				Assert.Equal(SortOrder.Ascending, cells.Columns[1].HeaderCell.SortGlyphDirection);
+				Assert.Equal(SortOrder.None, cells.Columns[0].HeaderCell.SortGlyphDirection);
 			}
 		}
 
@@ -95,6 +101,9 @@ namespace DalvoTra.Tests
 			}
 		}
 
+		/// <summary>
+		/// UnGroup puts the column first among the cells, as the menu asks.
+		/// </summary>
 		[Fact]
 		public void ColumnsGroupedAndThenUngroupedInTheGroupPanelAreBackAmongTheCells()
 		{
@@ -107,13 +116,63 @@ namespace DalvoTra.Tests
 				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == name, "xCMenu"), "Group By This Field").PerformClick();
 				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == count, "xCMenu"), "Group By This Field").PerformClick();
 				Assert.Equal(0, view.VisibleColumnCount);
-				// Count's caption in the group panel, then the panel itself.
-				Item(RightClick(menus, view, hit => hit.InGroupColumn && hit.Column == count, "xCMenu"), "UnGroup").PerformClick();
+				// Name's caption in the group panel, then the panel itself.
+				Item(RightClick(menus, view, hit => hit.InGroupColumn && hit.Column == name, "xCMenu"), "UnGroup").PerformClick();
 				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Clear Grouping").PerformClick();
 
 				Assert.Equal(0, view.GroupedColumnCount);
-				Assert.Equal(0, count.VisibleIndex);
-				Assert.Equal(1, name.VisibleIndex);
+				Assert.Equal(0, name.VisibleIndex);
+				Assert.Equal(1, count.VisibleIndex);
+			}
+		}
+
+		/// <summary>
+		/// Grouped by a column of a repeated value, each value's rows follow a group row of their
+		/// own; the data rows keep their handles.
+		/// </summary>
+		[Fact]
+		public void GroupRowsHeadEachValueAndCollapseAndExpandFromTheGroupPanelMenu()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+				((DataTable)view.GridControl.DataSource).Rows.Add(4, "one");
+				Func<int[]> shown = () => Enumerable.Range(0, view.RowCount).Select(view.GetVisibleRowHandle).ToArray();
+
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == view.Columns[1], "xCMenu"), "Group By This Field").PerformClick();
+				Assert.Equal(new[] { -1, 0, -2, 1, 2, -3, 3 }, shown());
+				Assert.Equal(new[] { "a", "one", "one", "two" }, Enumerable.Range(0, 4).Select(i => view.GetDataRow(i)["Name"]));
+				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Full Collapse").PerformClick();
+				Assert.Equal(new[] { -1, -2, -3 }, shown());
+				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Full Expand").PerformClick();
+				Assert.Equal(new[] { -1, 0, -2, 1, 2, -3, 3 }, shown());
+			}
+		}
+
+		/// <summary>
+		/// A column header dragged onto the column customization window is hidden and listed there.
+		/// </summary>
+		[Fact]
+		public void ColumnDraggedOntoTheCustomizationWindowIsHidden()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+				GridColumn count = view.Columns[0];
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == count, "xCMenu"), "Runtime Column Customization").PerformClick();
+				Form window = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Customization");
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				Rectangle header = cells.GetCellDisplayRectangle(0, -1, false);
+				Point drop = cells.PointToClient(new Point(window.Left + 20, window.Top + 40));
+
+				CxImports.SendMessage(cells.Handle, WM_LBUTTONDOWN, MK_LBUTTON, (uint)((header.Y + 5) << 16 | (header.X + 5)));
+				CxImports.SendMessage(cells.Handle, WM_LBUTTONUP, 0, (uint)((drop.Y & 0xFFFF) << 16 | (drop.X & 0xFFFF)));
+
+				Assert.Equal(-1, count.VisibleIndex);
+				Assert.Equal(new object[] { count }, ((ListBox)window.Controls[0]).Items.Cast<object>());
+				window.Close();
 			}
 		}
 	}

@@ -37,6 +37,7 @@ namespace DevExpress.XtraGrid
 		{
 			m_Grid.Dock = DockStyle.Fill;
 			m_Grid.AutoGenerateColumns = false;
+			m_Grid.VirtualMode = true;
 			m_Grid.ReadOnly = true;
 			m_Grid.AllowUserToAddRows = false;
 			m_Grid.AllowUserToDeleteRows = false;

@@ -10,13 +10,20 @@ namespace DevExpress.XtraGrid
 	public class GridSummaryItem : SummaryItem
 	{
 		private SummaryItemType m_SummaryType;
+		private string m_FieldName;
 		private GridColumn m_ShowInColumn;
 
-		internal GridSummaryItem( SummaryItemType summaryType, GridColumn showInColumn )
+		internal GridSummaryItem( SummaryItemType summaryType, string fieldName, GridColumn showInColumn )
 		{
 			m_SummaryType = summaryType;
+			m_FieldName = fieldName;
 			m_ShowInColumn = showInColumn;
 		}
+
+		/// <summary>
+		/// The field summed up.
+		/// </summary>
+		internal string FieldName { get { return m_FieldName; } }
 
 		public SummaryItemType SummaryType { get { return m_SummaryType; } set { m_SummaryType = value; } }
 		public GridColumn ShowInColumn { get { return m_ShowInColumn; } }

@@ -16,7 +16,7 @@ namespace DevExpress.XtraGrid
 
 		public GridSummaryItem Add( SummaryItemType summaryType, string fieldName, GridColumn showInColumn )
 		{
-			GridSummaryItem item = new GridSummaryItem( summaryType, showInColumn );
+			GridSummaryItem item = new GridSummaryItem( summaryType, fieldName, showInColumn );
 			List.Add( item );
 			return item;
 		}

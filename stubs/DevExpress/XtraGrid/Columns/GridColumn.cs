@@ -66,7 +66,7 @@ namespace DevExpress.XtraGrid.Columns
 		}
 
 		/// <summary>
-		/// The field shown; a column already shown with the data is bound to its new field.
+		/// The field shown; a column already shown with the data shows its new field.
 		/// </summary>
 		public string FieldName
 		{
@@ -74,8 +74,8 @@ namespace DevExpress.XtraGrid.Columns
 			set
 			{
 				m_Column.DataPropertyName = value;
-				if ( m_View is GridView && m_Column.DataGridView != null && m_Column.DataGridView.DataSource != null )
-					((GridView)m_View).Rebind();
+				if ( m_View != null && m_Column.DataGridView != null )
+					m_View.Bind();
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace DevExpress.XtraGrid.Columns
 		/// </summary>
 		public GridSummaryItem SummaryItem
 		{
-			get { return m_SummaryItem ?? (m_SummaryItem = new GridSummaryItem( SummaryItemType.None, this )); }
+			get { return m_SummaryItem ?? (m_SummaryItem = new GridSummaryItem( SummaryItemType.None, FieldName, this )); }
 		}
 	}
 }

@@ -18,16 +18,38 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 namespace DevExpress.XtraGrid.Views.Grid
 {
 	/// <summary>
-	/// Shows the rows of its grid control in columns, one DataGridView row a row: a row handle is
-	/// the row's position on screen. A cell is edited by the editor its repository item creates,
-	/// laid over the cell, and the value is written back to the data source.
+	/// Shows the rows of its grid control in columns, in the rows of a DataGridView that asks the
+	/// view for each value: a data row's handle is its position in the source, and where columns
+	/// are grouped, a group row (of a negative handle) heads the rows of each group. A cell is
+	/// edited by the editor its repository item creates, laid over the cell, and the value is
+	/// written back to the data source.
 	/// </summary>
 	public class GridView : ColumnView, ISupportInitialize
 	{
 		private DataGridView m_Grid;
 		private Panel m_GroupPanel;
 		private ListBox m_CustomizationList;
+		private IList m_List;
+		private PropertyDescriptorCollection m_Fields;
 		private DataView m_BoundView;
+		/// <summary>
+		/// The handle of each row of the DataGridView, in its order.
+		/// </summary>
+		private List<int> m_Rows = new List<int>();
+		/// <summary>
+		/// The group rows; the handle of the first is -1, of the second -2 ...
+		/// </summary>
+		private List<GroupRow> m_Groups = new List<GroupRow>();
+		/// <summary>
+		/// The keys of the collapsed groups.
+		/// </summary>
+		private List<string> m_Collapsed = new List<string>();
+		/// <summary>
+		/// The handles and group rows last laid out, one line a row.
+		/// </summary>
+		private string m_Layout = "";
+		private bool m_Filling;
+		private GridColumn m_DraggedColumn;
 		/// <summary>
 		/// The bound view's own row filter, set by its owner, which the column filters narrow.
 		/// </summary>
@@ -98,7 +120,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public string VertScrollTipFieldName { get { return m_VertScrollTipFieldName; } set { m_VertScrollTipFieldName = value; } }
 
 		/// <summary>
-		/// Summaries of the groups; rows are not drawn in groups, so they are only kept.
+		/// Summaries of the groups' rows, which GroupFormat can show in the group rows.
 		/// </summary>
 		public GridSummaryItems GroupSummary
 		{
@@ -131,8 +153,13 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_Grid.Columns.Clear();
 			foreach ( GridColumn column in Columns )
 				m_Grid.Columns.Add( column.Column );
+			m_Grid.CellValueNeeded += delegate( object sender, DataGridViewCellValueEventArgs e )
+			{
+				e.Value = GetRowCellValue( RowHandle(e.RowIndex), m_Grid.Columns[e.ColumnIndex].Tag as GridColumn );
+			};
 			m_Grid.CellFormatting += OnCellFormatting;
 			m_Grid.CellPainting += OnCellPainting;
+			m_Grid.RowPostPaint += OnRowPostPaint;
 			m_Grid.CurrentCellChanged += OnCurrentCellChanged;
 			m_Grid.SelectionChanged += delegate { if ( SelectionChanged != null ) SelectionChanged( this, new SelectionChangedEventArgs() ); };
 			m_Grid.CellMouseDown += delegate( object sender, DataGridViewCellMouseEventArgs e )
@@ -140,11 +167,33 @@ namespace DevExpress.XtraGrid.Views.Grid
 				DataGridViewCell current = m_Grid.CurrentCell;
 				m_ClickOnCurrent = current != null && current.RowIndex == e.RowIndex && current.ColumnIndex == e.ColumnIndex;
 			};
+			// A press on a column header may drag it onto the customization window; one on a row's
+			// indicator focuses the row.
+			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
+			{
+				DataGridView.HitTestInfo hit = m_Grid.HitTest( e.X, e.Y );
+				m_DraggedColumn = e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.ColumnHeader ? m_Grid.Columns[hit.ColumnIndex].Tag as GridColumn : null;
+				if ( e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.RowHeader )
+					FocusedRowHandle = RowHandle( hit.RowIndex );
+			};
 			m_Grid.CellMouseClick += delegate( object sender, DataGridViewCellMouseEventArgs e )
 			{
-				if ( e.Button == MouseButtons.Left && e.RowIndex >= 0 && (m_ClickOnCurrent || IsBehaviorOption(BehaviorOptionsFlags.ImmediateEditor)) )
+				// A click on a group row's button expands or collapses the group.
+				if ( e.Button == MouseButtons.Left && e.RowIndex >= 0 && e.ColumnIndex >= 0 && RowHandle(e.RowIndex) < 0 )
+				{
+					Rectangle cell = m_Grid.GetCellDisplayRectangle( e.ColumnIndex, e.RowIndex, false );
+					if ( GetGroupButton(e.RowIndex).Contains(cell.X + e.X, cell.Y + e.Y) )
+					{
+						string key = m_Groups[-RowHandle(e.RowIndex) - 1].Key;
+						if ( ! m_Collapsed.Remove(key) )
+							m_Collapsed.Add( key );
+						ShowExpandedRows( FocusedRowHandle );
+					}
+				}
+				else if ( e.Button == MouseButtons.Left && e.RowIndex >= 0 && (m_ClickOnCurrent || IsBehaviorOption(BehaviorOptionsFlags.ImmediateEditor)) )
 					ShowCellEditor();
 			};
+			m_Grid.MouseUp += OnGridMouseUp;
 			m_Grid.KeyDown += delegate( object sender, KeyEventArgs e )
 			{
 				if ( ! e.Handled && (e.KeyData == Keys.F2 || e.KeyData == Keys.Enter) )
@@ -155,14 +204,33 @@ namespace DevExpress.XtraGrid.Views.Grid
 			};
 			m_Grid.KeyPress += OnGridKeyPress;
 			m_Grid.Scroll += delegate { CloseEditor(); };
-			m_Grid.Sorted += OnSorted;
-			// A left click on a header sorts by its column; the other buttons are left to the menus.
+			// A left click on a header sorts by its column alone, the other way when it was sorted
+			// ascending; the other buttons are left to the menus.
 			m_Grid.ColumnHeaderMouseClick += delegate( object sender, DataGridViewCellMouseEventArgs e )
 			{
-				DataGridViewColumn column = m_Grid.Columns[e.ColumnIndex];
-				if ( e.Button == MouseButtons.Left && column.SortMode != DataGridViewColumnSortMode.NotSortable )
-					m_Grid.Sort( column, column == m_Grid.SortedColumn && m_Grid.SortOrder == SortOrder.Ascending
-						? System.ComponentModel.ListSortDirection.Descending : System.ComponentModel.ListSortDirection.Ascending );
+				GridColumn clicked = m_Grid.Columns[e.ColumnIndex].Tag as GridColumn;
+				if ( e.Button != MouseButtons.Left || clicked == null || ! clicked.IsOption(ColumnOptions.CanSorted) )
+					return;
+				ColumnSortOrder order = clicked.SortOrder == ColumnSortOrder.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
+				foreach ( GridColumn column in Columns )
+				{
+					column.SortIndex = column == clicked ? 0 : -1;
+					column.SortOrder = column == clicked ? order : ColumnSortOrder.None;
+				}
+				if ( EndSorting != null )
+					EndSorting( this, EventArgs.Empty );
+			};
+			// Mono's DataGridView focuses its first row once its window is made, a group row where
+			// columns are grouped; unless the focus moved since, the view's focused row, or its
+			// first data row, is given back.
+			m_Grid.HandleCreated += delegate
+			{
+				int focused = m_FocusedRow;
+				m_Grid.BeginInvoke( new MethodInvoker(delegate
+				{
+					if ( ! m_Grid.IsDisposed && FocusedRowHandle == RowHandle(0) )
+						ShowExpandedRows( focused );
+				}) );
 			};
 			gridControl.Leave += delegate { if ( LostFocus != null ) LostFocus( this, EventArgs.Empty ); };
 			LayoutColumns( null );
@@ -195,24 +263,30 @@ namespace DevExpress.XtraGrid.Views.Grid
 			if ( m_Grid == null )
 				return;
 			CancelEditor();
-			int focused = FocusedRowHandle;
 			object source = GridControl.DataSource;
-			object list = source is DataTable ? new DataView( (DataTable)source ) : source;
-			m_BoundView = list as DataView;
-			if ( Columns.Count == 0 && list != null )
-				PopulateColumns( list );
+			if ( m_List is IBindingList )
+				((IBindingList)m_List).ListChanged -= OnListChanged;
+			m_List = source is DataTable ? new DataView( (DataTable)source ) : source as IList;
+			m_BoundView = m_List as DataView;
+			m_Fields = m_List != null ? ListBindingHelper.GetListItemProperties( m_List ) : null;
+			if ( Columns.Count == 0 && m_List != null )
+				PopulateColumns( m_List );
+			foreach ( GridColumn column in Columns )
+				column.Column.ValueType = GetField( column.FieldName ) != null ? GetField( column.FieldName ).PropertyType : null;
+			if ( m_List is IBindingList )
+				((IBindingList)m_List).ListChanged += OnListChanged;
 			ApplySortAndFilter();
-			m_Grid.DataSource = list;
-			FocusedRowHandle = focused;
+			FillRows( FocusedRowHandle );
 		}
 
-		/// <summary>
-		/// Binds the rows anew, after a column's field changed.
-		/// </summary>
-		internal void Rebind()
+		private PropertyDescriptor GetField( string fieldName )
 		{
-			m_Grid.DataSource = null;
-			Bind();
+			return m_Fields != null ? m_Fields.Find( fieldName, false ) : null;
+		}
+
+		private void OnListChanged( object sender, ListChangedEventArgs e )
+		{
+			FillRows( FocusedRowHandle );
 		}
 
 		/// <summary>
@@ -289,20 +363,36 @@ namespace DevExpress.XtraGrid.Views.Grid
 				shown[i].StoredVisibleIndex = i;
 			if ( m_Grid == null )
 				return;
-			int displayIndex = 0;
+			List<DataGridViewColumn> order = new List<DataGridViewColumn>();
 			foreach ( GridColumn column in shown )
 			{
 				// A grouped column shows in its group rows, not among the cells.
 				column.Column.Visible = column.GroupIndex < 0;
-				column.Column.DisplayIndex = displayIndex++;
+				order.Add( column.Column );
 			}
 			foreach ( GridColumn column in Columns )
 				if ( column.StoredVisibleIndex < 0 )
 				{
 					column.Column.Visible = false;
-					column.Column.DisplayIndex = displayIndex++;
+					order.Add( column.Column );
 				}
+			// The DataGridView of Mono puts a column given another DisplayIndex one place off, so
+			// where the order differs, the columns are given theirs apart and added again.
+			bool same = true;
+			for ( int i = 0; i < order.Count; i++ )
+				same &= order[i].DisplayIndex == i;
+			int focused = FocusedRowHandle;
+			if ( ! same )
+			{
+				m_Filling = true;
+				m_Grid.Columns.Clear();
+				for ( int i = 0; i < order.Count; i++ )
+					order[i].DisplayIndex = i;
+				m_Grid.Columns.AddRange( order.ToArray() );
+				m_Filling = false;
+			}
 			m_GroupPanel.Invalidate();
+			FillRows( focused );
 		}
 
 		/// <summary>
@@ -371,6 +461,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 			if ( m_SourceFilter != "" )
 				filters.Insert( 0, "(" + m_SourceFilter + ")" );
 			m_BoundView.RowFilter = m_AppliedFilter = String.Join( " AND ", filters.ToArray() );
+			foreach ( GridColumn column in Columns )
+				if ( column.Column.SortMode != DataGridViewColumnSortMode.NotSortable )
+					column.Column.HeaderCell.SortGlyphDirection = column.SortOrder == ColumnSortOrder.Ascending ? SortOrder.Ascending
+						: column.SortOrder == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
+			m_Grid.Invalidate();
 		}
 
 		internal void OnFilterChanged()
@@ -381,45 +476,189 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 
 		/// <summary>
-		/// A sort by a column header click is kept as the columns' sort order.
+		/// A row heading the rows of a group: its grouped column and that column's level, and the
+		/// key of the values its rows share.
 		/// </summary>
-		private void OnSorted( object sender, EventArgs e )
+		private class GroupRow
 		{
-			foreach ( GridColumn column in Columns )
-			{
-				bool byColumn = column.Column == m_Grid.SortedColumn;
-				column.SortIndex = byColumn ? 0 : -1;
-				column.SortOrder = ! byColumn ? ColumnSortOrder.None
-					: m_Grid.SortOrder == SortOrder.Descending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
-			}
-			if ( EndSorting != null )
-				EndSorting( this, EventArgs.Empty );
+			public GridColumn Column;
+			public int Level;
+			public string Key;
 		}
 
+		/// <summary>
+		/// Lays the rows out anew from the source: its rows in its order, and where columns are
+		/// grouped, a group row before the rows of each group, one a level. Only drawn anew when the
+		/// layout is the same; the focus goes back to the handle given (the last data row for one
+		/// past them), or else the first data row.
+		/// </summary>
+		private void FillRows( int focused )
+		{
+			if ( m_Grid == null )
+				return;
+			List<GridColumn> grouped = new List<GridColumn>();
+			foreach ( GridColumn column in Columns )
+				if ( column.GroupIndex >= 0 )
+					grouped.Add( column );
+			grouped.Sort( delegate( GridColumn a, GridColumn b ) { return a.GroupIndex.CompareTo( b.GroupIndex ); } );
+			List<int> rows = new List<int>();
+			List<GroupRow> groups = new List<GroupRow>();
+			string[] keys = new string[grouped.Count];
+			int count = m_List != null ? m_List.Count : 0;
+			for ( int handle = 0; handle < count; handle++ )
+			{
+				string key = "";
+				for ( int level = 0; level < grouped.Count; level++ )
+				{
+					key += grouped[level].FieldName + "=" + GetRowCellValue( handle, grouped[level] ) + "\n";
+					if ( key == keys[level] )
+						continue;
+					keys[level] = key;
+					GroupRow group = new GroupRow();
+					group.Column = grouped[level];
+					group.Level = level;
+					group.Key = key;
+					groups.Add( group );
+					rows.Add( -groups.Count );
+				}
+				rows.Add( handle );
+			}
+			string layout = "";
+			foreach ( int row in rows )
+				layout += row < 0 ? groups[-row - 1].Key + "\n" : row + "\n";
+			m_Groups = groups;
+			if ( layout == m_Layout && rows.Count == m_Grid.Rows.Count )
+			{
+				m_Grid.Invalidate();
+				return;
+			}
+			m_Filling = true;
+			m_Rows = rows;
+			m_Layout = layout;
+			m_Grid.RowCount = 0;
+			if ( m_Grid.Columns.Count > 0 )
+				m_Grid.RowCount = rows.Count;
+			ShowExpandedRows( focused >= count ? count - 1 : focused );
+			m_Filling = false;
+			RaiseFocusedRowChanged();
+		}
+
+		/// <summary>
+		/// The caption of a group row: its column's caption and value, or GroupFormat of them
+		/// ({0}, {1}) and of the group summaries over the group's rows ({2}).
+		/// </summary>
+		private string GetGroupText( int index )
+		{
+			GroupRow group = m_Groups[-m_Rows[index] - 1];
+			List<int> handles = new List<int>();
+			for ( int i = index + 1; i < m_Rows.Count && (m_Rows[i] >= 0 || m_Groups[-m_Rows[i] - 1].Level > group.Level); i++ )
+				if ( m_Rows[i] >= 0 )
+					handles.Add( m_Rows[i] );
+			List<string> summaries = new List<string>();
+			foreach ( GridSummaryItem item in m_GroupSummary )
+			{
+				object result = null;
+				decimal sum = 0;
+				foreach ( int handle in handles )
+				{
+					PropertyDescriptor field = GetField( item.FieldName );
+					object value = field != null ? field.GetValue( m_List[handle] ) : null;
+					if ( value == null || value is DBNull )
+						continue;
+					if ( result == null || (item.SummaryType == SummaryItemType.Max && Comparer.Default.Compare(value, result) > 0)
+						|| (item.SummaryType == SummaryItemType.Min && Comparer.Default.Compare(value, result) < 0) )
+						result = value;
+					if ( item.SummaryType == SummaryItemType.Sum || item.SummaryType == SummaryItemType.Average )
+						sum += Convert.ToDecimal( value );
+				}
+				result = item.SummaryType == SummaryItemType.Count ? handles.Count : item.SummaryType == SummaryItemType.Sum ? sum
+					: item.SummaryType == SummaryItemType.Average ? sum / handles.Count : result;
+				summaries.Add( String.Format( item.DisplayFormat != "" ? item.DisplayFormat : item.SummaryType + "={0}", result ) );
+			}
+			return String.Format( m_GroupFormat != "" ? m_GroupFormat : "{0}: {1}", group.Column.Caption,
+				GetRowCellDisplayText( handles[0], group.Column ), String.Join( ", ", summaries.ToArray() ) );
+		}
+
+		/// <summary>
+		/// Shows the group rows whose groups above are expanded and the data rows of expanded
+		/// groups, and focuses the row of the handle given, or the shown row above it.
+		/// </summary>
+		private void ShowExpandedRows( int focused )
+		{
+			if ( m_Grid.Rows.Count != m_Rows.Count )
+				return;
+			int depth = 0;
+			foreach ( GroupRow group in m_Groups )
+				depth = Math.Max( depth, group.Level + 1 );
+			bool[] expanded = new bool[depth + 1];
+			bool[] shown = new bool[m_Rows.Count];
+			expanded[0] = true;
+			for ( int i = 0; i < m_Rows.Count; i++ )
+			{
+				GroupRow group = m_Rows[i] < 0 ? m_Groups[-m_Rows[i] - 1] : null;
+				shown[i] = expanded[group != null ? group.Level : depth];
+				if ( group != null )
+					expanded[group.Level + 1] = shown[i] && ! m_Collapsed.Contains( group.Key );
+			}
+			int index = m_Rows.IndexOf( focused ) >= 0 ? m_Rows.IndexOf( focused ) : Math.Max( 0, m_Rows.IndexOf(0) );
+			while ( index > 0 && ! shown[index] )
+				index--;
+			DataGridViewColumn column = m_Grid.CurrentCell != null && m_Grid.Columns[m_Grid.CurrentCell.ColumnIndex].Visible
+				? m_Grid.Columns[m_Grid.CurrentCell.ColumnIndex] : m_Grid.Columns.GetFirstColumn( DataGridViewElementStates.Visible );
+			if ( column != null && m_Rows.Count > 0 )
+				m_Grid.CurrentCell = m_Grid.Rows[index].Cells[column.Index];
+			for ( int i = 0; i < m_Rows.Count; i++ )
+				if ( m_Grid.Rows[i].Visible != shown[i] )
+					m_Grid.Rows[i].Visible = shown[i];
+		}
+
+		/// <summary>
+		/// The number of rows shown, group rows included.
+		/// </summary>
 		public int RowCount
 		{
-			get { return m_Grid != null ? m_Grid.Rows.Count : 0; }
+			get { return m_Grid != null ? m_Grid.Rows.GetRowCount( DataGridViewElementStates.Visible ) : 0; }
 		}
 
-		private bool IsValidRow( int rowHandle )
+		private bool IsDataRow( int rowHandle )
 		{
-			return rowHandle >= 0 && rowHandle < RowCount;
+			return rowHandle >= 0 && m_List != null && rowHandle < m_List.Count;
 		}
 
+		/// <summary>
+		/// The handle of a row of the DataGridView.
+		/// </summary>
+		private int RowHandle( int index )
+		{
+			return index >= 0 && index < m_Rows.Count ? m_Rows[index] : GridControl.InvalidRowHandle;
+		}
+
+		private object GetItem( int rowHandle )
+		{
+			return IsDataRow( rowHandle ) ? m_List[rowHandle] : null;
+		}
+
+		/// <summary>
+		/// The handle of the row shown at a position, or GridControl.InvalidRowHandle.
+		/// </summary>
 		public int GetVisibleRowHandle( int visibleIndex )
 		{
-			return visibleIndex;
+			for ( int i = 0; m_Grid != null && i < m_Grid.Rows.Count; i++ )
+				if ( m_Grid.Rows[i].Visible && visibleIndex-- == 0 )
+					return RowHandle( i );
+			return GridControl.InvalidRowHandle;
 		}
 
 		public override DataRow GetDataRow( int rowHandle )
 		{
-			DataRowView view = IsValidRow( rowHandle ) ? m_Grid.Rows[rowHandle].DataBoundItem as DataRowView : null;
+			DataRowView view = GetItem( rowHandle ) as DataRowView;
 			return view != null ? view.Row : null;
 		}
 
 		private object GetRowCellValue( int rowHandle, GridColumn column )
 		{
-			return IsValidRow( rowHandle ) && column.Column.Index >= 0 ? m_Grid.Rows[rowHandle].Cells[column.Column.Index].Value : null;
+			PropertyDescriptor field = column != null ? GetField( column.FieldName ) : null;
+			return field != null && IsDataRow( rowHandle ) ? field.GetValue( m_List[rowHandle] ) : null;
 		}
 
 		public string GetRowCellDisplayText( int rowHandle, GridColumn column )
@@ -432,15 +671,21 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// </summary>
 		public int FocusedRowHandle
 		{
-			get { return m_Grid != null && m_Grid.CurrentCell != null ? m_Grid.CurrentCell.RowIndex : GridControl.InvalidRowHandle; }
+			get { return m_Grid != null && m_Grid.CurrentCell != null ? RowHandle( m_Grid.CurrentCell.RowIndex ) : GridControl.InvalidRowHandle; }
 			set
 			{
-				if ( ! IsValidRow(value) )
+				int index = m_Rows.IndexOf( value );
+				if ( m_Grid == null || index < 0 || index >= m_Grid.Rows.Count )
 					return;
-				DataGridViewColumn column = m_Grid.CurrentCell != null ? m_Grid.Columns[m_Grid.CurrentCell.ColumnIndex]
-					: m_Grid.Columns.GetFirstColumn( DataGridViewElementStates.Visible );
-				if ( column != null )
-					m_Grid.CurrentCell = m_Grid.Rows[value].Cells[column.Index];
+				// The groups above a row in a collapsed group are expanded.
+				int level = m_Grid.Rows[index].Visible ? 0 : value < 0 ? m_Groups[-value - 1].Level : int.MaxValue;
+				for ( int i = index - 1; i >= 0 && level > 0; i-- )
+					if ( m_Rows[i] < 0 && m_Groups[-m_Rows[i] - 1].Level < level )
+					{
+						level = m_Groups[-m_Rows[i] - 1].Level;
+						m_Collapsed.Remove( m_Groups[-m_Rows[i] - 1].Key );
+					}
+				ShowExpandedRows( value );
 			}
 		}
 
@@ -462,14 +707,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 			List<int> rows = new List<int>();
 			if ( m_Grid != null )
 				foreach ( DataGridViewRow row in m_Grid.SelectedRows )
-					rows.Add( row.Index );
+					rows.Add( RowHandle(row.Index) );
 			rows.Sort();
 			return rows.ToArray();
 		}
 
 		public bool IsRowSelected( int rowHandle )
 		{
-			return IsValidRow( rowHandle ) && m_Grid.Rows[rowHandle].Selected;
+			int index = m_Rows.IndexOf( rowHandle );
+			return index >= 0 && index < m_Grid.Rows.Count && m_Grid.Rows[index].Selected;
 		}
 
 		private List<GridColumn> VisibleColumns
@@ -523,9 +769,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		public void DeleteRow( int rowHandle )
 		{
-			if ( ! IsValidRow(rowHandle) )
+			if ( ! IsDataRow(rowHandle) )
 				return;
-			object item = m_Grid.Rows[rowHandle].DataBoundItem;
+			object item = m_List[rowHandle];
 			if ( m_UpdateCount > 0 )
 				m_PendingDeletes.Add( item );
 			else
@@ -536,8 +782,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		{
 			if ( item is DataRowView )
 				((DataRowView)item).Delete();
-			else if ( m_Grid.DataSource is IList )
-				((IList)m_Grid.DataSource).Remove( item );
+			else if ( m_List != null )
+				m_List.Remove( item );
+			FillRows( FocusedRowHandle );
 		}
 
 		/// <summary>
@@ -576,7 +823,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		{
 			int row = FocusedRowHandle;
 			GridColumn column = FocusedColumn;
-			if ( m_Grid == null || m_ActiveEditor != null || ! IsValidRow(row) || column == null || column.IsOption(ColumnOptions.NonEditable) )
+			if ( m_Grid == null || m_ActiveEditor != null || ! IsDataRow(row) || column == null || column.IsOption(ColumnOptions.NonEditable) )
 				return;
 			CancelEventArgs showing = new CancelEventArgs();
 			if ( ShowingEditor != null )
@@ -597,7 +844,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 				return;
 			editor.InGrid = true;
 			editor.EditValue = value;
-			editor.Bounds = m_Grid.GetCellDisplayRectangle( column.Column.Index, row, false );
+			editor.Bounds = m_Grid.GetCellDisplayRectangle( column.Column.Index, m_Rows.IndexOf(row), false );
 			editor.EditValueChanged += delegate
 			{
 				if ( CellValueChanging != null && editor == m_ActiveEditor )
@@ -715,7 +962,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// </summary>
 		private void SetCellValue( int row, GridColumn column, object value, bool changing )
 		{
-			object item = m_Grid.Rows[row].DataBoundItem;
+			object item = GetItem( row );
 			PropertyDescriptor field = item != null ? TypeDescriptor.GetProperties( item )[column.FieldName] : null;
 			if ( field != null )
 			{
@@ -729,13 +976,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 				CellValueChanging( this, new CellValueChangedEventArgs(row, value) );
 			if ( field != null )
 				field.SetValue( item, value );
-			else
-				m_Grid.Rows[row].Cells[column.Column.Index].Value = value;
 			if ( CellValueChanged != null )
 				CellValueChanged( this, new CellValueChangedEventArgs(row, value) );
 			if ( item is IEditableObject )
 				((IEditableObject)item).EndEdit();
-			m_Grid.InvalidateRow( Math.Min(row, RowCount - 1) );
+			m_Grid.Invalidate();
 		}
 
 		/// <summary>
@@ -782,22 +1027,27 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		public override void UpdateCurrentRow()
 		{
-			int row = FocusedRowHandle;
-			if ( IsValidRow(row) && m_Grid.Rows[row].DataBoundItem is IEditableObject )
-				((IEditableObject)m_Grid.Rows[row].DataBoundItem).EndEdit();
+			if ( GetItem(FocusedRowHandle) is IEditableObject )
+				((IEditableObject)GetItem(FocusedRowHandle)).EndEdit();
 		}
 
 		public void CancelUpdateCurrentRow()
 		{
 			CancelEditor();
-			int row = FocusedRowHandle;
-			if ( IsValidRow(row) && m_Grid.Rows[row].DataBoundItem is IEditableObject )
-				((IEditableObject)m_Grid.Rows[row].DataBoundItem).CancelEdit();
+			if ( GetItem(FocusedRowHandle) is IEditableObject )
+				((IEditableObject)GetItem(FocusedRowHandle)).CancelEdit();
 		}
 
 		private void OnCurrentCellChanged( object sender, EventArgs e )
 		{
+			if ( m_Filling )
+				return;
 			CloseEditor();
+			RaiseFocusedRowChanged();
+		}
+
+		private void RaiseFocusedRowChanged()
+		{
 			int row = FocusedRowHandle;
 			if ( row != m_FocusedRow )
 			{
@@ -813,7 +1063,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// </summary>
 		private void OnCellFormatting( object sender, DataGridViewCellFormattingEventArgs e )
 		{
-			GridColumn column = e.RowIndex >= 0 && e.ColumnIndex >= 0 ? m_Grid.Columns[e.ColumnIndex].Tag as GridColumn : null;
+			int handle = RowHandle( e.RowIndex );
+			GridColumn column = IsDataRow( handle ) && e.ColumnIndex >= 0 ? m_Grid.Columns[e.ColumnIndex].Tag as GridColumn : null;
 			if ( column == null )
 				return;
 			ViewStyles styles = GridControl.Styles;
@@ -833,7 +1084,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 					style.AssignTo( copy );
 				if ( copy.Font == null )
 					copy.Font = e.CellStyle.Font ?? m_Grid.Font;
-				RowCellStyleEventArgs args = new RowCellStyleEventArgs( e.RowIndex, column, copy );
+				RowCellStyleEventArgs args = new RowCellStyleEventArgs( handle, column, copy );
 				RowCellStyle( this, args );
 				style = args.CellStyle;
 			}
@@ -849,7 +1100,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			GridColumn column = e.RowIndex >= 0 && e.ColumnIndex >= 0 ? m_Grid.Columns[e.ColumnIndex].Tag as GridColumn : null;
 			if ( column == null )
 				return;
-			RepositoryItem item = GetCellItem( e.RowIndex, column );
+			RepositoryItem item = GetCellItem( RowHandle(e.RowIndex), column );
 			if ( ! (item is RepositoryItemCheckEdit) && ! (item is RepositoryItemPickImage) )
 				return;
 			Rectangle bounds = e.CellBounds;
@@ -878,6 +1129,43 @@ namespace DevExpress.XtraGrid.Views.Grid
 						TextFormatFlags.VerticalCenter | TextFormatFlags.Left );
 			}
 			e.Handled = true;
+		}
+
+		/// <summary>
+		/// Draws a group row over its cells as one band: its button, a minus when expanded and a
+		/// plus when collapsed, and its caption.
+		/// </summary>
+		private void OnRowPostPaint( object sender, DataGridViewRowPostPaintEventArgs e )
+		{
+			int handle = RowHandle( e.RowIndex );
+			if ( handle >= 0 || handle == GridControl.InvalidRowHandle )
+				return;
+			GroupRow group = m_Groups[-handle - 1];
+			Rectangle button = GetGroupButton( e.RowIndex );
+			int middle = button.Y + button.Height / 2, left = m_Grid.RowHeadersVisible ? m_Grid.RowHeadersWidth : 0;
+			bool selected = (e.State & DataGridViewElementStates.Selected) != 0;
+			using ( Brush back = new SolidBrush(selected ? m_Grid.DefaultCellStyle.SelectionBackColor : SystemColors.ControlLight) )
+				e.Graphics.FillRectangle( back, e.RowBounds.X + left, e.RowBounds.Y, e.RowBounds.Width - left, e.RowBounds.Height - 1 );
+			e.Graphics.DrawLine( SystemPens.ControlDark, e.RowBounds.X + left, e.RowBounds.Bottom - 1, e.RowBounds.Right, e.RowBounds.Bottom - 1 );
+			e.Graphics.FillRectangle( SystemBrushes.Window, button );
+			e.Graphics.DrawRectangle( SystemPens.ControlDarkDark, button );
+			e.Graphics.DrawLine( SystemPens.ControlText, button.X + 2, middle, button.Right - 2, middle );
+			if ( m_Collapsed.Contains(group.Key) )
+				e.Graphics.DrawLine( SystemPens.ControlText, button.X + button.Width / 2, button.Y + 2, button.X + button.Width / 2, button.Bottom - 2 );
+			Rectangle text = new Rectangle( button.Right + 4, e.RowBounds.Y, e.RowBounds.Right - button.Right - 4, e.RowBounds.Height );
+			TextRenderer.DrawText( e.Graphics, GetGroupText(e.RowIndex), m_Grid.Font, text,
+				selected ? m_Grid.DefaultCellStyle.SelectionForeColor : m_Grid.DefaultCellStyle.ForeColor,
+				TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis );
+		}
+
+		/// <summary>
+		/// The button of a group row, indented by its level.
+		/// </summary>
+		private Rectangle GetGroupButton( int index )
+		{
+			Rectangle row = m_Grid.GetRowDisplayRectangle( index, false );
+			int x = (m_Grid.RowHeadersVisible ? m_Grid.RowHeadersWidth : 0) + 4 + 16 * m_Groups[-m_Rows[index] - 1].Level;
+			return new Rectangle( x, row.Y + (row.Height - 9) / 2, 9, 9 );
 		}
 
 		/// <summary>
@@ -929,20 +1217,29 @@ namespace DevExpress.XtraGrid.Views.Grid
 				column.GroupIndex = -1;
 		}
 
-		/// <summary>
-		/// Rows are not drawn in groups, so there is nothing to expand or collapse.
-		/// </summary>
 		public void ExpandAllGroups()
 		{
+			m_Collapsed.Clear();
+			if ( m_Grid != null )
+				ShowExpandedRows( FocusedRowHandle );
 		}
 
+		/// <summary>
+		/// Leaves the group rows of the first level shown; the focus moves to the group row of a
+		/// row hidden.
+		/// </summary>
 		public void CollapseAllGroups()
 		{
+			foreach ( GroupRow group in m_Groups )
+				if ( ! m_Collapsed.Contains(group.Key) )
+					m_Collapsed.Add( group.Key );
+			if ( m_Grid != null )
+				ShowExpandedRows( FocusedRowHandle );
 		}
 
 		/// <summary>
 		/// Opens the customization window, the hidden columns by caption; a column double-clicked
-		/// there is shown again, after the others.
+		/// there is shown again, after the others, and a column header dragged onto it is hidden.
 		/// </summary>
 		public void ColumnsCustomization()
 		{
@@ -971,6 +1268,22 @@ namespace DevExpress.XtraGrid.Views.Grid
 			FillCustomizationList();
 			window.Show();
 			window.Activate();
+		}
+
+		/// <summary>
+		/// A column header dropped on the customization window hides its column there.
+		/// </summary>
+		private void OnGridMouseUp( object sender, MouseEventArgs e )
+		{
+			GridColumn column = m_DraggedColumn;
+			Form window = m_CustomizationList != null ? m_CustomizationList.FindForm() : null;
+			m_DraggedColumn = null;
+			if ( column != null && window != null && window.Visible && window.Bounds.Contains(m_Grid.PointToScreen(e.Location))
+				&& column.IsOption(ColumnOptions.ShowInCustomizationForm) )
+			{
+				column.VisibleIndex = -1;
+				FillCustomizationList();
+			}
 		}
 
 		private void FillCustomizationList()
