@@ -44,10 +44,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// The keys of the collapsed groups.
 		/// </summary>
 		private List<string> m_Collapsed = new List<string>();
-		/// <summary>
-		/// The handles and group rows last laid out, one line a row.
-		/// </summary>
-		private string m_Layout = "";
 		private bool m_Filling;
 		private GridColumn m_DraggedColumn;
 		/// <summary>
@@ -179,12 +175,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_Grid.CellMouseClick += delegate( object sender, DataGridViewCellMouseEventArgs e )
 			{
 				// A click on a group row's button expands or collapses the group.
-				if ( e.Button == MouseButtons.Left && e.RowIndex >= 0 && e.ColumnIndex >= 0 && RowHandle(e.RowIndex) < 0 )
+				if ( e.Button == MouseButtons.Left && e.ColumnIndex >= 0 && GetGroupRow(e.RowIndex) != null )
 				{
 					Rectangle cell = m_Grid.GetCellDisplayRectangle( e.ColumnIndex, e.RowIndex, false );
 					if ( GetGroupButton(e.RowIndex).Contains(cell.X + e.X, cell.Y + e.Y) )
 					{
-						string key = m_Groups[-RowHandle(e.RowIndex) - 1].Key;
+						string key = GetGroupRow( e.RowIndex ).Key;
 						if ( ! m_Collapsed.Remove(key) )
 							m_Collapsed.Add( key );
 						ShowExpandedRows( FocusedRowHandle );
@@ -272,7 +268,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 			if ( Columns.Count == 0 && m_List != null )
 				PopulateColumns( m_List );
 			foreach ( GridColumn column in Columns )
-				column.Column.ValueType = GetField( column.FieldName ) != null ? GetField( column.FieldName ).PropertyType : null;
+			{
+				PropertyDescriptor field = GetField( column.FieldName );
+				column.Column.ValueType = field != null ? field.PropertyType : null;
+			}
 			if ( m_List is IBindingList )
 				((IBindingList)m_List).ListChanged += OnListChanged;
 			ApplySortAndFilter();
@@ -523,18 +522,19 @@ namespace DevExpress.XtraGrid.Views.Grid
 				}
 				rows.Add( handle );
 			}
-			string layout = "";
-			foreach ( int row in rows )
-				layout += row < 0 ? groups[-row - 1].Key + "\n" : row + "\n";
+			bool same = rows.Count == m_Rows.Count && rows.Count == m_Grid.Rows.Count && groups.Count == m_Groups.Count;
+			for ( int i = 0; same && i < rows.Count; i++ )
+				same = rows[i] == m_Rows[i];
+			for ( int i = 0; same && i < groups.Count; i++ )
+				same = groups[i].Key == m_Groups[i].Key;
 			m_Groups = groups;
-			if ( layout == m_Layout && rows.Count == m_Grid.Rows.Count )
+			if ( same )
 			{
 				m_Grid.Invalidate();
 				return;
 			}
 			m_Filling = true;
 			m_Rows = rows;
-			m_Layout = layout;
 			m_Grid.RowCount = 0;
 			if ( m_Grid.Columns.Count > 0 )
 				m_Grid.RowCount = rows.Count;
@@ -549,9 +549,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// </summary>
 		private string GetGroupText( int index )
 		{
-			GroupRow group = m_Groups[-m_Rows[index] - 1];
+			GroupRow group = GetGroupRow( index );
 			List<int> handles = new List<int>();
-			for ( int i = index + 1; i < m_Rows.Count && (m_Rows[i] >= 0 || m_Groups[-m_Rows[i] - 1].Level > group.Level); i++ )
+			for ( int i = index + 1; i < m_Rows.Count && (m_Rows[i] >= 0 || GetGroupRow(i).Level > group.Level); i++ )
 				if ( m_Rows[i] >= 0 )
 					handles.Add( m_Rows[i] );
 			List<string> summaries = new List<string>();
@@ -559,9 +559,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 			{
 				object result = null;
 				decimal sum = 0;
+				PropertyDescriptor field = GetField( item.FieldName );
 				foreach ( int handle in handles )
 				{
-					PropertyDescriptor field = GetField( item.FieldName );
 					object value = field != null ? field.GetValue( m_List[handle] ) : null;
 					if ( value == null || value is DBNull )
 						continue;
@@ -595,7 +595,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			expanded[0] = true;
 			for ( int i = 0; i < m_Rows.Count; i++ )
 			{
-				GroupRow group = m_Rows[i] < 0 ? m_Groups[-m_Rows[i] - 1] : null;
+				GroupRow group = GetGroupRow( i );
 				shown[i] = expanded[group != null ? group.Level : depth];
 				if ( group != null )
 					expanded[group.Level + 1] = shown[i] && ! m_Collapsed.Contains( group.Key );
@@ -631,6 +631,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private int RowHandle( int index )
 		{
 			return index >= 0 && index < m_Rows.Count ? m_Rows[index] : GridControl.InvalidRowHandle;
+		}
+
+		/// <summary>
+		/// The group row at a row of the DataGridView, or null.
+		/// </summary>
+		private GroupRow GetGroupRow( int index )
+		{
+			int handle = RowHandle( index );
+			return handle < 0 && handle != GridControl.InvalidRowHandle ? m_Groups[-handle - 1] : null;
 		}
 
 		private object GetItem( int rowHandle )
@@ -678,13 +687,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 				if ( m_Grid == null || index < 0 || index >= m_Grid.Rows.Count )
 					return;
 				// The groups above a row in a collapsed group are expanded.
-				int level = m_Grid.Rows[index].Visible ? 0 : value < 0 ? m_Groups[-value - 1].Level : int.MaxValue;
+				int level = m_Grid.Rows[index].Visible ? 0 : value < 0 ? GetGroupRow( index ).Level : int.MaxValue;
 				for ( int i = index - 1; i >= 0 && level > 0; i-- )
-					if ( m_Rows[i] < 0 && m_Groups[-m_Rows[i] - 1].Level < level )
+				{
+					GroupRow group = GetGroupRow( i );
+					if ( group != null && group.Level < level )
 					{
-						level = m_Groups[-m_Rows[i] - 1].Level;
-						m_Collapsed.Remove( m_Groups[-m_Rows[i] - 1].Key );
+						level = group.Level;
+						m_Collapsed.Remove( group.Key );
 					}
+				}
 				ShowExpandedRows( value );
 			}
 		}
@@ -783,8 +795,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 			if ( item is DataRowView )
 				((DataRowView)item).Delete();
 			else if ( m_List != null )
+			{
 				m_List.Remove( item );
-			FillRows( FocusedRowHandle );
+				FillRows( FocusedRowHandle );
+			}
 		}
 
 		/// <summary>
@@ -1137,10 +1151,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// </summary>
 		private void OnRowPostPaint( object sender, DataGridViewRowPostPaintEventArgs e )
 		{
-			int handle = RowHandle( e.RowIndex );
-			if ( handle >= 0 || handle == GridControl.InvalidRowHandle )
+			GroupRow group = GetGroupRow( e.RowIndex );
+			if ( group == null )
 				return;
-			GroupRow group = m_Groups[-handle - 1];
 			Rectangle button = GetGroupButton( e.RowIndex );
 			int middle = button.Y + button.Height / 2, left = m_Grid.RowHeadersVisible ? m_Grid.RowHeadersWidth : 0;
 			bool selected = (e.State & DataGridViewElementStates.Selected) != 0;
@@ -1164,7 +1177,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private Rectangle GetGroupButton( int index )
 		{
 			Rectangle row = m_Grid.GetRowDisplayRectangle( index, false );
-			int x = (m_Grid.RowHeadersVisible ? m_Grid.RowHeadersWidth : 0) + 4 + 16 * m_Groups[-m_Rows[index] - 1].Level;
+			int x = (m_Grid.RowHeadersVisible ? m_Grid.RowHeadersWidth : 0) + 4 + 16 * GetGroupRow( index ).Level;
 			return new Rectangle( x, row.Y + (row.Height - 9) / 2, 9, 9 );
 		}
 
