@@ -45,13 +45,21 @@ namespace DalvoTra.Tests
 		/// </summary>
 		void AddProject(string folderName, params string[] projectNames)
 		{
+			AddFolder("DGProjectsFolder", folderName, "DGProject", projectNames);
+		}
+
+		/// <summary>
+		/// A folder of the application with its children, saved by another repository connection.
+		/// </summary>
+		void AddFolder(string folderClass, string folderName, string childClass, params string[] childNames)
+		{
 			CxRepository repository = m_Server.OpenRepository();
 			CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
 			app.Load();
-			CxRepositoryObject folder = app.AddChild("DGProjectsFolder");
+			CxRepositoryObject folder = app.AddChild(folderClass);
 			folder.Name = folderName;
-			foreach (string projectName in projectNames)
-				folder.AddChild("DGProject").Name = projectName;
+			foreach (string childName in childNames)
+				folder.AddChild(childClass).Name = childName;
 			repository.Save();
 			repository.Dispose();
 		}
@@ -165,6 +173,38 @@ namespace DalvoTra.Tests
 				Click(f, button);
 				return true;
 			});
+		}
+
+		/// <summary>The cells of the children list's grid.</summary>
+		static DataGridView ChildrenCells(CxConsoleMainForm form)
+		{
+			return (DataGridView)form.Controls.Find("pnChildInsp", true)[0].Controls.Find("gdMain", true)[0].Controls[0];
+		}
+
+		/// <summary>Sends the mouse messages (a button's down, up, double click) at the point of the cells.</summary>
+		static void Press(DataGridView cells, Point at, params int[] messages)
+		{
+			foreach (int message in messages)
+				CxImports.SendMessage(cells.Handle, message, message == 0x0204 ? 2u : message == 0x0202 ? 0u : 1u, (uint)(at.Y << 16 | at.X));
+			Application.DoEvents();
+		}
+
+		static int NameColumn(DataGridView cells)
+		{
+			return cells.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Name").Index;
+		}
+
+		/// <summary>A point of the children list in the Name cell of the row (-1: the header).</summary>
+		static Point NameCell(DataGridView cells, int row)
+		{
+			Rectangle cell = cells.GetCellDisplayRectangle(NameColumn(cells), row, false);
+			return new Point(cell.X + 5, cell.Y + 5);
+		}
+
+		static void ClickEditDelete(CxConsoleMainForm form)
+		{
+			ToolStripMenuItem edit = AllControls(form).OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>().Single(i => i.Text.Replace("&", "") == "Edit");
+			edit.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text.Replace("&", "") == "Delete").PerformClick();
 		}
 
 		static CxRepositoryObject FindObject(CxConsoleMainForm form, string folderName, string projectName = null)
@@ -441,16 +481,85 @@ namespace DalvoTra.Tests
 			RunConsole(form =>
 			{
 				form.SelectObjectNode(FindObject(form, "Listed"));
-				DataGridView cells = (DataGridView)form.Controls.Find("pnChildInsp", true)[0].Controls.Find("gdMain", true)[0].Controls[0];
-				Rectangle row = cells.GetRowDisplayRectangle(1, false);
-				CxImports.SendMessage(cells.Handle, 0x0201, 1, (uint)((row.Y + 5) << 16 | 5));
-				CxImports.SendMessage(cells.Handle, 0x0202, 0, (uint)((row.Y + 5) << 16 | 5));
-				Application.DoEvents();
+				DataGridView cells = ChildrenCells(form);
+				Press(cells, new Point(5, cells.GetRowDisplayRectangle(1, false).Y + 5), 0x0201, 0x0202);
 				AnswerMessage("Cancel", texts);
-				ToolStripMenuItem edit = AllControls(form).OfType<MenuStrip>().Single().Items.OfType<ToolStripMenuItem>().Single(i => i.Text.Replace("&", "") == "Edit");
-				edit.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text.Replace("&", "") == "Delete").PerformClick();
+				ClickEditDelete(form);
 			});
 			Assert.Contains("\"Beta\"", Assert.Single(texts));
+		}
+
+		/// <summary>
+		/// Sorted by a header's clicks, the children list keeps its focused child focused where
+		/// that goes, so Edit > Delete asks about it.
+		/// </summary>
+		[Fact]
+		public void SortByHeaderClicksKeepsTheFocusedChildForEditDelete()
+		{
+			AddProject("Ordered", "Alpha", "Beta");
+			List<string> texts = new List<string>();
+			RunConsole(form =>
+			{
+				form.SelectObjectNode(FindObject(form, "Ordered"));
+				DataGridView cells = ChildrenCells(form);
+				string focused = Convert.ToString(cells[NameColumn(cells), 0].Value);
+				Point header = NameCell(cells, -1);
+				// Ascending, then descending: the first row goes last.
+				Press(cells, header, 0x0201, 0x0202);
+				Press(cells, header, 0x0201, 0x0202);
+				AnswerMessage("Cancel", texts);
+				ClickEditDelete(form);
+				Assert.Equal(1, cells.CurrentCell.RowIndex);
+				Assert.Contains("\"" + focused + "\"", Assert.Single(texts));
+			});
+		}
+
+		/// <summary>
+		/// In the children list, a right click on a row that isn't focused focuses it first, so
+		/// the popup menu it opens is that child's: the closed project's, after the open one's.
+		/// </summary>
+		[Fact]
+		public void RightClickOnAnotherChildOpensThePopupMenuOfThatChild()
+		{
+			AddProject("Popped", "Alpha", "Beta");
+			RunConsole(form =>
+			{
+				CxDefaultAction.DoAction(FindObject(form, "Popped", "Alpha").FindAction("ProjectOpen"));
+				form.SelectObjectNode(FindObject(form, "Popped"));
+				DataGridView cells = ChildrenCells(form);
+				Press(cells, NameCell(cells, 0), 0x0201, 0x0202);
+				Press(cells, NameCell(cells, 1), 0x0204);
+				Control frame = cells;
+				while (!(frame is CxDefaultChildrenInspectorFrame))
+					frame = frame.Parent;
+				System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+				object menu = typeof(CxDefaultChildrenInspectorFrame).GetField("pmGrid", flags).GetValue(frame);
+				ContextMenuStrip popup = (ContextMenuStrip)menu.GetType().GetProperty("Strip", flags).GetValue(menu, null);
+				Assert.True(popup.Visible);
+				Assert.Equal(new[] { "Open Project True", "Save Project False", "Edit False" }, popup.Items.Cast<ToolStripItem>()
+					.Where(i => i.Text.EndsWith(" Project") && !i.Text.StartsWith("New") || i.Text == "Edit").Select(i => i.Text + " " + i.Enabled));
+				popup.Close();
+			});
+		}
+
+		/// <summary>
+		/// A double click on a child runs its default action, here the session log connection's
+		/// Edit, whose connection string dialog takes the button's release; the next single click
+		/// runs nothing.
+		/// </summary>
+		[Fact]
+		public void SingleClickAfterADoubleClickThatOpenedADialogRunsNoDefaultAction()
+		{
+			AddFolder("DGDefaultConnectionsFolder", "Linked", "DGSessionLogConnection", "Log");
+			RunConsole(form =>
+			{
+				form.SelectObjectNode(FindObject(form, "Linked"));
+				DataGridView cells = ChildrenCells(form);
+				Point at = NameCell(cells, 0);
+				Answer<MSDASC.DataLinkForm>(d => Click(d, "Cancel"));
+				Press(cells, at, 0x0201, 0x0202, 0x0203);
+				Press(cells, at, 0x0201, 0x0202);
+			});
 		}
 
 		/// <summary>

@@ -100,8 +100,17 @@ namespace DalvoTra.Tests
 				table.Rows[0]["Name"] = "NO";
 				view.Columns[0].VisibleIndex = -1;
 
-				view.FocusedRowHandle = 0;
-				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+				view.FocusedRowHandle = 1;
+				// The press on the other row's check box focuses its row; a click on it, then
+				// current, toggles it.
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				uint point = (uint)((cells.GetRowDisplayRectangle(0, false).Y + 5) << 16 | (cells.RowHeadersWidth + 5));
+				for (int click = 0; click < 2; click++)
+				{
+					Assert.Equal("NO", table.Rows[0]["Name"]);
+					DalvoTra.Utils.CxImports.SendMessage(cells.Handle, 0x0201, 1, point);
+					DalvoTra.Utils.CxImports.SendMessage(cells.Handle, 0x0202, 0, point);
+				}
 				Assert.Equal("YES", table.Rows[0]["Name"]);
 				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
 				Assert.Equal("NO", table.Rows[0]["Name"]);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
@@ -116,6 +117,12 @@ namespace DalvoTra.Tests
 				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == name, "xCMenu"), "Group By This Field").PerformClick();
 				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == count, "xCMenu"), "Group By This Field").PerformClick();
 				Assert.Equal(0, view.VisibleColumnCount);
+				// The button of the first group row, which has no cell left, closes its group.
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				int middle = cells.GetRowDisplayRectangle(0, false).Y + cells.GetRowDisplayRectangle(0, false).Height / 2;
+				CxImports.SendMessage(cells.Handle, WM_LBUTTONDOWN, MK_LBUTTON, (uint)(middle << 16 | (cells.RowHeadersWidth + 8)));
+				CxImports.SendMessage(cells.Handle, WM_LBUTTONUP, 0, (uint)(middle << 16 | (cells.RowHeadersWidth + 8)));
+				Assert.Equal(7, view.RowCount);
 				// Name's caption in the group panel, then the panel itself.
 				Item(RightClick(menus, view, hit => hit.InGroupColumn && hit.Column == name, "xCMenu"), "UnGroup").PerformClick();
 				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Clear Grouping").PerformClick();
@@ -147,6 +154,40 @@ namespace DalvoTra.Tests
 				Assert.Equal(new[] { -1, -2, -3 }, shown());
 				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Full Expand").PerformClick();
 				Assert.Equal(new[] { -1, 0, -2, 1, 2, -3, 3 }, shown());
+			}
+		}
+
+		/// <summary>
+		/// Grouped by the column of the current cell, all groups closed but the focused row's,
+		/// Clear Grouping and then a sort lay all the rows out again and keep the focused row's
+		/// record focused, its handle following it.
+		/// </summary>
+		[Fact]
+		public void RowsLaidOutAgainBelowClosedGroupsAreAllShownAndKeepTheFocusedRecord()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+				((DataTable)view.GridControl.DataSource).Rows.Add(4, "one");
+				GridColumn name = view.Columns[1];
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				cells.CurrentCell = cells[1, 0];
+				List<int> focused = new List<int>();
+				view.FocusedRowChanged += delegate { focused.Add(view.FocusedRowHandle); };
+
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == name, "xCMenu"), "Group By This Field").PerformClick();
+				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Full Collapse").PerformClick();
+				view.FocusedRowHandle = 3;
+				Assert.Equal(new[] { -1, -2, -3, 3 }, Enumerable.Range(0, view.RowCount).Select(view.GetVisibleRowHandle));
+				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Clear Grouping").PerformClick();
+				Assert.Equal(4, view.RowCount);
+				Assert.Equal(1, view.FocusedRowHandle);
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == name, "xCMenu"), "Sort Descending").PerformClick();
+
+				Assert.Equal(4, view.RowCount);
+				Assert.Equal("two", view.GetDataRow(0)["Name"]);
+				Assert.Equal(new[] { 3, 1, 0 }, focused.Skip(focused.IndexOf(3)));
 			}
 		}
 

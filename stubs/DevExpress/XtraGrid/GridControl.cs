@@ -27,6 +27,10 @@ namespace DevExpress.XtraGrid
 		private BaseViewCollection m_Views = new BaseViewCollection();
 		private ViewStyles m_Styles = new ViewStyles();
 		private PersistentRepository m_EditorsRepository;
+		/// <summary>
+		/// Whether the last press's release reached the control.
+		/// </summary>
+		private bool m_Released;
 
 		/// <summary>
 		/// Raised for each key pressed in the grid, before the grid handles it.
@@ -52,26 +56,37 @@ namespace DevExpress.XtraGrid
 				if ( ! e.Handled )
 					OnKeyDown( e );
 			};
-			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e ) { OnPartMouseDown( m_Grid, e ); };
+			m_Grid.MouseDown += OnGridMouseDown;
+			m_Grid.MouseUp += delegate { m_Released = true; };
 			m_Grid.DataError += delegate( object sender, DataGridViewDataErrorEventArgs e ) { e.ThrowException = false; };
 			m_GroupPanel.Dock = DockStyle.Top;
 			m_GroupPanel.Height = Font.Height + 16;
 			m_GroupPanel.BackColor = SystemColors.ControlDark;
 			m_GroupPanel.Visible = false;
 			m_GroupPanel.MouseDown += delegate( object sender, MouseEventArgs e ) { OnPartMouseDown( m_GroupPanel, e ); };
+			m_GroupPanel.MouseUp += delegate { m_Released = true; };
 			Controls.Add( m_Grid );
 			Controls.Add( m_GroupPanel );
 		}
 
+		private void OnGridMouseDown( object sender, MouseEventArgs e )
+		{
+			OnPartMouseDown( m_Grid, e );
+		}
+
 		/// <summary>
 		/// A press on the cells or the group panel is the grid control's, at its point of the
-		/// control; a handler throws HideException to end the click's handling quietly.
+		/// control; a handler throws HideException to end the click's handling quietly. Mono
+		/// counts a press as a double click's until a release reaches the part, so one whose
+		/// release went to a dialog the press opened leaves the next press a single click.
 		/// </summary>
 		private void OnPartMouseDown( Control part, MouseEventArgs e )
 		{
+			int clicks = m_Released ? e.Clicks : 1;
+			m_Released = false;
 			try
 			{
-				OnMouseDown( new MouseEventArgs(e.Button, e.Clicks, e.X + part.Left, e.Y + part.Top, e.Delta) );
+				OnMouseDown( new MouseEventArgs(e.Button, clicks, e.X + part.Left, e.Y + part.Top, e.Delta) );
 			}
 			catch ( HideException )
 			{
@@ -111,6 +126,10 @@ namespace DevExpress.XtraGrid
 				m_Views.Clear();
 				m_Views.Add( value );
 				value.Attach( this );
+				// The view takes a press on the cells first, so a row pressed is focused when the
+				// control raises its MouseDown.
+				m_Grid.MouseDown -= OnGridMouseDown;
+				m_Grid.MouseDown += OnGridMouseDown;
 				value.Bind();
 			}
 		}

@@ -72,6 +72,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private object m_EditorStoredValue;
 		private bool m_EditorClosing;
 		private int m_FocusedRow = GridControl.InvalidRowHandle;
+		/// <summary>
+		/// The focused row's item (a DataRowView's row), which keeps the focus as the rows move.
+		/// </summary>
+		private object m_FocusedRecord;
+		/// <summary>
+		/// The cell (column, row) the last press was on, and whether it was the current cell then.
+		/// </summary>
+		private Point? m_PressedCell;
 		private bool m_ClickOnCurrent;
 		private int m_UpdateCount;
 		private ArrayList m_PendingDeletes = new ArrayList();
@@ -158,35 +166,34 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_Grid.RowPostPaint += OnRowPostPaint;
 			m_Grid.CurrentCellChanged += OnCurrentCellChanged;
 			m_Grid.SelectionChanged += delegate { if ( SelectionChanged != null ) SelectionChanged( this, new SelectionChangedEventArgs() ); };
-			m_Grid.CellMouseDown += delegate( object sender, DataGridViewCellMouseEventArgs e )
-			{
-				DataGridViewCell current = m_Grid.CurrentCell;
-				m_ClickOnCurrent = current != null && current.RowIndex == e.RowIndex && current.ColumnIndex == e.ColumnIndex;
-			};
-			// A press on a column header may drag it onto the customization window; one on a row's
-			// indicator focuses the row.
+			// A press on a column header may drag it onto the customization window; one of either
+			// button on a row's cell or indicator focuses the row, before the grid control raises
+			// its MouseDown (Mono moves the current cell after that); one on a group row's button
+			// expands or collapses the group.
 			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
 			{
 				DataGridView.HitTestInfo hit = m_Grid.HitTest( e.X, e.Y );
+				DataGridViewCell current = m_Grid.CurrentCell;
 				m_DraggedColumn = e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.ColumnHeader ? m_Grid.Columns[hit.ColumnIndex].Tag as GridColumn : null;
-				if ( e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.RowHeader )
+				m_PressedCell = hit.Type == DataGridViewHitTestType.Cell ? new Point( hit.ColumnIndex, hit.RowIndex ) : (Point?)null;
+				m_ClickOnCurrent = m_PressedCell != null && current != null && current.RowIndex == hit.RowIndex && current.ColumnIndex == hit.ColumnIndex;
+				if ( hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader )
 					FocusedRowHandle = RowHandle( hit.RowIndex );
+				for ( int i = 0; e.Button == MouseButtons.Left && i < m_Rows.Count; i++ )
+					if ( GetGroupRow(i) != null && m_Grid.GetRowDisplayRectangle(i, false).Contains(e.Location) && GetGroupButton(i).Contains(e.Location) )
+					{
+						if ( ! m_Collapsed.Remove(GetGroupRow(i).Key) )
+							m_Collapsed.Add( GetGroupRow(i).Key );
+						ShowExpandedRows( FocusedRowHandle );
+						break;
+					}
 			};
+			// A click opens the cell's editor where it was pressed on the current cell, or on any
+			// cell with ImmediateEditor.
 			m_Grid.CellMouseClick += delegate( object sender, DataGridViewCellMouseEventArgs e )
 			{
-				// A click on a group row's button expands or collapses the group.
-				if ( e.Button == MouseButtons.Left && e.ColumnIndex >= 0 && GetGroupRow(e.RowIndex) != null )
-				{
-					Rectangle cell = m_Grid.GetCellDisplayRectangle( e.ColumnIndex, e.RowIndex, false );
-					if ( GetGroupButton(e.RowIndex).Contains(cell.X + e.X, cell.Y + e.Y) )
-					{
-						string key = GetGroupRow( e.RowIndex ).Key;
-						if ( ! m_Collapsed.Remove(key) )
-							m_Collapsed.Add( key );
-						ShowExpandedRows( FocusedRowHandle );
-					}
-				}
-				else if ( e.Button == MouseButtons.Left && e.RowIndex >= 0 && (m_ClickOnCurrent || IsBehaviorOption(BehaviorOptionsFlags.ImmediateEditor)) )
+				if ( e.Button == MouseButtons.Left && m_PressedCell == new Point(e.ColumnIndex, e.RowIndex)
+					&& (m_ClickOnCurrent || IsBehaviorOption(BehaviorOptionsFlags.ImmediateEditor)) )
 					ShowCellEditor();
 			};
 			m_Grid.MouseUp += OnGridMouseUp;
@@ -488,8 +495,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// <summary>
 		/// Lays the rows out anew from the source: its rows in its order, and where columns are
 		/// grouped, a group row before the rows of each group, one a level. Only drawn anew when the
-		/// layout is the same; the focus goes back to the handle given (the last data row for one
-		/// past them), or else the first data row.
+		/// layout is the same; the focus goes to the focused item's new handle, or where that is
+		/// gone, back to the handle given (the last data row for one past them), or else the first
+		/// data row.
 		/// </summary>
 		private void FillRows( int focused )
 		{
@@ -521,24 +529,33 @@ namespace DevExpress.XtraGrid.Views.Grid
 					rows.Add( -groups.Count );
 				}
 				rows.Add( handle );
+				if ( m_FocusedRecord != null && m_FocusedRecord == GetRecord(handle) )
+					focused = handle;
 			}
+			focused = focused >= count ? count - 1 : focused;
 			bool same = rows.Count == m_Rows.Count && rows.Count == m_Grid.Rows.Count && groups.Count == m_Groups.Count;
 			for ( int i = 0; same && i < rows.Count; i++ )
 				same = rows[i] == m_Rows[i];
 			for ( int i = 0; same && i < groups.Count; i++ )
 				same = groups[i].Key == m_Groups[i].Key;
 			m_Groups = groups;
-			if ( same )
-			{
-				m_Grid.Invalidate();
+			// A group gone, its key is no longer kept collapsed.
+			m_Collapsed.RemoveAll( delegate( string key ) { return ! groups.Exists( delegate( GroupRow group ) { return group.Key == key; } ); } );
+			m_Grid.Invalidate();
+			if ( same && focused == FocusedRowHandle )
 				return;
-			}
 			m_Filling = true;
-			m_Rows = rows;
-			m_Grid.RowCount = 0;
-			if ( m_Grid.Columns.Count > 0 )
-				m_Grid.RowCount = rows.Count;
-			ShowExpandedRows( focused >= count ? count - 1 : focused );
+			if ( ! same )
+			{
+				m_Rows = rows;
+				// Mono's DataGridView moves a current cell off a removed row onto the row above,
+				// and fails where that row is hidden.
+				m_Grid.CurrentCell = null;
+				m_Grid.RowCount = 0;
+				if ( m_Grid.Columns.Count > 0 )
+					m_Grid.RowCount = rows.Count;
+			}
+			ShowExpandedRows( focused );
 			m_Filling = false;
 			RaiseFocusedRowChanged();
 		}
@@ -603,13 +620,20 @@ namespace DevExpress.XtraGrid.Views.Grid
 			int index = m_Rows.IndexOf( focused ) >= 0 ? m_Rows.IndexOf( focused ) : Math.Max( 0, m_Rows.IndexOf(0) );
 			while ( index > 0 && ! shown[index] )
 				index--;
-			DataGridViewColumn column = m_Grid.CurrentCell != null && m_Grid.Columns[m_Grid.CurrentCell.ColumnIndex].Visible
-				? m_Grid.Columns[m_Grid.CurrentCell.ColumnIndex] : m_Grid.Columns.GetFirstColumn( DataGridViewElementStates.Visible );
+			// The current cell's column, or the first column shown (Mono's GetFirstColumn answers
+			// none).
+			DataGridViewColumn column = m_Grid.CurrentCell != null ? m_Grid.Columns[m_Grid.CurrentCell.ColumnIndex] : null;
+			for ( int i = 0; i < m_Grid.Columns.Count && (column == null || ! column.Visible); i++ )
+				column = m_Grid.Columns[i].Visible ? m_Grid.Columns[i] : null;
+			// The rows are shown before the focus moves onto one, and hidden after it left them.
+			for ( int i = 0; i < m_Rows.Count; i++ )
+				if ( shown[i] && ! m_Grid.Rows[i].Visible )
+					m_Grid.Rows[i].Visible = true;
 			if ( column != null && m_Rows.Count > 0 )
 				m_Grid.CurrentCell = m_Grid.Rows[index].Cells[column.Index];
 			for ( int i = 0; i < m_Rows.Count; i++ )
-				if ( m_Grid.Rows[i].Visible != shown[i] )
-					m_Grid.Rows[i].Visible = shown[i];
+				if ( ! shown[i] && m_Grid.Rows[i].Visible )
+					m_Grid.Rows[i].Visible = false;
 		}
 
 		/// <summary>
@@ -645,6 +669,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private object GetItem( int rowHandle )
 		{
 			return IsDataRow( rowHandle ) ? m_List[rowHandle] : null;
+		}
+
+		/// <summary>
+		/// The item of a row, a DataRowView's row, which stays the same through a sort.
+		/// </summary>
+		private object GetRecord( int rowHandle )
+		{
+			object item = GetItem( rowHandle );
+			return item is DataRowView ? ((DataRowView)item).Row : item;
 		}
 
 		/// <summary>
@@ -1063,6 +1096,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private void RaiseFocusedRowChanged()
 		{
 			int row = FocusedRowHandle;
+			// Where no column is shown for a current cell, the item stays, to be focused again.
+			if ( row != GridControl.InvalidRowHandle )
+				m_FocusedRecord = GetRecord( row );
 			if ( row != m_FocusedRow )
 			{
 				m_FocusedRow = row;
