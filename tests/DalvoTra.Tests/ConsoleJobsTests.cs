@@ -133,6 +133,8 @@ namespace DalvoTra.Tests
 			CxRepository repository;
 			CxRepositoryObject project = OpenAlpha(out repository);
 			DataView properties = project.GetPropertiesDataTableView(null);
+			// Name and the class's own General properties are one group.
+			Assert.Single(properties.ToTable(true, "SYS_PropertyGroupName", "SYS_PropertyGroupOrder").Select("SYS_PropertyGroupName = 'General'"));
 			properties.RowFilter = "SYS_PropertyName = 'Name'";
 			Exception refused = Assert.Throws<ExRepositoryPropertyMandatoryException>(delegate { properties[0]["SYS_PropertyValue"] = ""; });
 			Assert.Equal("Property \"Name\" could not be empty.", refused.Message);
