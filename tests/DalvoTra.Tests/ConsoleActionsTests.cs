@@ -181,14 +181,6 @@ namespace DalvoTra.Tests
 			return (DataGridView)form.Controls.Find("pnChildInsp", true)[0].Controls.Find("gdMain", true)[0].Controls[0];
 		}
 
-		/// <summary>Sends the mouse messages (a button's down, up, double click) at the point of the cells.</summary>
-		static void Press(DataGridView cells, Point at, params int[] messages)
-		{
-			foreach (int message in messages)
-				CxImports.SendMessage(cells.Handle, message, message == 0x0204 ? 2u : message == 0x0202 ? 0u : 1u, (uint)(at.Y << 16 | at.X));
-			Application.DoEvents();
-		}
-
 		static int NameColumn(DataGridView cells)
 		{
 			return cells.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Name").Index;
@@ -482,7 +474,7 @@ namespace DalvoTra.Tests
 			{
 				form.SelectObjectNode(FindObject(form, "Listed"));
 				DataGridView cells = ChildrenCells(form);
-				Press(cells, new Point(5, cells.GetRowDisplayRectangle(1, false).Y + 5), 0x0201, 0x0202);
+				ControlSuiteTests.Press(cells, new Point(5, cells.GetRowDisplayRectangle(1, false).Y + 5), 0x0201, 0x0202);
 				AnswerMessage("Cancel", texts);
 				ClickEditDelete(form);
 			});
@@ -505,8 +497,8 @@ namespace DalvoTra.Tests
 				string focused = Convert.ToString(cells[NameColumn(cells), 0].Value);
 				Point header = NameCell(cells, -1);
 				// Ascending, then descending: the first row goes last.
-				Press(cells, header, 0x0201, 0x0202);
-				Press(cells, header, 0x0201, 0x0202);
+				ControlSuiteTests.Press(cells, header, 0x0201, 0x0202);
+				ControlSuiteTests.Press(cells, header, 0x0201, 0x0202);
 				AnswerMessage("Cancel", texts);
 				ClickEditDelete(form);
 				Assert.Equal(1, cells.CurrentCell.RowIndex);
@@ -527,14 +519,13 @@ namespace DalvoTra.Tests
 				CxDefaultAction.DoAction(FindObject(form, "Popped", "Alpha").FindAction("ProjectOpen"));
 				form.SelectObjectNode(FindObject(form, "Popped"));
 				DataGridView cells = ChildrenCells(form);
-				Press(cells, NameCell(cells, 0), 0x0201, 0x0202);
-				Press(cells, NameCell(cells, 1), 0x0204);
+				ControlSuiteTests.Press(cells, NameCell(cells, 0), 0x0201, 0x0202);
+				ControlSuiteTests.Press(cells, NameCell(cells, 1), 0x0204);
 				Control frame = cells;
 				while (!(frame is CxDefaultChildrenInspectorFrame))
 					frame = frame.Parent;
-				System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-				object menu = typeof(CxDefaultChildrenInspectorFrame).GetField("pmGrid", flags).GetValue(frame);
-				ContextMenuStrip popup = (ContextMenuStrip)menu.GetType().GetProperty("Strip", flags).GetValue(menu, null);
+				ContextMenuStrip popup = XtraGridMenuTests.Strip((DevExpress.XtraBars.PopupMenu)typeof(CxDefaultChildrenInspectorFrame)
+					.GetField("pmGrid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(frame));
 				Assert.True(popup.Visible);
 				Assert.Equal(new[] { "Open Project True", "Save Project False", "Edit False" }, popup.Items.Cast<ToolStripItem>()
 					.Where(i => i.Text.EndsWith(" Project") && !i.Text.StartsWith("New") || i.Text == "Edit").Select(i => i.Text + " " + i.Enabled));
@@ -557,8 +548,8 @@ namespace DalvoTra.Tests
 				DataGridView cells = ChildrenCells(form);
 				Point at = NameCell(cells, 0);
 				Answer<MSDASC.DataLinkForm>(d => Click(d, "Cancel"));
-				Press(cells, at, 0x0201, 0x0202, 0x0203);
-				Press(cells, at, 0x0201, 0x0202);
+				ControlSuiteTests.Press(cells, at, 0x0201, 0x0202, 0x0203);
+				ControlSuiteTests.Press(cells, at, 0x0201, 0x0202);
 			});
 		}
 

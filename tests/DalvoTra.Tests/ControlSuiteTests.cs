@@ -1,5 +1,7 @@
 using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
+using DalvoTra.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid;
@@ -37,6 +39,14 @@ namespace DalvoTra.Tests
 			form.Show();
 			Application.DoEvents();
 			return view;
+		}
+
+		/// <summary>Sends the mouse messages (a button's down, up, double click) at the point of the cells.</summary>
+		internal static void Press(DataGridView cells, Point at, params int[] messages)
+		{
+			foreach (int message in messages)
+				CxImports.SendMessage(cells.Handle, message, message == 0x0204 ? 2u : message == 0x0202 ? 0u : 1u, (uint)(at.Y << 16 | at.X));
+			Application.DoEvents();
 		}
 
 		private static void TypeIntoFocusedCell(GridView view, string text)
@@ -104,12 +114,11 @@ namespace DalvoTra.Tests
 				// The press on the other row's check box focuses its row; a click on it, then
 				// current, toggles it.
 				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
-				uint point = (uint)((cells.GetRowDisplayRectangle(0, false).Y + 5) << 16 | (cells.RowHeadersWidth + 5));
+				Point point = new Point(cells.RowHeadersWidth + 5, cells.GetRowDisplayRectangle(0, false).Y + 5);
 				for (int click = 0; click < 2; click++)
 				{
 					Assert.Equal("NO", table.Rows[0]["Name"]);
-					DalvoTra.Utils.CxImports.SendMessage(cells.Handle, 0x0201, 1, point);
-					DalvoTra.Utils.CxImports.SendMessage(cells.Handle, 0x0202, 0, point);
+					Press(cells, point, 0x0201, 0x0202);
 				}
 				Assert.Equal("YES", table.Rows[0]["Name"]);
 				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));

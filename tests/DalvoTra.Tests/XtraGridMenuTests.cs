@@ -54,10 +54,15 @@ namespace DalvoTra.Tests
 			point.Offset(-under.Left, -under.Top);
 			CxImports.SendMessage(under.Handle, WM_RBUTTONDOWN, (uint)MK_RBUTTON, (uint)(point.Y << 16 | point.X));
 
-			PopupMenu popup = (PopupMenu)typeof(XtraGridMenus).GetField(menu, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menus);
-			ContextMenuStrip shown = (ContextMenuStrip)typeof(PopupMenu).GetProperty("Strip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup, null);
+			ContextMenuStrip shown = Strip((PopupMenu)typeof(XtraGridMenus).GetField(menu, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menus));
 			Assert.True(shown.Visible);
 			return shown;
+		}
+
+		/// <summary>The menu strip a popup menu shows.</summary>
+		internal static ContextMenuStrip Strip(PopupMenu popup)
+		{
+			return (ContextMenuStrip)typeof(PopupMenu).GetProperty("Strip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup, null);
 		}
 
 		private static ToolStripItem Item(ContextMenuStrip menu, string caption)
@@ -119,9 +124,8 @@ namespace DalvoTra.Tests
 				Assert.Equal(0, view.VisibleColumnCount);
 				// The button of the first group row, which has no cell left, closes its group.
 				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
-				int middle = cells.GetRowDisplayRectangle(0, false).Y + cells.GetRowDisplayRectangle(0, false).Height / 2;
-				CxImports.SendMessage(cells.Handle, WM_LBUTTONDOWN, MK_LBUTTON, (uint)(middle << 16 | (cells.RowHeadersWidth + 8)));
-				CxImports.SendMessage(cells.Handle, WM_LBUTTONUP, 0, (uint)(middle << 16 | (cells.RowHeadersWidth + 8)));
+				Rectangle first = cells.GetRowDisplayRectangle(0, false);
+				ControlSuiteTests.Press(cells, new Point(cells.RowHeadersWidth + 8, first.Y + first.Height / 2), WM_LBUTTONDOWN, WM_LBUTTONUP);
 				Assert.Equal(7, view.RowCount);
 				// Name's caption in the group panel, then the panel itself.
 				Item(RightClick(menus, view, hit => hit.InGroupColumn && hit.Column == name, "xCMenu"), "UnGroup").PerformClick();
