@@ -1,5 +1,7 @@
+using System;
 using System.Data;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using DalvoTra.Utils;
 using DevExpress.XtraEditors;
@@ -49,6 +51,16 @@ namespace DalvoTra.Tests
 			Application.DoEvents();
 		}
 
+		/// <summary>Runs an action with a key held down, as Mono's Control.ModifierKeys reads it.</summary>
+		internal static void WithKeyHeld(Keys key, Action action)
+		{
+			object keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			byte[] state = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);
+			state[(int)key] = 0x80;
+			try { action(); }
+			finally { state[(int)key] = 0; }
+		}
+
 		private static void TypeIntoFocusedCell(GridView view, string text)
 		{
 			view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
@@ -93,6 +105,27 @@ namespace DalvoTra.Tests
 				Assert.NotNull(invalid);
 				Assert.NotNull(view.ActiveEditor);
 				Assert.Equal(1, table.Rows[0]["Count"]);
+			}
+		}
+
+		/// <summary>
+		/// A press with Ctrl adds its row to the selection, where a plain press selects its row alone.
+		/// </summary>
+		[Fact]
+		public void APressWithCtrlAddsItsRowToTheSelection()
+		{
+			using (Form form = new Form())
+			{
+				DataTable table = new DataTable();
+				GridView view = CreateGrid(form, table);
+				table.Rows.Add(3, "three");
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				Func<int, Point> cell = row => new Point(cells.RowHeadersWidth + 5, cells.GetRowDisplayRectangle(row, false).Y + 5);
+
+				Press(cells, cell(0), 0x0201, 0x0202);
+				WithKeyHeld(Keys.ControlKey, () => Press(cells, cell(2), 0x0201, 0x0202));
+
+				Assert.Equal(new[] { 0, 2 }, view.GetSelectedRows());
 			}
 		}
 

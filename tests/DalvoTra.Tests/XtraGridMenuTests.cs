@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using DalvoTra.Utils;
 using DevExpress.XtraBars;
+using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Menu;
@@ -23,6 +24,7 @@ namespace DalvoTra.Tests
 		private const int WM_LBUTTONDOWN = 0x0201;
 		private const int WM_LBUTTONUP = 0x0202;
 		private const int MK_LBUTTON = 0x0001;
+		private const int WM_KEYDOWN = 0x0100;
 
 		/// <summary>
 		/// The control suite's grid of a count and a name, with a third row, given the menus.
@@ -63,6 +65,13 @@ namespace DalvoTra.Tests
 		internal static ContextMenuStrip Strip(PopupMenu popup)
 		{
 			return (ContextMenuStrip)typeof(PopupMenu).GetProperty("Strip", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popup, null);
+		}
+
+		/// <summary>Groups the grid by Name from the column menu, then closes every group from the group panel's.</summary>
+		private static void GroupByNameAndCloseAll(XtraGridMenus menus, GridView view)
+		{
+			Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == view.Columns[1], "xCMenu"), "Group By This Field").PerformClick();
+			Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Full Collapse").PerformClick();
 		}
 
 		private static ToolStripItem Item(ContextMenuStrip menu, string caption)
@@ -180,8 +189,7 @@ namespace DalvoTra.Tests
 				List<int> focused = new List<int>();
 				view.FocusedRowChanged += delegate { focused.Add(view.FocusedRowHandle); };
 
-				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == name, "xCMenu"), "Group By This Field").PerformClick();
-				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Full Collapse").PerformClick();
+				GroupByNameAndCloseAll(menus, view);
 				view.FocusedRowHandle = 3;
 				Assert.Equal(new[] { -1, -2, -3, 3 }, Enumerable.Range(0, view.RowCount).Select(view.GetVisibleRowHandle));
 				Item(RightClick(menus, view, hit => hit.HitTest == GridHitTest.GroupPanel, "xPMenu"), "Clear Grouping").PerformClick();
@@ -192,6 +200,81 @@ namespace DalvoTra.Tests
 				Assert.Equal(4, view.RowCount);
 				Assert.Equal("two", view.GetDataRow(0)["Name"]);
 				Assert.Equal(new[] { 3, 1, 0 }, focused.Skip(focused.IndexOf(3)));
+			}
+		}
+
+		/// <summary>
+		/// An editor open when the menu sorts the rows stores its value in the record it was
+		/// opened on, and closes.
+		/// </summary>
+		[Fact]
+		public void AnEditorOpenThroughASortStoresItsValueInItsOwnRecord()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+				view.FocusedRowHandle = 2;
+				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+				((TextEdit)view.ActiveEditor).Text = "9";
+
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == view.Columns[1], "xCMenu"), "Sort Ascending").PerformClick();
+				Application.DoEvents();
+
+				Assert.Null(view.ActiveEditor);
+				Assert.Equal(new object[] { 1, 2, 9 }, ((DataTable)view.GridControl.DataSource).Rows.Cast<DataRow>().Select(row => row["Count"]));
+			}
+		}
+
+		/// <summary>
+		/// Up and Down step over the rows of a closed group to the next row shown, and stay on the
+		/// first and the last row shown.
+		/// </summary>
+		[Fact]
+		public void UpAndDownStepOverClosedGroupsAndStopAtTheFirstAndLastRowShown()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+				((DataTable)view.GridControl.DataSource).Rows.Add(4, "one");
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				GroupByNameAndCloseAll(menus, view);
+				view.FocusedRowHandle = 1;
+				List<int> focused = new List<int>();
+
+				foreach (Keys key in new[] { Keys.Up, Keys.Up, Keys.Up, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down })
+				{
+					CxImports.SendMessage(cells.Handle, WM_KEYDOWN, (uint)key, 0);
+					focused.Add(view.FocusedRowHandle);
+				}
+
+				Assert.Equal(new[] { -2, -1, -1, -2, 1, 2, -3, -3 }, focused);
+			}
+		}
+
+		/// <summary>
+		/// Grouped again below closed groups, with the focus on the last row, the rows shown start
+		/// at the top of the cells, though the rows of the closed groups would not fit there.
+		/// </summary>
+		[Fact]
+		public void ARegroupingBelowClosedGroupsShowsItsFirstRowAtTheTop()
+		{
+			using (Form form = new Form())
+			{
+				XtraGridMenus menus = new XtraGridMenus();
+				GridView view = ShowGrid(form, menus);
+				for (int count = 4; count < 16; count++)
+					((DataTable)view.GridControl.DataSource).Rows.Add(count, "one");
+				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
+				GroupByNameAndCloseAll(menus, view);
+				view.FocusedRowHandle = 14;
+
+				Item(RightClick(menus, view, hit => hit.InColumn && hit.Column == view.Columns[0], "xCMenu"), "Group By This Field").PerformClick();
+				Application.DoEvents();
+
+				Assert.Equal(new[] { -1, -3, -17, -18, 14 }, Enumerable.Range(0, view.RowCount).Select(view.GetVisibleRowHandle));
+				Assert.Equal(cells.ColumnHeadersHeight, cells.GetRowDisplayRectangle(0, false).Y);
 			}
 		}
 

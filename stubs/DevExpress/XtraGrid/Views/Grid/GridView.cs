@@ -33,9 +33,13 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private PropertyDescriptorCollection m_Fields;
 		private DataView m_BoundView;
 		/// <summary>
-		/// The handle of each row of the DataGridView, in its order.
+		/// The handle of each row of the DataGridView, in its order: the rows shown.
 		/// </summary>
 		private List<int> m_Rows = new List<int>();
+		/// <summary>
+		/// The handle of each row of the layout, the rows of collapsed groups included.
+		/// </summary>
+		private List<int> m_Layout = new List<int>();
 		/// <summary>
 		/// The group rows; the handle of the first is -1, of the second -2 ...
 		/// </summary>
@@ -68,6 +72,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private BaseEdit m_ActiveEditor;
 		private RepositoryItem m_EditorItem;
 		private int m_EditorRow;
+		/// <summary>
+		/// The item of the editor's row, as GetRecord gives it, which the editor's value is for.
+		/// </summary>
+		private object m_EditorRecord;
 		private GridColumn m_EditorColumn;
 		private object m_EditorStoredValue;
 		private bool m_EditorClosing;
@@ -168,8 +176,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_Grid.SelectionChanged += delegate { if ( SelectionChanged != null ) SelectionChanged( this, new SelectionChangedEventArgs() ); };
 			// A press on a column header may drag it onto the customization window; one of either
 			// button on a row's cell or indicator focuses the row, before the grid control raises
-			// its MouseDown (Mono moves the current cell after that); one on a group row's button
-			// expands or collapses the group.
+			// its MouseDown (Mono moves the current cell after that), unless Ctrl or Shift leave
+			// it to Mono's multi-select; one on a group row's button expands or collapses the group.
 			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
 			{
 				DataGridView.HitTestInfo hit = m_Grid.HitTest( e.X, e.Y );
@@ -177,7 +185,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 				m_DraggedColumn = e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.ColumnHeader ? m_Grid.Columns[hit.ColumnIndex].Tag as GridColumn : null;
 				m_PressedCell = hit.Type == DataGridViewHitTestType.Cell ? new Point( hit.ColumnIndex, hit.RowIndex ) : (Point?)null;
 				m_ClickOnCurrent = m_PressedCell != null && current != null && current.RowIndex == hit.RowIndex && current.ColumnIndex == hit.ColumnIndex;
-				if ( hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader )
+				if ( (hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader)
+					&& (Control.ModifierKeys & (Keys.Control | Keys.Shift)) == 0 )
 					FocusedRowHandle = RowHandle( hit.RowIndex );
 				for ( int i = 0; e.Button == MouseButtons.Left && i < m_Rows.Count; i++ )
 					if ( GetGroupRow(i) != null && m_Grid.GetRowDisplayRectangle(i, false).Contains(e.Location) && GetGroupButton(i).Contains(e.Location) )
@@ -511,7 +520,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			List<int> rows = new List<int>();
 			List<GroupRow> groups = new List<GroupRow>();
 			string[] keys = new string[grouped.Count];
-			int count = m_List != null ? m_List.Count : 0;
+			int count = m_List != null ? m_List.Count : 0, editorRow = GridControl.InvalidRowHandle;
 			for ( int handle = 0; handle < count; handle++ )
 			{
 				string key = "";
@@ -531,30 +540,30 @@ namespace DevExpress.XtraGrid.Views.Grid
 				rows.Add( handle );
 				if ( m_FocusedRecord != null && m_FocusedRecord == GetRecord(handle) )
 					focused = handle;
+				if ( m_ActiveEditor != null && m_EditorRecord == GetRecord(handle) )
+					editorRow = handle;
 			}
 			focused = focused >= count ? count - 1 : focused;
-			bool same = rows.Count == m_Rows.Count && rows.Count == m_Grid.Rows.Count && groups.Count == m_Groups.Count;
+			bool same = rows.Count == m_Layout.Count && groups.Count == m_Groups.Count;
 			for ( int i = 0; same && i < rows.Count; i++ )
-				same = rows[i] == m_Rows[i];
+				same = rows[i] == m_Layout[i];
 			for ( int i = 0; same && i < groups.Count; i++ )
 				same = groups[i].Key == m_Groups[i].Key;
 			m_Groups = groups;
 			// A group gone, its key is no longer kept collapsed.
 			m_Collapsed.RemoveAll( delegate( string key ) { return ! groups.Exists( delegate( GroupRow group ) { return group.Key == key; } ); } );
 			m_Grid.Invalidate();
-			if ( same && focused == FocusedRowHandle )
+			// An open editor whose record moves or goes is closed once the present handling ends
+			// (which may be its own value's post), its value stored in its record.
+			if ( m_ActiveEditor != null && editorRow != m_EditorRow )
+			{
+				m_EditorRow = editorRow;
+				m_Grid.BeginInvoke( new MethodInvoker(CloseMovedEditor) );
+			}
+			if ( same && m_Grid.Rows.Count == m_Rows.Count && focused == FocusedRowHandle )
 				return;
 			m_Filling = true;
-			if ( ! same )
-			{
-				m_Rows = rows;
-				// Mono's DataGridView moves a current cell off a removed row onto the row above,
-				// and fails where that row is hidden.
-				m_Grid.CurrentCell = null;
-				m_Grid.RowCount = 0;
-				if ( m_Grid.Columns.Count > 0 )
-					m_Grid.RowCount = rows.Count;
-			}
+			m_Layout = rows;
 			ShowExpandedRows( focused );
 			m_Filling = false;
 			RaiseFocusedRowChanged();
@@ -568,9 +577,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		{
 			GroupRow group = GetGroupRow( index );
 			List<int> handles = new List<int>();
-			for ( int i = index + 1; i < m_Rows.Count && (m_Rows[i] >= 0 || GetGroupRow(i).Level > group.Level); i++ )
-				if ( m_Rows[i] >= 0 )
-					handles.Add( m_Rows[i] );
+			for ( int i = m_Layout.IndexOf( RowHandle(index) ) + 1; i < m_Layout.Count && (m_Layout[i] >= 0 || GetGroup(m_Layout[i]).Level > group.Level); i++ )
+				if ( m_Layout[i] >= 0 )
+					handles.Add( m_Layout[i] );
 			List<string> summaries = new List<string>();
 			foreach ( GridSummaryItem item in m_GroupSummary )
 			{
@@ -598,42 +607,53 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		/// <summary>
 		/// Shows the group rows whose groups above are expanded and the data rows of expanded
-		/// groups, and focuses the row of the handle given, or the shown row above it.
+		/// groups, the rows of the DataGridView, and focuses the row of the handle given, or the
+		/// shown row above it. The rows of collapsed groups are left out, not hidden: Mono's
+		/// DataGridView counts hidden rows when it moves or scrolls.
 		/// </summary>
 		private void ShowExpandedRows( int focused )
 		{
-			if ( m_Grid.Rows.Count != m_Rows.Count )
-				return;
 			int depth = 0;
 			foreach ( GroupRow group in m_Groups )
 				depth = Math.Max( depth, group.Level + 1 );
 			bool[] expanded = new bool[depth + 1];
-			bool[] shown = new bool[m_Rows.Count];
+			List<int> rows = new List<int>();
 			expanded[0] = true;
-			for ( int i = 0; i < m_Rows.Count; i++ )
+			foreach ( int handle in m_Layout )
 			{
-				GroupRow group = GetGroupRow( i );
-				shown[i] = expanded[group != null ? group.Level : depth];
+				GroupRow group = GetGroup( handle );
+				bool shown = expanded[group != null ? group.Level : depth];
+				if ( shown )
+					rows.Add( handle );
 				if ( group != null )
-					expanded[group.Level + 1] = shown[i] && ! m_Collapsed.Contains( group.Key );
+					expanded[group.Level + 1] = shown && ! m_Collapsed.Contains( group.Key );
 			}
-			int index = m_Rows.IndexOf( focused ) >= 0 ? m_Rows.IndexOf( focused ) : Math.Max( 0, m_Rows.IndexOf(0) );
-			while ( index > 0 && ! shown[index] )
+			int index = m_Layout.IndexOf( focused ) >= 0 ? m_Layout.IndexOf( focused ) : Math.Max( 0, m_Layout.IndexOf(0) );
+			while ( index > 0 && ! rows.Contains(m_Layout[index]) )
 				index--;
 			// The current cell's column, or the first column shown (Mono's GetFirstColumn answers
 			// none).
 			DataGridViewColumn column = m_Grid.CurrentCell != null ? m_Grid.Columns[m_Grid.CurrentCell.ColumnIndex] : null;
 			for ( int i = 0; i < m_Grid.Columns.Count && (column == null || ! column.Visible); i++ )
 				column = m_Grid.Columns[i].Visible ? m_Grid.Columns[i] : null;
-			// The rows are shown before the focus moves onto one, and hidden after it left them.
-			for ( int i = 0; i < m_Rows.Count; i++ )
-				if ( shown[i] && ! m_Grid.Rows[i].Visible )
-					m_Grid.Rows[i].Visible = true;
-			if ( column != null && m_Rows.Count > 0 )
-				m_Grid.CurrentCell = m_Grid.Rows[index].Cells[column.Index];
-			for ( int i = 0; i < m_Rows.Count; i++ )
-				if ( ! shown[i] && m_Grid.Rows[i].Visible )
-					m_Grid.Rows[i].Visible = false;
+			bool same = rows.Count == m_Rows.Count && rows.Count == m_Grid.Rows.Count;
+			for ( int i = 0; same && i < rows.Count; i++ )
+				same = rows[i] == m_Rows[i];
+			if ( ! same )
+			{
+				bool filling = m_Filling;
+				m_Filling = true;
+				m_Rows = rows;
+				if ( m_ActiveEditor != null )
+					m_Grid.BeginInvoke( new MethodInvoker(CloseMovedEditor) );
+				m_Grid.CurrentCell = null;
+				m_Grid.RowCount = 0;
+				if ( m_Grid.Columns.Count > 0 )
+					m_Grid.RowCount = rows.Count;
+				m_Filling = filling;
+			}
+			if ( column != null && m_Grid.Rows.Count > 0 )
+				m_Grid.CurrentCell = m_Grid.Rows[m_Rows.IndexOf( m_Layout[index] )].Cells[column.Index];
 		}
 
 		/// <summary>
@@ -662,8 +682,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// </summary>
 		private GroupRow GetGroupRow( int index )
 		{
-			int handle = RowHandle( index );
-			return handle < 0 && handle != GridControl.InvalidRowHandle ? m_Groups[-handle - 1] : null;
+			return GetGroup( RowHandle(index) );
+		}
+
+		/// <summary>
+		/// The group row of a handle, or null.
+		/// </summary>
+		private GroupRow GetGroup( int rowHandle )
+		{
+			return rowHandle < 0 && rowHandle != GridControl.InvalidRowHandle ? m_Groups[-rowHandle - 1] : null;
 		}
 
 		private object GetItem( int rowHandle )
@@ -716,14 +743,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 			get { return m_Grid != null && m_Grid.CurrentCell != null ? RowHandle( m_Grid.CurrentCell.RowIndex ) : GridControl.InvalidRowHandle; }
 			set
 			{
-				int index = m_Rows.IndexOf( value );
-				if ( m_Grid == null || index < 0 || index >= m_Grid.Rows.Count )
+				int index = m_Layout.IndexOf( value );
+				if ( m_Grid == null || index < 0 )
 					return;
 				// The groups above a row in a collapsed group are expanded.
-				int level = m_Grid.Rows[index].Visible ? 0 : value < 0 ? GetGroupRow( index ).Level : int.MaxValue;
+				int level = m_Rows.Contains( value ) ? 0 : value < 0 ? GetGroup( value ).Level : int.MaxValue;
 				for ( int i = index - 1; i >= 0 && level > 0; i-- )
 				{
-					GroupRow group = GetGroupRow( i );
+					GroupRow group = GetGroup( m_Layout[i] );
 					if ( group != null && group.Level < level )
 					{
 						level = group.Level;
@@ -903,6 +930,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_ActiveEditor = editor;
 			m_EditorItem = item;
 			m_EditorRow = row;
+			m_EditorRecord = GetRecord( row );
 			m_EditorColumn = column;
 			m_EditorStoredValue = value;
 			m_EditorClosing = false;
@@ -1047,6 +1075,17 @@ namespace DevExpress.XtraGrid.Views.Grid
 			BaseEdit editor = m_ActiveEditor;
 			if ( editor != null && (m_EditorClosing || editor.ValidateValue()) )
 				HideEditor();
+		}
+
+		/// <summary>
+		/// Closes an editor that the rows laid out anew moved away from: its value is stored in
+		/// its record, or dropped where that is gone or the value can't be stored.
+		/// </summary>
+		private void CloseMovedEditor()
+		{
+			if ( IsDataRow(m_EditorRow) )
+				CloseEditor();
+			CancelEditor();
 		}
 
 		/// <summary>
