@@ -52,7 +52,7 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>Runs an action with a key held down, as Mono's Control.ModifierKeys reads it.</summary>
-		internal static void WithKeyHeld(Keys key, Action action)
+		private static void WithKeyHeld(Keys key, Action action)
 		{
 			object keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			byte[] state = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(keyboard);

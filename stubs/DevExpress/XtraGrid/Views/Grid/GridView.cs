@@ -617,19 +617,20 @@ namespace DevExpress.XtraGrid.Views.Grid
 			foreach ( GroupRow group in m_Groups )
 				depth = Math.Max( depth, group.Level + 1 );
 			bool[] expanded = new bool[depth + 1];
+			bool[] shown = new bool[m_Layout.Count];
 			List<int> rows = new List<int>();
 			expanded[0] = true;
-			foreach ( int handle in m_Layout )
+			for ( int i = 0; i < m_Layout.Count; i++ )
 			{
-				GroupRow group = GetGroup( handle );
-				bool shown = expanded[group != null ? group.Level : depth];
-				if ( shown )
-					rows.Add( handle );
+				GroupRow group = GetGroup( m_Layout[i] );
+				shown[i] = expanded[group != null ? group.Level : depth];
+				if ( shown[i] )
+					rows.Add( m_Layout[i] );
 				if ( group != null )
-					expanded[group.Level + 1] = shown && ! m_Collapsed.Contains( group.Key );
+					expanded[group.Level + 1] = shown[i] && ! m_Collapsed.Contains( group.Key );
 			}
 			int index = m_Layout.IndexOf( focused ) >= 0 ? m_Layout.IndexOf( focused ) : Math.Max( 0, m_Layout.IndexOf(0) );
-			while ( index > 0 && ! rows.Contains(m_Layout[index]) )
+			while ( index > 0 && ! shown[index] )
 				index--;
 			// The current cell's column, or the first column shown (Mono's GetFirstColumn answers
 			// none).
