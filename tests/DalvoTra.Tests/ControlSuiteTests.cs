@@ -109,10 +109,12 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>
-		/// A press with Ctrl adds its row to the selection, where a plain press selects its row alone.
+		/// A press with Ctrl adds its row to the selection, where a plain press selects its row
+		/// alone, or takes it out, and opens no editor; the records selected stay selected through
+		/// a header sort.
 		/// </summary>
 		[Fact]
-		public void APressWithCtrlAddsItsRowToTheSelection()
+		public void APressWithCtrlAddsItsRowToTheSelectionWhichKeepsItsRecordsThroughASort()
 		{
 			using (Form form = new Form())
 			{
@@ -121,11 +123,23 @@ namespace DalvoTra.Tests
 				table.Rows.Add(3, "three");
 				DataGridView cells = (DataGridView)view.GridControl.Controls[0];
 				Func<int, Point> cell = row => new Point(cells.RowHeadersWidth + 5, cells.GetRowDisplayRectangle(row, false).Y + 5);
+				Point header = new Point(cells.RowHeadersWidth + 5, cells.ColumnHeadersHeight / 2);
 
 				Press(cells, cell(0), 0x0201, 0x0202);
 				WithKeyHeld(Keys.ControlKey, () => Press(cells, cell(2), 0x0201, 0x0202));
-
 				Assert.Equal(new[] { 0, 2 }, view.GetSelectedRows());
+				WithKeyHeld(Keys.ControlKey, () => Press(cells, cell(2), 0x0201, 0x0202));
+				Assert.Null(view.ActiveEditor);
+				WithKeyHeld(Keys.ControlKey, () => Press(cells, cell(1), 0x0201, 0x0202));
+
+				// By Count ascending, then descending: three, two, one.
+				Press(cells, header, 0x0201, 0x0202);
+				Press(cells, header, 0x0201, 0x0202);
+				Assert.Equal(new[] { 1, 2 }, view.GetSelectedRows());
+				// By Name: one, three, two, the focused record moved.
+				Press(cells, new Point(header.X + cells.Columns[0].Width, header.Y), 0x0201, 0x0202);
+				Assert.Equal(new[] { 0, 2 }, view.GetSelectedRows());
+				Assert.Equal(2, view.FocusedRowHandle);
 			}
 		}
 

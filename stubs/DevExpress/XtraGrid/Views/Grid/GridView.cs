@@ -85,6 +85,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// </summary>
 		private object m_FocusedRecord;
 		/// <summary>
+		/// The items of the data rows selected, which keep the selection as the rows move.
+		/// </summary>
+		private List<object> m_SelectedRecords = new List<object>();
+		/// <summary>
+		/// The editor that CloseMovedEditor is closing.
+		/// </summary>
+		private BaseEdit m_MovedEditor;
+		/// <summary>
 		/// The cell (column, row) the last press was on, and whether it was the current cell then.
 		/// </summary>
 		private Point? m_PressedCell;
@@ -173,20 +181,27 @@ namespace DevExpress.XtraGrid.Views.Grid
 			m_Grid.CellPainting += OnCellPainting;
 			m_Grid.RowPostPaint += OnRowPostPaint;
 			m_Grid.CurrentCellChanged += OnCurrentCellChanged;
-			m_Grid.SelectionChanged += delegate { if ( SelectionChanged != null ) SelectionChanged( this, new SelectionChangedEventArgs() ); };
+			m_Grid.SelectionChanged += delegate
+			{
+				if ( ! m_Filling )
+					KeepSelectedRecords();
+				if ( SelectionChanged != null )
+					SelectionChanged( this, new SelectionChangedEventArgs() );
+			};
 			// A press on a column header may drag it onto the customization window; one of either
 			// button on a row's cell or indicator focuses the row, before the grid control raises
 			// its MouseDown (Mono moves the current cell after that), unless Ctrl or Shift leave
-			// it to Mono's multi-select; one on a group row's button expands or collapses the group.
+			// it to Mono's multi-select, and open no editor; one on a group row's button expands
+			// or collapses the group.
 			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
 			{
 				DataGridView.HitTestInfo hit = m_Grid.HitTest( e.X, e.Y );
 				DataGridViewCell current = m_Grid.CurrentCell;
+				bool plain = (Control.ModifierKeys & (Keys.Control | Keys.Shift)) == 0;
 				m_DraggedColumn = e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.ColumnHeader ? m_Grid.Columns[hit.ColumnIndex].Tag as GridColumn : null;
-				m_PressedCell = hit.Type == DataGridViewHitTestType.Cell ? new Point( hit.ColumnIndex, hit.RowIndex ) : (Point?)null;
+				m_PressedCell = hit.Type == DataGridViewHitTestType.Cell && plain ? new Point( hit.ColumnIndex, hit.RowIndex ) : (Point?)null;
 				m_ClickOnCurrent = m_PressedCell != null && current != null && current.RowIndex == hit.RowIndex && current.ColumnIndex == hit.ColumnIndex;
-				if ( (hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader)
-					&& (Control.ModifierKeys & (Keys.Control | Keys.Shift)) == 0 )
+				if ( (hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader) && plain )
 					FocusedRowHandle = RowHandle( hit.RowIndex );
 				for ( int i = 0; e.Button == MouseButtons.Left && i < m_Rows.Count; i++ )
 					if ( GetGroupRow(i) != null && m_Grid.GetRowDisplayRectangle(i, false).Contains(e.Location) && GetGroupButton(i).Contains(e.Location) )
@@ -506,7 +521,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// grouped, a group row before the rows of each group, one a level. Only drawn anew when the
 		/// layout is the same; the focus goes to the focused item's new handle, or where that is
 		/// gone, back to the handle given (the last data row for one past them), or else the first
-		/// data row.
+		/// data row. The items selected are selected at their new rows.
 		/// </summary>
 		private void FillRows( int focused )
 		{
@@ -560,13 +575,37 @@ namespace DevExpress.XtraGrid.Views.Grid
 				m_EditorRow = editorRow;
 				m_Grid.BeginInvoke( new MethodInvoker(CloseMovedEditor) );
 			}
-			if ( same && m_Grid.Rows.Count == m_Rows.Count && focused == FocusedRowHandle )
-				return;
+			bool moved = ! same || m_Grid.Rows.Count != m_Rows.Count || focused != FocusedRowHandle;
 			m_Filling = true;
-			m_Layout = rows;
-			ShowExpandedRows( focused );
+			if ( moved )
+			{
+				m_Layout = rows;
+				ShowExpandedRows( focused );
+			}
+			// The rows of the items selected are selected; where none is left, the selection stays
+			// as the current cell left it.
+			List<int> selected = new List<int>();
+			for ( int i = 0; i < m_Grid.Rows.Count; i++ )
+				if ( m_SelectedRecords.Contains( GetRecord(RowHandle(i)) ) )
+					selected.Add( i );
+			for ( int i = 0; selected.Count > 0 && i < m_Grid.Rows.Count; i++ )
+				if ( m_Grid.Rows[i].Selected != selected.Contains(i) )
+					m_Grid.Rows[i].Selected = selected.Contains( i );
+			KeepSelectedRecords();
 			m_Filling = false;
-			RaiseFocusedRowChanged();
+			if ( moved )
+				RaiseFocusedRowChanged();
+		}
+
+		/// <summary>
+		/// Keeps the items of the data rows selected.
+		/// </summary>
+		private void KeepSelectedRecords()
+		{
+			m_SelectedRecords = new List<object>();
+			foreach ( DataGridViewRow row in m_Grid.SelectedRows )
+				if ( GetRecord(RowHandle(row.Index)) != null )
+					m_SelectedRecords.Add( GetRecord(RowHandle(row.Index)) );
 		}
 
 		/// <summary>
@@ -1080,10 +1119,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		/// <summary>
 		/// Closes an editor that the rows laid out anew moved away from: its value is stored in
-		/// its record, or dropped where that is gone or the value can't be stored.
+		/// its record, or dropped where that is gone or the value can't be stored; once, where
+		/// more than one re-layout asked.
 		/// </summary>
 		private void CloseMovedEditor()
 		{
+			if ( m_ActiveEditor == null || m_ActiveEditor == m_MovedEditor )
+				return;
+			m_MovedEditor = m_ActiveEditor;
 			if ( IsDataRow(m_EditorRow) )
 				CloseEditor();
 			CancelEditor();
