@@ -61,6 +61,16 @@ namespace DalvoTra.Tests
 			finally { state[(int)key] = 0; }
 		}
 
+		[System.Runtime.InteropServices.DllImport("libX11")]
+		private static extern int XSetInputFocus(IntPtr display, IntPtr window, int revertTo, IntPtr time);
+
+		/// <summary>Gives a form the X input focus, which Mono's Form.ActiveForm answers where no window manager runs.</summary>
+		private static void GiveInputFocus(Form form)
+		{
+			object display = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("DisplayHandle", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			XSetInputFocus((IntPtr)display, form.Handle, 0, IntPtr.Zero);
+		}
+
 		private static void TypeIntoFocusedCell(GridView view, string text)
 		{
 			view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
@@ -109,9 +119,49 @@ namespace DalvoTra.Tests
 		}
 
 		/// <summary>
+		/// An editor left for another control while the handler of its invalid value shows a
+		/// dialog, as the console's does, reports the value once, though the editor's queued close
+		/// runs in the dialog while the form keeps the input focus.
+		/// </summary>
+		[Fact]
+		public void AnInvalidValueLeftForAnotherControlIsReportedOnceAndDropped()
+		{
+			using (Form form = new Form())
+			{
+				DataTable table = new DataTable();
+				TextBox other = new TextBox();
+				form.Controls.Add(other);
+				GridView view = CreateGrid(form, table);
+				int reports = 0;
+				view.InvalidValueException += delegate(object sender, InvalidValueExceptionEventArgs e)
+				{
+					e.DisplayError = false;
+					e.IgnoreValue = true;
+					if (reports++ == 0)
+						using (Form dialog = new Form())
+						{
+							dialog.Shown += delegate { dialog.BeginInvoke(new MethodInvoker(dialog.Close)); };
+							dialog.ShowDialog(form);
+						}
+				};
+
+				view.FocusedRowHandle = 0;
+				view.ShowEditorByKey(new KeyEventArgs(Keys.F2));
+				((TextEdit)view.ActiveEditor).Text = "many";
+				GiveInputFocus(form);
+				other.Focus();
+				Application.DoEvents();
+
+				Assert.Equal(1, reports);
+				Assert.Equal(1, table.Rows[0]["Count"]);
+				Assert.Null(view.ActiveEditor);
+			}
+		}
+
+		/// <summary>
 		/// A press with Ctrl adds its row to the selection, where a plain press selects its row
 		/// alone, or takes it out, and opens no editor; the records selected stay selected through
-		/// a header sort.
+		/// a header sort, after which Shift selects from the focused row.
 		/// </summary>
 		[Fact]
 		public void APressWithCtrlAddsItsRowToTheSelectionWhichKeepsItsRecordsThroughASort()
@@ -140,6 +190,12 @@ namespace DalvoTra.Tests
 				Press(cells, new Point(header.X + cells.Columns[0].Width, header.Y), 0x0201, 0x0202);
 				Assert.Equal(new[] { 0, 2 }, view.GetSelectedRows());
 				Assert.Equal(2, view.FocusedRowHandle);
+				// Shift selects from the focused row; a selection emptied stays empty.
+				WithKeyHeld(Keys.ShiftKey, () => Press(cells, cell(1), 0x0201, 0x0202));
+				Assert.Equal(new[] { 1, 2 }, view.GetSelectedRows());
+				WithKeyHeld(Keys.ControlKey, () => { Press(cells, cell(1), 0x0201, 0x0202); Press(cells, cell(2), 0x0201, 0x0202); });
+				Press(cells, header, 0x0201, 0x0202);
+				Assert.Empty(view.GetSelectedRows());
 			}
 		}
 

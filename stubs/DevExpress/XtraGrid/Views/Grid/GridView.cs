@@ -79,6 +79,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 		private GridColumn m_EditorColumn;
 		private object m_EditorStoredValue;
 		private bool m_EditorClosing;
+		/// <summary>
+		/// Whether the editor's value is being stored, its error reported where it can't be.
+		/// </summary>
+		private bool m_Posting;
 		private int m_FocusedRow = GridControl.InvalidRowHandle;
 		/// <summary>
 		/// The focused row's item (a DataRowView's row), which keeps the focus as the rows move.
@@ -88,6 +92,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// The items of the data rows selected, which keep the selection as the rows move.
 		/// </summary>
 		private List<object> m_SelectedRecords = new List<object>();
+		/// <summary>
+		/// The item focused last other than by a Shift press, where a Shift press's range starts.
+		/// </summary>
+		private object m_AnchorRecord;
 		/// <summary>
 		/// The editor that CloseMovedEditor is closing.
 		/// </summary>
@@ -192,25 +200,43 @@ namespace DevExpress.XtraGrid.Views.Grid
 			// button on a row's cell or indicator focuses the row, before the grid control raises
 			// its MouseDown (Mono moves the current cell after that), unless Ctrl or Shift leave
 			// it to Mono's multi-select, and open no editor; one on a group row's button expands
-			// or collapses the group.
+			// or collapses the group. Once Mono is done, a Shift press selects the data rows from
+			// the row of the item focused last without Shift, or the focused row, to its own, and
+			// one on a group's button leaves the selection as it was.
 			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
 			{
 				DataGridView.HitTestInfo hit = m_Grid.HitTest( e.X, e.Y );
 				DataGridViewCell current = m_Grid.CurrentCell;
+				List<object> selected = m_SelectedRecords, after = null;
 				bool plain = (Control.ModifierKeys & (Keys.Control | Keys.Shift)) == 0;
+				bool onRow = hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader;
 				m_DraggedColumn = e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.ColumnHeader ? m_Grid.Columns[hit.ColumnIndex].Tag as GridColumn : null;
 				m_PressedCell = hit.Type == DataGridViewHitTestType.Cell && plain ? new Point( hit.ColumnIndex, hit.RowIndex ) : (Point?)null;
 				m_ClickOnCurrent = m_PressedCell != null && current != null && current.RowIndex == hit.RowIndex && current.ColumnIndex == hit.ColumnIndex;
-				if ( (hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader) && plain )
+				if ( onRow && plain )
 					FocusedRowHandle = RowHandle( hit.RowIndex );
+				else if ( onRow && Control.ModifierKeys == Keys.Shift && current != null )
+				{
+					int anchor = current.RowIndex;
+					for ( int i = 0; m_AnchorRecord != null && i < m_Rows.Count; i++ )
+						if ( GetRecord(RowHandle(i)) == m_AnchorRecord )
+							anchor = i;
+					after = new List<object>();
+					for ( int i = Math.Min(anchor, hit.RowIndex); i <= Math.Max(anchor, hit.RowIndex); i++ )
+						if ( IsDataRow(RowHandle(i)) )
+							after.Add( GetRecord(RowHandle(i)) );
+				}
 				for ( int i = 0; e.Button == MouseButtons.Left && i < m_Rows.Count; i++ )
 					if ( GetGroupRow(i) != null && m_Grid.GetRowDisplayRectangle(i, false).Contains(e.Location) && GetGroupButton(i).Contains(e.Location) )
 					{
 						if ( ! m_Collapsed.Remove(GetGroupRow(i).Key) )
 							m_Collapsed.Add( GetGroupRow(i).Key );
+						m_SelectedRecords = after = selected;
 						ShowExpandedRows( FocusedRowHandle );
 						break;
 					}
+				if ( after != null )
+					m_Grid.BeginInvoke( new MethodInvoker(delegate { SelectRecords( after ); }) );
 			};
 			// A click opens the cell's editor where it was pressed on the current cell, or on any
 			// cell with ImmediateEditor.
@@ -536,6 +562,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			List<GroupRow> groups = new List<GroupRow>();
 			string[] keys = new string[grouped.Count];
 			int count = m_List != null ? m_List.Count : 0, editorRow = GridControl.InvalidRowHandle;
+			bool kept = false;
 			for ( int handle = 0; handle < count; handle++ )
 			{
 				string key = "";
@@ -555,6 +582,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 				rows.Add( handle );
 				if ( m_FocusedRecord != null && m_FocusedRecord == GetRecord(handle) )
 					focused = handle;
+				kept = kept || m_FocusedRecord == GetRecord( handle ) || m_SelectedRecords.Contains( GetRecord(handle) );
 				if ( m_ActiveEditor != null && m_EditorRecord == GetRecord(handle) )
 					editorRow = handle;
 			}
@@ -576,25 +604,38 @@ namespace DevExpress.XtraGrid.Views.Grid
 				m_Grid.BeginInvoke( new MethodInvoker(CloseMovedEditor) );
 			}
 			bool moved = ! same || m_Grid.Rows.Count != m_Rows.Count || focused != FocusedRowHandle;
+			// Where neither the focused item nor one selected is left (new items), the selection
+			// stays as the current cell leaves it: the focused row, where the rows move.
+			if ( ! kept && moved )
+				m_SelectedRecords = IsDataRow( focused ) ? new List<object>( new object[] { GetRecord(focused) } ) : new List<object>();
 			m_Filling = true;
 			if ( moved )
 			{
 				m_Layout = rows;
 				ShowExpandedRows( focused );
 			}
-			// The rows of the items selected are selected; where none is left, the selection stays
-			// as the current cell left it.
-			List<int> selected = new List<int>();
-			for ( int i = 0; i < m_Grid.Rows.Count; i++ )
-				if ( m_SelectedRecords.Contains( GetRecord(RowHandle(i)) ) )
-					selected.Add( i );
-			for ( int i = 0; selected.Count > 0 && i < m_Grid.Rows.Count; i++ )
-				if ( m_Grid.Rows[i].Selected != selected.Contains(i) )
-					m_Grid.Rows[i].Selected = selected.Contains( i );
-			KeepSelectedRecords();
+			else if ( kept )
+				SelectRecords( m_SelectedRecords );
+			else
+				KeepSelectedRecords();
 			m_Filling = false;
 			if ( moved )
 				RaiseFocusedRowChanged();
+		}
+
+		/// <summary>
+		/// Selects the rows of the items given, and only they, and keeps the items, those of rows
+		/// not shown included.
+		/// </summary>
+		private void SelectRecords( List<object> records )
+		{
+			bool filling = m_Filling;
+			m_Filling = true;
+			for ( int i = 0; i < m_Grid.Rows.Count; i++ )
+				if ( m_Grid.Rows[i].Selected != records.Contains( GetRecord(RowHandle(i)) ) )
+					m_Grid.Rows[i].Selected = ! m_Grid.Rows[i].Selected;
+			m_Filling = filling;
+			m_SelectedRecords = records;
 		}
 
 		/// <summary>
@@ -647,11 +688,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 		/// <summary>
 		/// Shows the group rows whose groups above are expanded and the data rows of expanded
 		/// groups, the rows of the DataGridView, and focuses the row of the handle given, or the
-		/// shown row above it. The rows of collapsed groups are left out, not hidden: Mono's
-		/// DataGridView counts hidden rows when it moves or scrolls.
+		/// shown row above it; the items selected stay selected. The rows of collapsed groups are
+		/// left out, not hidden: Mono's DataGridView counts hidden rows when it moves or scrolls.
 		/// </summary>
 		private void ShowExpandedRows( int focused )
 		{
+			List<object> selected = m_SelectedRecords;
 			int depth = 0;
 			foreach ( GroupRow group in m_Groups )
 				depth = Math.Max( depth, group.Level + 1 );
@@ -694,6 +736,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			}
 			if ( column != null && m_Grid.Rows.Count > 0 )
 				m_Grid.CurrentCell = m_Grid.Rows[m_Rows.IndexOf( m_Layout[index] )].Cells[column.Index];
+			SelectRecords( selected );
 		}
 
 		/// <summary>
@@ -1050,6 +1093,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 			BaseEdit editor = m_ActiveEditor;
 			if ( editor == null || Equals(editor.EditValue, m_EditorStoredValue) )
 				return true;
+			// A value is not posted again while its error is reported: the editor's queued close
+			// may run inside the error's dialog.
+			if ( m_Posting )
+				return false;
+			m_Posting = true;
 			try
 			{
 				SetCellValue( m_EditorRow, m_EditorColumn, editor.EditValue, false );
@@ -1068,6 +1116,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 				if ( e.IgnoreValue )
 					editor.EditValue = m_EditorStoredValue;
 				return e.IgnoreValue;
+			}
+			finally
+			{
+				m_Posting = false;
 			}
 		}
 
@@ -1174,6 +1226,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 				return;
 			CloseEditor();
 			RaiseFocusedRowChanged();
+			if ( (Control.ModifierKeys & Keys.Shift) == 0 )
+				m_AnchorRecord = m_FocusedRecord;
 		}
 
 		private void RaiseFocusedRowChanged()
