@@ -161,7 +161,8 @@ namespace DalvoTra.Tests
 		/// <summary>
 		/// A press with Ctrl adds its row to the selection, where a plain press selects its row
 		/// alone, or takes it out, and opens no editor; the records selected stay selected through
-		/// a header sort, after which Shift selects from the focused row.
+		/// a header sort, after which Shift selects from the focused row, or from the row pressed
+		/// last without Shift.
 		/// </summary>
 		[Fact]
 		public void APressWithCtrlAddsItsRowToTheSelectionWhichKeepsItsRecordsThroughASort()
@@ -190,10 +191,14 @@ namespace DalvoTra.Tests
 				Press(cells, new Point(header.X + cells.Columns[0].Width, header.Y), 0x0201, 0x0202);
 				Assert.Equal(new[] { 0, 2 }, view.GetSelectedRows());
 				Assert.Equal(2, view.FocusedRowHandle);
-				// Shift selects from the focused row; a selection emptied stays empty.
+				// Shift selects from the focused row, then from the focused row pressed again; a
+				// selection emptied stays empty.
 				WithKeyHeld(Keys.ShiftKey, () => Press(cells, cell(1), 0x0201, 0x0202));
 				Assert.Equal(new[] { 1, 2 }, view.GetSelectedRows());
-				WithKeyHeld(Keys.ControlKey, () => { Press(cells, cell(1), 0x0201, 0x0202); Press(cells, cell(2), 0x0201, 0x0202); });
+				Press(cells, cell(1), 0x0201, 0x0202);
+				WithKeyHeld(Keys.ShiftKey, () => Press(cells, cell(0), 0x0201, 0x0202));
+				Assert.Equal(new[] { 0, 1 }, view.GetSelectedRows());
+				WithKeyHeld(Keys.ControlKey, () => { Press(cells, cell(0), 0x0201, 0x0202); Press(cells, cell(1), 0x0201, 0x0202); });
 				Press(cells, header, 0x0201, 0x0202);
 				Assert.Empty(view.GetSelectedRows());
 			}

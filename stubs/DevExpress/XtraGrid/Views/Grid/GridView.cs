@@ -200,9 +200,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 			// button on a row's cell or indicator focuses the row, before the grid control raises
 			// its MouseDown (Mono moves the current cell after that), unless Ctrl or Shift leave
 			// it to Mono's multi-select, and open no editor; one on a group row's button expands
-			// or collapses the group. Once Mono is done, a Shift press selects the data rows from
-			// the row of the item focused last without Shift, or the focused row, to its own, and
-			// one on a group's button leaves the selection as it was.
+			// or collapses the group. A press on a row without Shift makes its item the start of a
+			// Shift range. Once Mono is done, a Shift press selects the data rows from the row of
+			// that item, or the focused row, to its own, and one on a group's button leaves the
+			// selection as it was.
 			m_Grid.MouseDown += delegate( object sender, MouseEventArgs e )
 			{
 				DataGridView.HitTestInfo hit = m_Grid.HitTest( e.X, e.Y );
@@ -213,6 +214,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 				m_DraggedColumn = e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.ColumnHeader ? m_Grid.Columns[hit.ColumnIndex].Tag as GridColumn : null;
 				m_PressedCell = hit.Type == DataGridViewHitTestType.Cell && plain ? new Point( hit.ColumnIndex, hit.RowIndex ) : (Point?)null;
 				m_ClickOnCurrent = m_PressedCell != null && current != null && current.RowIndex == hit.RowIndex && current.ColumnIndex == hit.ColumnIndex;
+				if ( onRow && (Control.ModifierKeys & Keys.Shift) == 0 )
+					m_AnchorRecord = GetRecord( RowHandle(hit.RowIndex) );
 				if ( onRow && plain )
 					FocusedRowHandle = RowHandle( hit.RowIndex );
 				else if ( onRow && Control.ModifierKeys == Keys.Shift && current != null )
