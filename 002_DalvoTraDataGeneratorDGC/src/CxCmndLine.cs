@@ -75,7 +75,7 @@ namespace DalvoTra.DataGenerator.DGC
 
 		protected virtual char[] Switches
 		{
-			get { return new char[] {'t', 's', 'u', 'p', 'c', 'e', 'f', 'l', 'o', 'd', 'w', 'r'}  ; }
+			get { return new char[] {'t', 's', 'u', 'p', 'c', 'e', 'f', 'l', 'o', 'd', 'w', 'r', 'h'}  ; }
 		}
 
 
@@ -265,15 +265,15 @@ namespace DalvoTra.DataGenerator.DGC
 			foreach (char switchSymb in switches.Keys) 
 			{
 				Match val = (Match)switches[switchSymb];
-				// Every switch except -d needs a value; -d is a flag and always maps to null.
-				if (val==null && switchSymb != 'd') 
+				// Every switch except -d and -h needs a value; -d is a flag and always maps to null.
+				if (val==null && switchSymb != 'd' && switchSymb != 'h') 
 				{
 					throw new Exception(
 						ExResourceMsg.CreateMessage(
 							"CONSOLE_002",
 							"VALUE", switchSymb.ToString()).Message);
 				}
-				if (switchSymb == 'd') 
+				if (switchSymb == 'd' || val == null) 
 				{
 					res[switchSymb] = null;
 				} 

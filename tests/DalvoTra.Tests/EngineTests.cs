@@ -291,6 +291,8 @@ namespace DalvoTra.Tests
 			Assert.Equal(0, RunConsole(out output));
 			Assert.Contains("-r TYPE", output);
 			Assert.Contains("-e HOST[:PORT]", output);
+			Assert.Equal(0, RunConsole(out output, "-h"));
+			Assert.Contains("-r TYPE", output);
 			Assert.Equal(1, RunConsole(out output, "-t", "Engine", "-x", "1"));
 			Assert.Contains("CONSOLE_003", output);
 		}
