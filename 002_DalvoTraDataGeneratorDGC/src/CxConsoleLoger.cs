@@ -118,7 +118,7 @@ namespace DalvoTra.DataGenerator.DGC
 					pos = CxConsoleUtils.GetStdOutPos();
 				}
 				else
-					pos = m_MaxPosition;
+					pos = m_MaxPosition.Max(CxConsoleUtils.GetStdOutPos());
 				m_Positions[step.StepId] = pos;
 			}				
 			else
