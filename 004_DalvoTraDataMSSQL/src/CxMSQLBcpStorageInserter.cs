@@ -11,8 +11,8 @@ namespace DalvoTra.Data.MSSQL
 	public class CxMSQLBcpStorageInserter : CxAbstractExternalUtilityInserter
 	{
 		/// <summary>
-		/// "MMM" and "tt" depend on the current culture, and hh is a 12-hour value, so this format
-		/// relies on the AM/PM marker.
+		/// "MMM" and "tt" are written with the invariant culture, and hh is a 12-hour value, so
+		/// this format relies on the AM/PM marker.
 		/// </summary>
 		protected const string DATE_TIME_FORMAT = "dd-MMM-yy hh:mm:ss:ff tt";
 
@@ -67,7 +67,7 @@ namespace DalvoTra.Data.MSSQL
 						{
 							if(m_InsertedValues[j] is DateTime)
 							{
-								m_Writer.Write(((DateTime)m_InsertedValues[j]).ToString(DATE_TIME_FORMAT));
+								m_Writer.Write(((DateTime)m_InsertedValues[j]).ToString(DATE_TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture));
 							}
 							else
 							{
@@ -81,9 +81,9 @@ namespace DalvoTra.Data.MSSQL
 									{
 										for(int h = 0; h < ((byte[])m_InsertedValues[j]).Length; h++)
 										{
-											// Each byte is written as its decimal number with
-											// nothing between, so 0x0A 0xFF becomes "10255".
-											m_Writer.Write((int)((byte[])m_InsertedValues[j])[h]);
+											// Each byte is written as two hexadecimal digits,
+											// so 0x0A 0xFF becomes "0AFF".
+											m_Writer.Write(((byte[])m_InsertedValues[j])[h].ToString("X2"));
 										}
 									}
 									else
@@ -227,9 +227,14 @@ namespace DalvoTra.Data.MSSQL
 			}
 			catch(Exception error)
 			{
-				// Failures while reading the log are only reported as info and do not set
-				// m_Exception.
+				// Failures while reading the log are reported as info; a non-zero exit code
+				// still sets m_Exception.
 				m_Messager.SendInfoMessage("WRITER_056", "ERROR_TEXT", error.Message);
+				Process failed = sender as Process;
+				if(failed != null && failed.ExitCode != 0)
+				{
+					this.m_Exception = this.m_Messager.BuildErrorMessage("WRITER_046", "ERROR_TEXT", error.Message);
+				}
 			}
 			finally
 			{

@@ -275,27 +275,27 @@ namespace DalvoTra.Data.Oracle
 		private string FormatDate(int i)
 		{
 			// DATE and the interval types use their own formats; other DateTime values use
-			// DATE_TIME_FORMAT. Month names come from the current culture, so DATE_FORMAT gives
-			// "05-Mar-24" under an English culture.
+			// DATE_TIME_FORMAT. Month names come from the invariant culture, so DATE_FORMAT gives
+			// "05-Mar-24".
 			switch (m_AllColumns[i].BaseNativeDataType.ToUpper())
 			{
 				case "DATE" :
 				{
 					DateTime tmpDt = (DateTime)((Object[])m_InsertedValues)[i];
-					return tmpDt.ToString(DATE_FORMAT);
+					return tmpDt.ToString(DATE_FORMAT, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				case "INTERVAL YEAR" :
 				{
 					DateTime tmpDt = (DateTime)((Object[])m_InsertedValues)[i];
-					return tmpDt.ToString(INTERVAL_YEAR_FORMAT);
+					return tmpDt.ToString(INTERVAL_YEAR_FORMAT, System.Globalization.CultureInfo.InvariantCulture);
 				}
 				case "INTERVAL DAY" :
 				{
 					DateTime tmpDt = (DateTime)((Object[])m_InsertedValues)[i];
-					return tmpDt.ToString(INTERVAL_DAY_FORMAT);
+					return tmpDt.ToString(INTERVAL_DAY_FORMAT, System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
-			return  ((DateTime)((Object[])m_InsertedValues)[i]).ToString(DATE_TIME_FORMAT);
+			return  ((DateTime)((Object[])m_InsertedValues)[i]).ToString(DATE_TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 	}
