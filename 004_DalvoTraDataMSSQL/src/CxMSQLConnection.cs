@@ -150,14 +150,12 @@ namespace DalvoTra.Data.MSSQL
 			}
 			else
 				p.ParameterName = prm.ParamName;
-			// Only the DbTypes listed here get a SqlDbType and a value; for any other type, Value
-			// stays unset.
+			// The DbTypes listed here get a SqlDbType; any other type keeps its DbType and value.
 			switch(prm.ParamType)
 			{
 				case DbType.String:
 					p.SqlDbType = SqlDbType.VarChar;
-					// A null value is left unassigned for String, Guid and StringFixedLength, but
-					// it is assigned as it stands for DateTime, Decimal and Binary.
+					// A null value is left unassigned here; after the switch any null becomes DBNull.
 					if(prm.Value != null) p.Value = prm.Value.ToString();
 					break;
 				case DbType.DateTime:
@@ -173,16 +171,21 @@ namespace DalvoTra.Data.MSSQL
 					p.SqlDbType = SqlDbType.Char;
 					if(prm.Value != null) p.Value = prm.Value.ToString();
 					break;
-				// DbType.Decimal is sent as SqlDbType.Int.
 				case DbType.Decimal:
-					p.SqlDbType = SqlDbType.Int;
+					p.SqlDbType = SqlDbType.Decimal;
 					p.Value = prm.Value;
 					break;
 				case DbType.Binary:
 					p.SqlDbType = SqlDbType.Image;					
 					p.Value = prm.Value;	
 					break;
+				default:
+					p.DbType = prm.ParamType;
+					p.Value = prm.Value;
+					break;
 			}
+			if(p.Value == null)
+				p.Value = DBNull.Value;
 			
 			// A size of zero or less leaves the provider's default size in place.
 			if(prm.Size > 0)

@@ -578,7 +578,7 @@ namespace DalvoTra.Data.OleDb
         /// <returns>Возвращает созданный объект</returns>
         protected override System.Data.Common.DbParameter CreateParameters(CxParam prm, bool UsePref)
         {
-            OleDbParameter res = new OleDbParameter(prm.ParamName, prm.Value);
+            OleDbParameter res = new OleDbParameter(prm.ParamName, prm.Value == null ? DBNull.Value : prm.Value);
             switch (prm.ParamType)
             {
                 case DbType.String:

@@ -268,8 +268,8 @@ namespace DalvoTra.Data.Oracle
 			{
 				case DbType.String:
 					oraParm.OracleType = OracleType.VarChar;
-					// For string-like types a null value leaves Value unset. DateTime, Decimal and
-					// Binary assign prm.Value directly.
+					// For string-like types a null value is left unassigned here; after the switch
+					// any null becomes DBNull.
 					if (prm.Value != null)
 						oraParm.Value = prm.Value.ToString();
 					break;
@@ -306,6 +306,8 @@ namespace DalvoTra.Data.Oracle
 					break;
 
 			}
+			if (oraParm.Value == null)
+				oraParm.Value = DBNull.Value;
 			// A Size of zero or less leaves the provider's default size in place.
 			if (prm.Size > 0)
 				oraParm.Size = prm.Size;
