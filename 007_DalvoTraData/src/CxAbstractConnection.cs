@@ -781,9 +781,9 @@ namespace DalvoTra.Data
 		{
 			string name = (string)row["ColumnName"];
 			NxLogicalDataType logicalType = TypeToLogicalDataType(type);
-			int length = Convert.ToInt32(row["ColumnSize"]);
-			int precision = Convert.ToInt32(row["NumericPrecision"]);
-			int scale = Convert.ToInt32(row["NumericScale"]);
+			int length = row.IsNull("ColumnSize") ? 0 : Convert.ToInt32(row["ColumnSize"]);
+			int precision = row.IsNull("NumericPrecision") ? 0 : Convert.ToInt32(row["NumericPrecision"]);
+			int scale = row.IsNull("NumericScale") ? 0 : Convert.ToInt32(row["NumericScale"]);
 			bool nullable = Convert.ToBoolean(row["AllowDBNull"]);
 
 			// This first column, with null type maps, exists only so that CxTypeMapper can compute

@@ -105,11 +105,9 @@ namespace DalvoTra.Data.DataManipulation
 				DataRow row = m_SchemaTable.NewRow();
 				row["ColumnName"] = origRow["ColumnName"].ToString();
 				row["DataType"] = (Type)origRow["DataType"];
-				// Convert.ToInt32 throws on DBNull, so the wrapped provider must fill size,
-				// precision and scale for every mapped column.
-				row["ColumnSize"] = Convert.ToInt32(origRow["ColumnSize"]);
-				row["NumericPrecision"] = Convert.ToInt32(origRow["NumericPrecision"]);
-				row["NumericScale"] = Convert.ToInt32(origRow["NumericScale"]);
+				row["ColumnSize"] = origRow.IsNull("ColumnSize") ? 0 : Convert.ToInt32(origRow["ColumnSize"]);
+				row["NumericPrecision"] = origRow.IsNull("NumericPrecision") ? 0 : Convert.ToInt32(origRow["NumericPrecision"]);
+				row["NumericScale"] = origRow.IsNull("NumericScale") ? 0 : Convert.ToInt32(origRow["NumericScale"]);
 				row["AllowDBNull"] = Convert.ToBoolean(origRow["AllowDBNull"]);
 				
 				m_SchemaTable.Rows.Add(row);
