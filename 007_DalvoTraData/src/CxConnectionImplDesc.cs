@@ -318,6 +318,9 @@ namespace DalvoTra.Data
 		/// <summary> Recursive services settings loading method.</summary>
 		protected static void ProcessNode(XmlNode node, CxServerDisplayData parentData)
 		{
+			if (node.NodeType != XmlNodeType.Element)
+				return;
+
 			// Get full mne name.
 			CxServerDisplayData curParent = parentData;
 			// Builds a key such as "Parent__Child__Leaf" from the chain of ancestors; display-name
@@ -374,7 +377,7 @@ namespace DalvoTra.Data
 			string directory       = execAssembly.Location;
 			// The providers folder is taken relative to the part of this assembly's path that
 			// comes before its own name; comparing upper case makes the search ignore case.
-			int ind                = directory.ToUpper().IndexOf(assemblyName.ToUpper());
+			int ind                = directory.ToUpper().LastIndexOf(assemblyName.ToUpper());
 			directory              = directory.Substring(0, ind);
 			DirectoryInfo dirInfo  = new DirectoryInfo(directory + "\\" + ProvidersDirectory);
 			// A missing folder leaves every table empty; names then pass through unchanged and
