@@ -180,13 +180,13 @@ namespace DalvoTra.Data
                equal = true;
             }
             // While i is not past m_CurrentIndex the search walks back to the first matching row;
-            // once a match moves the position back, it walks forward.
+            // while child keys sort before the parent key, it walks forward.
             step = (i-m_CurrentIndex);
             if(compare<=0 && step<=0)
             {
                i--;
             }
-            else if(step>0)
+            else if(compare>0 && step>=0)
             {
                i++;
             }
