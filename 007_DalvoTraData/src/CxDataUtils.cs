@@ -204,8 +204,8 @@ namespace DalvoTra.Data {
 			DataTable retVal=new DataTable();
 			DataTable schema=reader.GetSchemaTable();			
 			foreach(DataRow theRow in schema.Rows) {
-				// Duplicate column names in the reader schema are added only once, but values are
-				// still copied by position, so later columns can shift.
+				// Duplicate column names in the reader schema are added only once, and values are
+				// copied by column name, so the first column with that name supplies the value.
 				if(!retVal.Columns.Contains(theRow["ColumnName"].ToString())) {
 					DataColumn column=new DataColumn();
 					column.ColumnName=theRow["ColumnName"].ToString();
@@ -224,12 +224,21 @@ namespace DalvoTra.Data {
 		/// <param name="reader">Reder to fetch data from</param>	
 		/// <param name="topRecord">Specifies the maximum number of rows to fetch from the datasource</param>
 		public static void AppendRows(DataTable dataTable,IDataReader reader,int topRecord) {
+			int[] ordinals=new int[dataTable.Columns.Count];
+			for(int i=0;i != ordinals.Length; i++) {
+				ordinals[i]=i;
+				try {
+					ordinals[i]=reader.GetOrdinal(dataTable.Columns[i].ColumnName);
+				} catch (IndexOutOfRangeException) {
+				} catch (InvalidOperationException) {
+				}
+			}
 			// A topRecord of -1 means no limit; 0 reads no rows but still calls Read once.
 			for(int j=0;reader.Read() && (j<topRecord || topRecord==-1);j++){
 				DataRow tempRow=dataTable.NewRow();
 				for( int i=0;i != dataTable.Columns.Count; i++) {
 					try {
-						object theValue=reader[i];
+						object theValue=reader[ordinals[i]];
 						// Null values from the reader are stored as DBNull.
 						tempRow[i]= (theValue==null? Convert.DBNull : theValue);
 					} catch (ArgumentOutOfRangeException) {
