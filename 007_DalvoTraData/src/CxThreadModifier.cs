@@ -23,6 +23,7 @@ namespace DalvoTra.Data
 		private int m_QueueSize;
 		private uint m_MainThreadIndex;
 		private uint m_WorkingThreadIndex;
+		private uint m_ProcessedIndex;
 		private int m_ThreadTimeout = DEFAULT_THREAD_TIMEOUT;
 		private int m_EventTimeout = DEFAULT_EVENT_TIMEOUT;
 
@@ -193,7 +194,7 @@ namespace DalvoTra.Data
 				m_ProcessChanged.WaitOne(100,false);
 				lock(m_Queue)
 				{
-					if (m_MainThreadIndex == m_WorkingThreadIndex)
+					if (m_MainThreadIndex == m_ProcessedIndex)
 						break;
 				}
 			}
@@ -295,6 +296,10 @@ namespace DalvoTra.Data
 					{
 						record.CopyTo(m_AbstractModifier.CurrentRecord,0);
 						m_AbstractModifier.Process();
+						lock(m_Queue)
+						{
+							m_ProcessedIndex++;
+						}
 						m_ProcessChanged.Set();
 					}
 				}
