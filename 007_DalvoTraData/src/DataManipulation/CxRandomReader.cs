@@ -246,13 +246,14 @@ private int	FillBuffer(IDataReader reader, int recordCount)
 {
 	int				i		= 0;
 	int				n;
+	int				seen	= 0;
 	
 	if (m_Random == null)
 		m_Random	= new Random();
 	
-	// The first recordCount rows fill the buffer in order; each later row overwrites a random
-	// slot.
-	for (n = -1; reader.Read();)
+	// The first recordCount rows fill the buffer in order; each later row replaces a random
+	// slot with a chance that shrinks as more rows are seen.
+	for (n = -1; reader.Read(); seen ++)
 	{
 		if (i < recordCount)
 		{
@@ -260,7 +261,11 @@ private int	FillBuffer(IDataReader reader, int recordCount)
 			n ++;
 		}
 		else
-			n = m_Random.Next(0, recordCount);
+		{
+			n = m_Random.Next(0, seen + 1);
+			if (n >= recordCount)
+				continue;
+		}
 		
 	object[] row = new object[reader.FieldCount];
 		reader.GetValues(row);
