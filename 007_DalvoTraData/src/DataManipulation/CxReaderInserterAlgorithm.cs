@@ -80,11 +80,25 @@ namespace DalvoTra.Data.DataManipulation
                 readerColumns = fetchedColumns;
             }
             // get
-            IxStorageModifier inserter = GetInserter(readerColumns, insertColumns, insertType, inserterInfo);
-            // insert
-            Process(reader, inserter, mapper);
-            inserter.Close();
-            reader.Close();
+            IxStorageModifier inserter = null;
+            bool insertFinishedSuccefully = false;
+            try
+            {
+                inserter = GetInserter(readerColumns, insertColumns, insertType, inserterInfo);
+                // insert
+                Process(reader, inserter, mapper);
+                insertFinishedSuccefully = true;
+            }
+            finally
+            {
+                if (inserter != null)
+                {
+                    if (!insertFinishedSuccefully)
+                        inserter.RollBack();
+                    inserter.Close();
+                }
+                reader.Close();
+            }
         }
 
         public void InsertFromReader(IDataReader reader, ICollection readerColumns, ICollection insertColumns,
