@@ -310,14 +310,14 @@ namespace DalvoTra.Data.DataManipulation
 			// can be fetched before remapping.
 			object[] origVals = new object[m_Reader.FieldCount];
 						
-			// The return value is the wrapped reader's count, not the number of mapped values
-			// copied into the caller's array.
-			int retValue = m_Reader.GetValues(origVals);
+			m_Reader.GetValues(origVals);
 			object[] vals = m_Mapper.ColumnMapper(origVals);
 			// Copies every mapped value starting at position 0. The caller's array must hold at
 			// least the number of values ColumnMapper returns, or CopyTo throws.
 			vals.CopyTo(values, 0);
-			return retValue;
+			// The return value is the number of mapped values copied into the caller's array,
+			// not the wrapped reader's count.
+			return vals.Length;
 			
 		}
 		//--------------------------------------------------------------------------------
