@@ -47,9 +47,9 @@ namespace DalvoTra.Data.DbSchemaDescription
          bool equals = true;
          if(!CxUtils.IsEmpty(template) && !CxUtils.IsEmpty(str))
          {
-            // The template is escaped, so this is an exact, case-sensitive whole-string match, not
-            // a pattern match.
-            Regex theRegex = new Regex("^"+Regex.Escape(template)+"$");
+            // The template is used as a regular expression, matched case-sensitively against the
+            // whole string.
+            Regex theRegex = new Regex("^(?:"+template+")$");
             equals = theRegex.IsMatch(str);
          }
          return equals;
