@@ -509,7 +509,7 @@ namespace DalvoTra.Data.DbSchemaDescription
 			// Columns are also sorted by ORDINAL_POSITION so they are created in declared order,
 			// as in LoadChilds.
 			CxDataUtils.SortDataTable(columns, new DataColumn[]{columns.Columns["TABLE_CATALOG"], columns.Columns["TABLE_SCHEMA"],
-				columns.Columns["TABLE_NAME"], columns.Columns["ORDINAL_POSITION"]});
+				columns.Columns["TABLE_NAME"], columns.Columns["ORDINAL_POSITION"], columns.Columns["COLUMN_NAME"]});
 			progress(60);
 
 			CxDataUtils.SortDataTable(constraints, new DataColumn[]{constraints.Columns["TABLE_CATALOG"], constraints.Columns["TABLE_SCHEMA"],
@@ -527,8 +527,22 @@ namespace DalvoTra.Data.DbSchemaDescription
 			CxDataUtils.SortDataTable(fkRefs, new DataColumn[]{fkRefs.Columns["FK_TABLE_CATALOG"], fkRefs.Columns["FK_TABLE_SCHEMA"],
 				fkRefs.Columns["FK_TABLE_NAME"], fkRefs.Columns["FK_NAME"], fkRefs.Columns["ORDINAL"]});
 
+			// Each pkRefs row gets the ordinal position of the column it references, so pkRefs is
+			// sorted in the same order as the columns it is joined to.
+			pkRefs.Columns.Add("PK_COLUMN_ORDINAL", columns.Columns["ORDINAL_POSITION"].DataType);
+			DataView columnsByName = new DataView(columns);
+			columnsByName.Sort = "TABLE_CATALOG,TABLE_SCHEMA,TABLE_NAME,COLUMN_NAME";
+			foreach (DataRow refRow in pkRefs.Rows)
+			{
+				DataRowView[] found = columnsByName.FindRows(new object[]{refRow["PK_TABLE_CATALOG"], refRow["PK_TABLE_SCHEMA"],
+					refRow["PK_TABLE_NAME"], refRow["PK_COLUMN_NAME"]});
+				if (found.Length > 0)
+				{
+					refRow["PK_COLUMN_ORDINAL"] = found[0]["ORDINAL_POSITION"];
+				}
+			}
 			CxDataUtils.SortDataTable(pkRefs, new DataColumn[]{pkRefs.Columns["PK_TABLE_CATALOG"], pkRefs.Columns["PK_TABLE_SCHEMA"],
-				pkRefs.Columns["PK_TABLE_NAME"], pkRefs.Columns["PK_COLUMN_NAME"]});
+				pkRefs.Columns["PK_TABLE_NAME"], pkRefs.Columns["PK_COLUMN_ORDINAL"], pkRefs.Columns["PK_COLUMN_NAME"]});
 			progress(90);
 
 			// The scroller tree is tables, then columns, then pkRefs for each column, and tables,
@@ -545,8 +559,8 @@ namespace DalvoTra.Data.DbSchemaDescription
 				new string[]{"TABLE_CATALOG","TABLE_SCHEMA","TABLE_NAME"});
 			CxDataTableScroller fkRefByColScroller = new CxDataTableScroller(pkRefs);
 			fkRefByColScroller.OnRowPositioned = new CxDataTableScroller.DxOnRowPositioned(rowPositioned.OnFkRefByColumnPositioned);
-			columnScroller.AddChildScroller(fkRefByColScroller, new string[]{"TABLE_CATALOG","TABLE_SCHEMA","TABLE_NAME","COLUMN_NAME"},
-																new string[]{"PK_TABLE_CATALOG","PK_TABLE_SCHEMA","PK_TABLE_NAME","PK_COLUMN_NAME"});
+			columnScroller.AddChildScroller(fkRefByColScroller, new string[]{"TABLE_CATALOG","TABLE_SCHEMA","TABLE_NAME","ORDINAL_POSITION","COLUMN_NAME"},
+																new string[]{"PK_TABLE_CATALOG","PK_TABLE_SCHEMA","PK_TABLE_NAME","PK_COLUMN_ORDINAL","PK_COLUMN_NAME"});
 			CxDataTableScroller constraintScroller = new CxDataTableScroller(constraints);
 			constraintScroller.OnRowPositioned = new CxDataTableScroller.DxOnRowPositioned(rowPositioned.OnConstraintPositioned);
 			constraintScroller.OnAfterRowScrolled = new CxDataTableScroller.DxOnAfterRowScrolled(rowPositioned.OnAfterConstraintPositioned);
