@@ -169,9 +169,8 @@ namespace DalvoTra.Data.DbSchemaDescription{
 		/// </summary>
 		/// <returns></returns>
 		override public int GetHashCode(){
-			// The hash uses the path with its original case, while Equals ignores case, so paths
-			// differing only in case can be equal yet hash differently.
-			return this.DbSpecificFullName.GetHashCode();
+			// The hash uses the upper-cased path, matching Equals, which ignores case.
+			return this.DbSpecificFullName.ToUpper().GetHashCode();
 		}
 		#endregion
 		#region Implementation of abstract members
@@ -273,10 +272,8 @@ namespace DalvoTra.Data.DbSchemaDescription{
 		/// </summary>
 		/// <returns><c>true</c> if file exists, otherwise <c>false</c></returns>
 		public bool GetIsExists() {
-			// The directory and name are always joined with a backslash here, unlike
-			// GetDbSpecificFullName, which checks for an existing trailing separator.
-			string directory=((CxFileSystemSchemaDescription) this.SchemaDescription).Directory;
-			string filename=directory+"\\"+this.Name;
+			// The path is built the same way as in GetDbSpecificFullName.
+			string filename=this.GetDbSpecificFullName();
 			return System.IO.File.Exists(filename);
 		}
 		/// <summary>
@@ -722,13 +719,8 @@ namespace DalvoTra.Data.DbSchemaDescription{
 					DeleteField((string) removeFields[i]);
 				}
 				foreach(CxFlatFileFieldDescription field in this.m_CopyFields) {
-					// Only the name, type, position, length and format mask are restored; other
-					// attributes such as scale, precision and nullability are not copied back.
-					CxFlatFileFieldDescription newField = this.AddField(field.Name);
-					newField.LogicalDataType=field.LogicalDataType;
-					newField.OrdinalPosition=field.OrdinalPosition;
-					newField.Length=field.Length;
-					newField.FormatMask=field.FormatMask;
+					// The saved copy is used as the source, so all its attributes are restored.
+					this.AddField(field);
 				}
 			}
 		}
