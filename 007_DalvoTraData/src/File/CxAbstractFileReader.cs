@@ -411,7 +411,9 @@ namespace DalvoTra.Data.File {
 
 								public void Dispose()
 								{
-
+												if (m_Reader != null) {
+																Close();
+												}
 								}
 
 								#endregion
