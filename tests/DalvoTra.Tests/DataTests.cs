@@ -110,6 +110,10 @@ namespace DalvoTra.Tests
 			info.NullReplace = "NULL";
 			Assert.Equal("7,x y,NULL\r\n", Write(info, Columns("yyyy"), new object[] { 7, "x y", null }));
 			Assert.Equal(new object[] { 7L, "x y", DBNull.Value }, Read(info, Columns("yyyy"))[0]);
+			// Without columns, the first line gives the column count and is read as a row too.
+			object[][] rows = Rows(Open(Csv("", false), null, ",b\r\nc,d\r\n"));
+			Assert.Equal(2, rows.Length);
+			Assert.Equal(new object[] { DBNull.Value, "b" }, rows[0]);
 		}
 
 		[Fact]

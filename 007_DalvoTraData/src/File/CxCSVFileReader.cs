@@ -22,6 +22,8 @@ namespace DalvoTra.Data.File
 
 		private int m_MaxColumnNameLookLength = 65536;
 		private int m_MaxColumnNameLength = 256;
+		// Set while the first line, read for the column count, waits to be returned as a row.
+		private bool m_FirstRowPending = false;
 
 		public CxCSVFileReader(CxFileConnection connection, System.IO.StreamReader reader, CxCSVFileInfo fileInfo):base(connection, reader, fileInfo)
 		{
@@ -85,6 +87,7 @@ namespace DalvoTra.Data.File
 						myCol.Name = newName;
 						i++;
 					}
+					m_FirstRowPending = InternalColumns.Length > 0;
 				}
 			}
 			// Makes sure the row buffer always matches the column count, whichever branch set the
@@ -134,12 +137,12 @@ namespace DalvoTra.Data.File
 				}
 			}
 
-			// assign default name to nameless fields 
+			// assign default name to nameless fields when the line is a real header
 			int colCount = myCl.Count.ToString().Length;
 			int j = 0;
 			foreach (CxFormattedColumn myCol in myCl)
 			{
-				if (myCol.Name.Length == 0)
+				if (myCol.Name.Length == 0 && maxColNameLength > 0)
 					myCol.Name = "Col" + j.ToString().PadLeft(colCount, '0');
 				j++;
 			}
@@ -154,6 +157,12 @@ namespace DalvoTra.Data.File
 		protected override bool ReadRow(object[] row)
 		{
 			RowCounter ++;
+			if (m_FirstRowPending)
+			{
+				// row is m_CurrentRow, which already holds the first line's values.
+				m_FirstRowPending = false;
+				return true;
+			}
 			string foundStop = null;
 			string colVal;
 			int column = 0; 
