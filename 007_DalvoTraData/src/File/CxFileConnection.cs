@@ -532,9 +532,9 @@ namespace DalvoTra.Data.File
                 }
                 top = top.Substring(1, top.Length - 2);
                 int indexOfComma = top.IndexOf(',');
-                // The comma needs at least one character before it and two after it inside the
-                // brackets, so "[1,2]" is rejected while "[1,20]" is accepted.
-                if( indexOfComma <1 || indexOfComma >= top.Length - 2  ) {
+                // The comma needs at least one character before it and one after it inside the
+                // brackets, so "[1,2]" and "[1,20]" are accepted while "[1,]" is rejected.
+                if( indexOfComma <1 || indexOfComma >= top.Length - 1  ) {
                     throw new Exception("Incorrect file query syntax: '[m,n]' was expected after RANGE");
                 }
                 String bufTop = top.Substring(0, indexOfComma);
