@@ -12,9 +12,9 @@ namespace DalvoTra.Data.Formating
       { 
          get
          { 
-            // Throws NullReferenceException when no format info is set, which happens for types
+            // Returns null when no format info is set, which happens for types
             // without a default format.
-            return m_FormatInfo.Encode();
+            return m_FormatInfo == null ? null : m_FormatInfo.Encode();
          } 
       }
 
