@@ -40,8 +40,8 @@ namespace DalvoTra.Data.Formating
       //-----------------------------------------------------
       public override void Decode(string formatMask)
       {
-         // A mask shorter than 13 characters is rejected before any substring is taken.
-         if(formatMask.Length<13)
+         // A mask shorter than 5 characters is rejected before any substring is taken.
+         if(formatMask.Length<5)
          {
             RaiseIncorrectMask(formatMask);
          }
@@ -49,9 +49,9 @@ namespace DalvoTra.Data.Formating
          {
             RaiseIncorrectMask(formatMask);
          }
-         // The separator is whatever lies between the first "999" and the next one; "999,999..."
+         // The separator is whatever lies between the first "999" and the next "99"; "999,999..."
          // gives ",".
-         int i = formatMask.IndexOf("999", 3);
+         int i = formatMask.IndexOf("99", 3);
          if(i== -1)
          {
             RaiseIncorrectMask(formatMask);
@@ -63,8 +63,7 @@ namespace DalvoTra.Data.Formating
       //-----------------------------------------------------
       public override string Encode()
       {
-         // Encode writes a shorter mask than Decode accepts, so Decode(Encode()) throws for a
-         // one-character separator.
+         // Encode writes the separator between "999" and "99...", which Decode reads back.
          return "999"+NumberGroupSeparator+"99...";
       }
 
