@@ -201,9 +201,12 @@ namespace DalvoTra.Data.NetProvider
 			if (sqlText == null)
 				return IsSpecificStorageExists(storageName);
 
-			// Unlike OpenReader, this commits the transaction but keeps the field set.
+			// Like OpenReader, this commits the transaction and clears the field.
 			if (Transaction != null && Transaction.Connection != null)
+			{
 				Transaction.Commit();
+				m_Transaction = null;
+			}
 
 			IDbCommand cmd = GetConnection().CreateCommand();
 			cmd.CommandText = sqlText;
@@ -428,7 +431,11 @@ namespace DalvoTra.Data.NetProvider
 			// The server version is checked after every new open, but not when an open connection
 			// is reused.
 			if (!this.Server.IsValidServerVersion())
+			{
+				m_DbConnection.Close();
+				m_DbConnection = null;
 				throw Messager.BuildErrorMessage("WRITER_060", new string[0]);
+			}
 
 			return m_DbConnection;
 		}
@@ -437,9 +444,12 @@ namespace DalvoTra.Data.NetProvider
 		private void ExecuteNonQuery(string sql, int timeout)
 		{
 			// A live transaction is committed first so that DDL and bulk statements run on their
-			// own and do not get caught up in pending work. The field is not cleared here.
+			// own and do not get caught up in pending work. The field is cleared afterwards.
 			if (Transaction != null && Transaction.Connection != null)
+			{
 				Transaction.Commit();
+				m_Transaction = null;
+			}
 
 			IDbCommand cmd = GetConnection().CreateCommand();
 			cmd.CommandText = sql;
