@@ -138,9 +138,9 @@ namespace DalvoTra.Data.Servers {
                 else 
                     return "Y";
             }
-            // This dereferences val, so a null Guid value throws here.
+            // A null Guid value is passed on as DBNull.
             if (field.LogicalDataType == NxLogicalDataType.Guid)
-                return val.ToString();
+                return (val == null || val == System.DBNull.Value) ? (object)System.DBNull.Value : val.ToString();
             return base.ToCSharpType(val, field);
         }
 
