@@ -173,12 +173,11 @@ namespace DalvoTra.Data.Servers
 
 		protected override string BuildBinaryColumnType( CxColumn column )
 		{
-			// Same 8000 limit as strings; shorter binary columns get plain "binary" without a
-			// length.
+			// Same 8000 limit as strings; shorter binary columns keep an exact binary size.
 			if ( column.Length > 8000 || column.Length < 0 )
 				return "image";
 			else 
-				return "binary";
+				return "binary("+column.Length+")";
 		}
 
 		protected override string BuildBolleanColumnType( CxColumn column ){	return "bit";}
@@ -251,8 +250,7 @@ namespace DalvoTra.Data.Servers
 				string joinTables_constraintInfo = "";
 				bool isFirstTable = true;
 				bool IsEqual = true;
-				// Note that the entry that ends a run, whose catalog differs, is still added to
-				// the current block before the loop exits.
+				// The loop exits before the next entry when its catalog differs.
 				do //Collect all records for the current catalog
 				{
 
@@ -275,7 +273,10 @@ namespace DalvoTra.Data.Servers
 					//END SELECT
 
 						//MAIN CYCLE
+					tableIndx++;
+					isFirstTable = false;
 					IsEqual = true;
+					if (tableIndx < tableCount)
 					switch(queryType)
 					{
 						case BulkQueryType.ConstraintsInfo:
@@ -290,8 +291,6 @@ namespace DalvoTra.Data.Servers
 							break;
 					}
 					//END OF MAIN CYCLE
-					tableIndx++;
-					isFirstTable = false;
 				}
 				while(tableIndx < tableCount && IsEqual != false);
 			
