@@ -604,7 +604,7 @@ namespace DalvoTra.Data.Servers
     /// </summary>
     public virtual NxLogicalDataType ToLogicalDataType(string strType) {
       strType = strType.ToUpper();
-      if (strType == "INT" || strType == "INTERGER") {
+      if (strType == "INT" || strType == "INTEGER") {
         return NxLogicalDataType.Integer;
       }
       else if (strType == "DATE" || strType == "DATETIME" || strType == "TIMESTAMP") {
