@@ -160,9 +160,8 @@ namespace DalvoTra.Data.Servers
 
 		protected override string BuildDateTimeColumnType(CxColumn column)
 		{
-			// Every date-time column is created as a date type, so any time-of-day part is not
-			// kept by this column type.
-			return "date";
+			// Date-time columns keep the time of day to the millisecond, as TypeMapper.xml maps them.
+			return "datetime year to fraction(3)";
 		}
 	}
 

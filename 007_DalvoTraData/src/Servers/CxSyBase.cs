@@ -185,8 +185,8 @@ namespace DalvoTra.Data.Servers {
 		/// <param name="column">Object to resolve</param>
 		/// <returns>The text bit of column type for date</returns>
 		protected override string BuildDateTimeColumnType(CxColumn column) {
-			// Datetime columns are created as "date".
-			return "date";
+			// Datetime columns are created as "datetime".
+			return "datetime";
 		}
 	}
 }
