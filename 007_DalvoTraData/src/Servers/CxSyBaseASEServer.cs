@@ -23,7 +23,8 @@ namespace DalvoTra.Data.Servers
       {
          string[] levels = SplitStrorageName(storageName, '"', '"');
          // Keeps only the last two dot-separated levels, owner and name, so a leading catalog
-         // level is dropped; a single-level name would index before the array start.
+         // level is dropped; a single-level name is returned on its own.
+         if(levels.Length < 2) return levels[levels.Length-1];
          return levels[levels.Length-2] + "." + levels[levels.Length-1];
       }
       public override string WrapColumnName(string columnName)
