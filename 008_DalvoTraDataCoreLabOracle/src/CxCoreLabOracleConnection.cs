@@ -172,7 +172,7 @@ namespace DalvoTra.Data.CoreLabOracle
 					parameter.Value		= Server.ToCSharpType(currentRecord[m_currentParameter], column);
 					// Same scaling as the bulk path: the converted value is divided by 100, so 250
 					// becomes 2.5.
-					if(column.BaseNativeDataType.ToUpper() == "INTERVAL YEAR" )
+					if(column.BaseNativeDataType.ToUpper() == "INTERVAL YEAR" && !(parameter.Value is System.DBNull))
 					{
 						parameter.Value = decimal.Parse(parameter.Value.ToString()) / 100;
 					}
@@ -195,7 +195,7 @@ namespace DalvoTra.Data.CoreLabOracle
 				foreach(IDbDataParameter parameter in command.Parameters)
 				{
 					parameter.Value	= Server.ToCSharpType(currentRecord[index], affectedColumns[index]);
-					if(affectedColumns[index].BaseNativeDataType.ToUpper() == "INTERVAL YEAR" )
+					if(affectedColumns[index].BaseNativeDataType.ToUpper() == "INTERVAL YEAR" && !(parameter.Value is System.DBNull))
 					{
 						parameter.Value = decimal.Parse(parameter.Value.ToString()) / 100;
 					}
