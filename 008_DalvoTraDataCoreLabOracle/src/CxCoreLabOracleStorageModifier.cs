@@ -66,7 +66,7 @@ namespace DalvoTra.Data.CoreLabOracle
 						// The converted value is scaled down by 100; for example, 250 becomes 2.5.
 						if(column.BaseNativeDataType.ToUpper() == "INTERVAL YEAR" )
 						{
-							val = decimal.Parse(val.ToString()) / 100;
+							val = (val == null || val.ToString() == "") ? (object)DBNull.Value : decimal.Parse(val.ToString()) / 100;
 						}
 
 						// m_ParameterValues[i] holds column i's values in record order. All lists
@@ -83,7 +83,7 @@ namespace DalvoTra.Data.CoreLabOracle
 						object val = NetConnection.Server.ToCSharpType(((object[])m_CurrentRecord)[currentParameter], m_AffectedColumns[currentParameter]);
 						if(m_AffectedColumns[currentParameter].BaseNativeDataType.ToUpper() == "INTERVAL YEAR" )
 						{
-							val = decimal.Parse(val.ToString()) / 100;
+							val = (val == null || val.ToString() == "") ? (object)DBNull.Value : decimal.Parse(val.ToString()) / 100;
 						}
 
 						m_ParameterValues[currentParameter].Add( val );
