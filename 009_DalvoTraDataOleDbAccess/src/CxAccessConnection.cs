@@ -50,7 +50,7 @@ namespace DalvoTra.Data.OleDb.Access
 
             var dbEngine = new DBEngine();
             // The password goes into the connect argument only when it is not empty.
-            string sPwd = CxUtils.NotEmpty(Password) ? string.Format("pwd={0}", Password) : string.Empty;
+            string sPwd = CxUtils.NotEmpty(Password) ? string.Format(";pwd={0}", Password) : string.Empty;
             Database db = dbEngine.OpenDatabase(DataSource, false, false, sPwd);
             TableDef tableDef = db.TableDefs[storageName];
 
