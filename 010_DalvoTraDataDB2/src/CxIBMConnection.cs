@@ -188,8 +188,7 @@ namespace DalvoTra.Data.DB2
 
         public override IDbTransaction CreateTransaction()
         {
-            // Reads in these transactions can see uncommitted changes from other sessions; the
-            // updater's WITH UR uses the same level.
+            // Reads in these transactions can see uncommitted changes from other sessions.
             return GetConnection().BeginTransaction(IsolationLevel.ReadUncommitted);
         }
 

@@ -55,7 +55,7 @@ namespace DalvoTra.Data.DB2
 
 
 
-            return " UPDATE " + Connection.Server.WrapStorageName(storageName) + " SET " + columns + " WHERE " + predicate + " WITH UR";
+            return " UPDATE " + Connection.Server.WrapStorageName(storageName) + " SET " + columns + " WHERE " + predicate;
         }
 
 
