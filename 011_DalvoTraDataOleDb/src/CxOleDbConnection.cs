@@ -325,7 +325,7 @@ namespace DalvoTra.Data.OleDb
         /// </summary>
         protected override bool IsSpecificStorageExists(string storageName)
         {
-            string str = Server.UnWrapStorageName(storageName);
+            string str = (Server != null) ? Server.UnWrapStorageName(storageName) : storageName;
             bool exists = false;
 
             OleDbConnection conn = (OleDbConnection)GetConnection();
@@ -594,7 +594,7 @@ namespace DalvoTra.Data.OleDb
                     res.OleDbType = OleDbType.Char;
                     break;
                 case DbType.Decimal:
-                    res.OleDbType = OleDbType.Integer;
+                    res.OleDbType = OleDbType.Decimal;
                     break;
                 case DbType.Binary:
                     res.OleDbType = OleDbType.Binary;
