@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Text.RegularExpressions;
 
 namespace DalvoTra.Data.OleDb.Db2
 {
@@ -41,12 +42,18 @@ namespace DalvoTra.Data.OleDb.Db2
         protected override void SetParameterValues()
         {
             string statementText = m_StatementTemplate;
+            string[] values = new string[CurrentRecord.Length];
             for (int index = 0; index < CurrentRecord.Length; index++)
             {
                 CxColumn column = m_AffectedColumns[index];
-                statementText = statementText.Replace("{" + index.ToString() + "}", 
-                    CxOleDbDb2Connection.ValueToStr(column, CurrentRecord[index], Connection.Messager));
+                values[index] = 
+                    CxOleDbDb2Connection.ValueToStr(column, CurrentRecord[index], Connection.Messager);
             }
+            statementText = Regex.Replace(statementText, @"\{(\d+)\}", delegate(Match m)
+            {
+                int i = int.Parse(m.Groups[1].Value);
+                return i < values.Length ? values[i] : m.Value;
+            });
             Command.CommandText = statementText;
         }
     }
