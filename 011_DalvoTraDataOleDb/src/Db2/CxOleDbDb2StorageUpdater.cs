@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Text.RegularExpressions;
 using DalvoTra.Data;
 
 namespace DalvoTra.Data.OleDb.Db2
@@ -51,13 +52,18 @@ namespace DalvoTra.Data.OleDb.Db2
 		protected override void SetParameterValues()
 		{
             string stmt = m_StatementTemplate;
+			string[] values = new string[CurrentRecord.Length];
 			for( int i = 0, max = CurrentRecord.Length; i < max; ++i )
 			{
 				CxColumn column = m_AffectedColumns[i];
-                stmt = stmt.Replace("{" + i.ToString() + "}", 
-					CxOleDbDb2Connection.ValueToStr(
-                    column, CurrentRecord[i], Connection.Messager));
+                values[i] = CxOleDbDb2Connection.ValueToStr(
+                    column, CurrentRecord[i], Connection.Messager);
 			}
+            stmt = Regex.Replace(stmt, @"\{(\d+)\}", delegate(Match m)
+			{
+				int n;
+				return int.TryParse(m.Groups[1].Value, out n) && n < values.Length ? values[n] : m.Value;
+			});
             Command.CommandText = stmt;
 		}
 	}
