@@ -16,7 +16,7 @@ namespace DalvoTra.Data.Oracle
 		protected const string  DATE_TIME_FORMAT = "dd-MMM-yy hh:mm:ss.ff tt";
 		protected const string  DATE_FORMAT = "dd-MMM-yy";
 		protected const string	INTERVAL_YEAR_FORMAT = "yy-MM";
-		protected const string  INTERVAL_DAY_FORMAT = "dd mm:hh:ss";
+		protected const string  INTERVAL_DAY_FORMAT = "dd HH:mm:ss";
 
 		protected Process m_SqlLdrProcess;
 		protected string m_ControlFileName;
@@ -112,11 +112,11 @@ namespace DalvoTra.Data.Oracle
 						}
 						else if(((Object[])m_InsertedValues)[i] is Byte[])
 						{
-							// Each byte is written as its decimal number with no separator, so the
-							// bytes {1, 20} become "120".
+							// Each byte is written as two hex digits with no separator, so the
+							// bytes {1, 20} become "0114".
 							for(int j = 0; j < ((Byte[])((Object[])m_InsertedValues)[i]).Length; j++ )
 							{
-								m_Writer.Write((int)(((Byte[])((Object[])m_InsertedValues)[i])[j]));
+								m_Writer.Write((((Byte[])((Object[])m_InsertedValues)[i])[j]).ToString("X2"));
 							}
 						}
 						else 
