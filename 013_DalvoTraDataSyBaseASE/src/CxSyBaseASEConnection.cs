@@ -218,7 +218,7 @@ namespace DalvoTra.Data.SyBaseASE
             else if (field.BaseNativeDataType.ToUpper() == "BIT")
                 AseParam.AseDbType = AseDbType.Bit;
             else if (field.BaseNativeDataType.ToUpper() == "UNIVARCHAR")
-                AseParam.AseDbType = AseDbType.VarChar;
+                AseParam.AseDbType = AseDbType.UniVarChar;
             else if (field.BaseNativeDataType.ToUpper() == "UNICHAR")
                 AseParam.AseDbType = AseDbType.UniChar;
             else if (field.BaseNativeDataType.ToUpper() == "UNITEXT")

@@ -27,6 +27,7 @@ namespace Sybase.Data.AseClient
 		TinyInt,
 		UniChar,
 		UniText,
+		UniVarChar,
 		UnsignedBigInt,
 		VarBinary,
 		VarChar
