@@ -8,7 +8,7 @@ namespace DalvoTra.DataGenerator.Engine
 	/// </summary>
 	public class CxResultReader: CxAbstractResultReader
 	{
-		private bool m_IsOpened;
+		private bool m_IsOpened = true;
 		private System.Data.DataTable m_SchemaTable;
 
 		public CxResultReader(CxAbstractResultEnumerator en) : base(en)
