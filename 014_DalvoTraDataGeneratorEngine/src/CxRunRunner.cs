@@ -243,8 +243,8 @@ namespace DalvoTra.DataGenerator.Engine
 				return;
 			}
 			// Each pass starts every child whose forerunners succeeded, then blocks until some
-			// child step leaves the Active or Paused state. The loop ends only when no active
-			// child is unstarted or still running.
+			// child step leaves the Active or Paused state. The loop ends when no active child is
+			// still running or can still start.
 			while( StartSubFlowsInParallel( flow, currentStep ) )
 			{
 				m_StepFinishedEvent.WaitOne();
@@ -285,16 +285,19 @@ namespace DalvoTra.DataGenerator.Engine
 					isWork = true;
 					continue;
 				}
-				// An unstarted active child keeps the loop alive even if its forerunners are not
-				// done yet; if a forerunner fails, IsSuccessfullyFinished stays false and the
-				// child never starts, so the wait can block.
-				isWork = true;
+				// An unstarted active child keeps the loop alive only while a forerunner it waits
+				// on is still running; if a forerunner fails, IsSuccessfullyFinished stays false
+				// and the child never starts.
 				bool isForerunnersFinished = true;
 				foreach( CxRALFlowObject forerunner in obj.Forerunners )
 				{
 					runRunner = (CxRunRunner)m_SubSteps[forerunner.ObjectId];
 					if ( null == runRunner || !runRunner.IsSuccessfullyFinished )
 					{
+						if ( null != runRunner && !runRunner.IsFinished )
+						{
+							isWork = true;
+						}
 						isForerunnersFinished = false;
 						break;
 					}
@@ -305,16 +308,22 @@ namespace DalvoTra.DataGenerator.Engine
 					continue;
 				}
 
+				isWork = true;
 				step = new CxCreateFlowObjectStep( obj, currentStep ); 
 				runRunner = new CxRunRunner( m_RunsRunnables, obj, m_WorkFlow );
 				CxSession.DetailMessage(ExResourceMsg.CreateMessage("ENGINE_029", "OBJECT_NAME", obj.Name), true);
 				CxAbstractSessionFiber fiber = m_WorkFlow.RunStepMT( new ThreadStart( runRunner.Run), "Generate " + obj.Name + " ...", step ); 
 				// StepEvent reads both tables from another thread under the same lock, so they are
-				// filled together.
+				// filled together. A child that finished before this had its finish ignored there;
+				// its Run sets IsFinished before its last step message, so it is caught here.
 				lock( m_SubSteps )
 				{
 					m_SubSteps.Add( obj.ObjectId, runRunner );
 					m_StepToObjectId.Add( fiber.Step.StepId, obj.ObjectId );
+					if ( runRunner.IsFinished )
+					{
+						m_StepFinishedEvent.Set();
+					}
 				}
 			}
 			return isWork;
