@@ -442,7 +442,8 @@ namespace DalvoTra.DataGenerator.Engine
 				{
 					// A copy of the list is iterated, because fibers may unregister while
 					// suspending.
-					sessionFibers = new ArrayList(session.Fibers);
+					lock (ThreadMap)
+						sessionFibers = new ArrayList(session.Fibers);
 
 					foreach (CxAbstractSessionFiber fiber in sessionFibers)
 						fiber.Suspend();
@@ -481,7 +482,9 @@ namespace DalvoTra.DataGenerator.Engine
 				Monitor.Enter(session.Fibers);
 				try
 				{
-					ArrayList sessionFibers = new ArrayList(session.Fibers);
+					ArrayList sessionFibers;
+					lock (ThreadMap)
+						sessionFibers = new ArrayList(session.Fibers);
 
 					
 
@@ -595,8 +598,9 @@ namespace DalvoTra.DataGenerator.Engine
 		protected void Register()
 		{						
             ArrayList sessionFibers;
-			// Lock order is session fibers, then ThreadMap. UnRegister only takes ThreadMap, so
-			// code holding ThreadMap must not take the fibers lock.
+			// Lock order is session fibers, then ThreadMap. UnRegister and ReRegister only take
+			// ThreadMap, so the list is copied under it, and code holding ThreadMap must not take
+			// the fibers lock.
 			Monitor.Enter(sessionFibers = Context.Session.Fibers);
 			try
 			{
@@ -855,7 +859,8 @@ namespace DalvoTra.DataGenerator.Engine
             try
             {                
                 // A copy is iterated because Kill unregisters fibers from the session list.
-                sessionFibers = new ArrayList(session.Fibers);			
+                lock (ThreadMap)
+                    sessionFibers = new ArrayList(session.Fibers);			
 
                 CxAbstractSessionFiber controlFiber = session.ControlFiber;
 				
