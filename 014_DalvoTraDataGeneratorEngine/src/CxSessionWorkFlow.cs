@@ -360,7 +360,7 @@ namespace DalvoTra.DataGenerator.Engine
 				// Any non-run object is assumed to be a flow; the cast throws otherwise.
 				CxRALFlow flow = (CxRALFlow)obj;
 				foreach(CxRALFlowObject subobj in flow.FlowObjects)
-					if( obj.IsActive )	LogRunsProperties(subobj);
+					if( subobj.IsActive )	LogRunsProperties(subobj);
 			}
 		}
 		//------------------------------------------------------------------
@@ -622,7 +622,7 @@ namespace DalvoTra.DataGenerator.Engine
 			//
 			CxRALFlow flow = (CxRALFlow)obj;
 			foreach(CxRALFlowObject subobj in flow.FlowObjects)
-				if( obj.IsActive )	GetRuns(subobj, runs);
+				if( subobj.IsActive )	GetRuns(subobj, runs);
 		}
 		//------------------------------------------------------------------
 		public static void SendValidationMessage(IList validationResults)
