@@ -196,28 +196,37 @@ namespace DalvoTra.DataGenerator.Engine
 		public override void OnRunRecordChange()
 		{
 			ArrayList recordDescriptions = new ArrayList();
-			foreach (CxLookUpCurRecordDesc desc in this.m_CurRecordsDesc.Values)
+			foreach (DictionaryEntry entry in this.m_CurRecordsDesc)
 			{
-				// Uniqueness is tracked by record index only, so it works only while the indexes
-				// refer to the same rows.
+				CxLookUpCurRecordDesc desc = (CxLookUpCurRecordDesc)entry.Value;
+				// Uniqueness is tracked by filter and record index, so indexes of different filters
+				// do not collide.
 				if(desc.IsRunSync && IsUnique && desc.RecId >= 0)
 				{
-					m_UniqueMap[desc.RecId] = null;//remember usage
+					m_UniqueMap[(string)entry.Key + "#" + desc.RecId] = null;//remember usage
 				}
 				if(desc.IsRunSync)
 				{
 					desc.IsRunSync = false;
 				}
-				else
+				else if((string)entry.Key != "" && desc != m_CachedCurrentRecordDesc)
 				{
-					recordDescriptions.Add(desc);
+					recordDescriptions.Add(entry.Key);
 				}
 			}
-			foreach(CxLookUpCurRecordDesc desc in recordDescriptions)
+			foreach(string filterId in recordDescriptions)
 			{
-				// These entries are keyed by filter id, so removing them by the desc object
-				// matches no key.
-				this.m_CurRecordsDesc.Remove(desc);
+				// These entries are keyed by filter id, so they are removed by that id. A sequence
+				// keeps its entry and so its position; only the accessor is closed, and
+				// MakeFiltering opens a new one when the filter comes back.
+				CxLookUpCurRecordDesc desc = (CxLookUpCurRecordDesc)this.m_CurRecordsDesc[filterId];
+				if(desc.RecordAccessor != null && desc.RecordAccessor != m_Storage)
+				{
+					desc.RecordAccessor.Close();
+					desc.RecordAccessor = null;
+				}
+				if(ReturnType == NxLookUpReturnType.Random)
+					this.m_CurRecordsDesc.Remove(filterId);
 			}
 		}
 
@@ -237,6 +246,7 @@ namespace DalvoTra.DataGenerator.Engine
 			{
 				int inx;
 				int tryCount = 0;
+				string filterId = MakeFilterId(Params);
 				do
 				{
 					// Random draws are made with replacement, so a nearly used-up unique lookup
@@ -248,7 +258,7 @@ namespace DalvoTra.DataGenerator.Engine
 					{
 						return -1;
 					}
-				} while (IsUnique && m_UniqueMap.ContainsKey(inx));
+				} while (IsUnique && m_UniqueMap.ContainsKey(filterId + "#" + inx));
 				return inx;
 			}
 			else
