@@ -97,7 +97,7 @@ namespace DalvoTra.DataGenerator.Engine
                 m_Section = section;
                 // The message comes from the script error object, not from the inner exception.
                 m_Message = (string) error.message;
-                m_Stack = e.StackTrace;
+                m_Stack = (e != null) ? e.StackTrace : null;
                 m_IsBindToObject = true;
             }   
         }
