@@ -157,6 +157,35 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 		}
 
 		/// <summary>
+		/// The BOA each subscriber was subscribed through, by connection and interface, so that an
+		/// unsubscribe sends the reference the session holds.
+		/// </summary>
+		private static Hashtable m_SubscriberBOAs = new Hashtable();
+
+		private static Hashtable SubscriberBOAs(string connectionId, Type interfaceClass)
+		{
+			string key = connectionId + "|" + interfaceClass.FullName;
+			Hashtable boas = (Hashtable)m_SubscriberBOAs[key];
+			if( boas == null)
+			{
+				boas = new Hashtable();
+				m_SubscriberBOAs[key] = boas;
+			}
+			return boas;
+		}
+
+		private static CxAbstractBOA TakeSubscriberBOA(string connectionId, Type interfaceClass, object subsriber)
+		{
+			lock(m_SubscriberBOAs)
+			{
+				Hashtable boas = SubscriberBOAs(connectionId, interfaceClass);
+				CxAbstractBOA subscriberBOA = (CxAbstractBOA)boas[subsriber];
+				boas.Remove(subsriber);
+				return subscriberBOA;
+			}
+		}
+
+		/// <summary>
 		/// The subscriber is wrapped in a BOA on this connection so the server can call it back
 		/// over the same link. The request has no target object id, matching the static-method flag
 		/// in GetMethodInfo.
@@ -164,6 +193,7 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 		public static void SubsribeOnSession(CxAbstractCommunicator communicator, string connectionId, IxSessionSubscriber subsriber)
 		{
 			CxAbstractBOA subscriberBOA = communicator.CreateBOA(subsriber, typeof(IxSessionSubscriber), connectionId);
+			lock(m_SubscriberBOAs) SubscriberBOAs(connectionId, typeof(IxSessionSubscriber))[subsriber] = subscriberBOA;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), SUBSRIBE_ON_SESSION_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
@@ -174,6 +204,7 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 		public static void SubsribeOnStep(CxAbstractCommunicator communicator, string connectionId, IxStepSubscriber subsriber)
 		{
 			CxAbstractBOA subscriberBOA = communicator.CreateBOA(subsriber, typeof(IxStepSubscriber), connectionId);
+			lock(m_SubscriberBOAs) SubscriberBOAs(connectionId, typeof(IxStepSubscriber))[subsriber] = subscriberBOA;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), SUBSRIBE_ON_STEP_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
@@ -184,6 +215,7 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 		public static void SubsribeOnDetailMessage(CxAbstractCommunicator communicator, string connectionId, IxMessageSubscriber subsriber)
 		{
 			CxAbstractBOA subscriberBOA = communicator.CreateBOA(subsriber, typeof(IxMessageSubscriber), connectionId);
+			lock(m_SubscriberBOAs) SubscriberBOAs(connectionId, typeof(IxMessageSubscriber))[subsriber] = subscriberBOA;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), SUBSRIBE_ON_DETAIL_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
@@ -194,6 +226,7 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 		public static void SubsribeOnErrorMessage(CxAbstractCommunicator communicator, string connectionId, IxErrorSubscriber subsriber)
 		{
 			CxAbstractBOA subscriberBOA = communicator.CreateBOA(subsriber, typeof(IxErrorSubscriber), connectionId);
+			lock(m_SubscriberBOAs) SubscriberBOAs(connectionId, typeof(IxErrorSubscriber))[subsriber] = subscriberBOA;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), SUBSRIBE_ON_ERROR_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
@@ -204,42 +237,54 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 
 		public static void UnSubsribeOnSession(CxAbstractCommunicator communicator, string connectionId, IxSessionSubscriber subsriber)
 		{
-			CxAbstractBOA subscriberBOA = null;
+			CxAbstractBOA subscriberBOA = TakeSubscriberBOA(connectionId, typeof(IxSessionSubscriber), subsriber);
+			if( subscriberBOA == null)
+				return;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), UNSUBSRIBE_ON_SESSION_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
 
 			communicator.Invoke(request, connectionId, 2000);
+			communicator.DisposeBOA(subscriberBOA);
 		}
 
 		public static void UnSubsribeOnStep(CxAbstractCommunicator communicator, string connectionId, IxStepSubscriber subsriber)
 		{
-			CxAbstractBOA subscriberBOA = null;
+			CxAbstractBOA subscriberBOA = TakeSubscriberBOA(connectionId, typeof(IxStepSubscriber), subsriber);
+			if( subscriberBOA == null)
+				return;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), UNSUBSRIBE_ON_STEP_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
 
 			communicator.Invoke(request, connectionId, 2000);
+			communicator.DisposeBOA(subscriberBOA);
 		}
 
 		public static void UnSubsribeOnDetailMessage(CxAbstractCommunicator communicator, string connectionId, IxMessageSubscriber subsriber)
 		{
-			CxAbstractBOA subscriberBOA = null;
+			CxAbstractBOA subscriberBOA = TakeSubscriberBOA(connectionId, typeof(IxMessageSubscriber), subsriber);
+			if( subscriberBOA == null)
+				return;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), UNSUBSRIBE_ON_DETAIL_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
 
 			communicator.Invoke(request, connectionId, 2000);
+			communicator.DisposeBOA(subscriberBOA);
 		}
 
 		public static void UnSubsribeOnErrorMessage(CxAbstractCommunicator communicator, string connectionId, IxErrorSubscriber subsriber)
 		{
-			CxAbstractBOA subscriberBOA = null;
+			CxAbstractBOA subscriberBOA = TakeSubscriberBOA(connectionId, typeof(IxErrorSubscriber), subsriber);
+			if( subscriberBOA == null)
+				return;
 
 			CxRequestMessage request = new CxRequestMessage(typeof(CxSession), UNSUBSRIBE_ON_ERROR_METHOD_NAME);
 			request.Parameters.Add(subscriberBOA.Reference);
 
 			communicator.Invoke(request, connectionId, 2000);
+			communicator.DisposeBOA(subscriberBOA);
 		}
 
 		/// <summary>
@@ -265,7 +310,7 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 			else if( request.TargetMethod == WAITFOR1_METHOD_NAME)
 				return new CxMethodInfo(this.TargetClass, WAITFOR1_METHOD_NAME, false, null, null);
 			else if( request.TargetMethod == WAITFOR2_METHOD_NAME)
-				return new CxMethodInfo(this.TargetClass, WAITFOR2_METHOD_NAME, false, null, new Type[]{ typeof(bool) });
+				return new CxMethodInfo(this.TargetClass, WAITFOR2_METHOD_NAME, false, new Type[]{ typeof(int) }, null);
 			else if( request.TargetMethod == SUBSRIBE_ON_SESSION_METHOD_NAME)
 				return new CxMethodInfo(TargetClass, SUBSRIBE_ON_SESSION_METHOD_NAME, true, new Type[]{typeof(IxSessionSubscriber)}, null);
 			else if( request.TargetMethod == SUBSRIBE_ON_STEP_METHOD_NAME)
@@ -318,6 +363,7 @@ namespace DalvoTra.DataGenerator.Engine.RemotingSupport {
 				// The BOA is bound to the calling connection and registered before the session
 				// starts, so the session id already resolves to this connection once it runs.
 				CxSessionBOA sessionBOA = (CxSessionBOA)(base.Communicator.CreateBOA(session, base.ConnectionId));
+				sessionBOA.m_SessionId = session.SessionId;
 				CxSessionBOA.AddSessionBOA(sessionBOA, session.SessionId);
 
 				// Async is a bit flag within Options, so other option bits do not affect it.
