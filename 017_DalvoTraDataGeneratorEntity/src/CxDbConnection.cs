@@ -66,6 +66,10 @@ namespace DalvoTra.DataGenerator.Entity {
       if( property.Name == "ConnectionString" ) {
         RefreshConnectionParams(CxUtils.Nvl(newValue, "").ToString());
       }
+      else if( (property.Name == "Technology" || property.Name == "RDBMS") &&
+               !object.Equals(oldValue, newValue) ) {
+        m_WriterConnection = null;
+      }
       base.DoOnPropertyChanged(property, oldValue, newValue);
     }
     #endregion
