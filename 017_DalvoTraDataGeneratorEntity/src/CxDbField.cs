@@ -50,9 +50,9 @@ namespace DalvoTra.DataGenerator.Entity
                                (CxUtils.IsEmpty(path[1]) ? "" : path[1] + ".") +
                                path[2];
 
-                // Substring check, so a name contained in an earlier entry is also treated as a
+                // Delimited check, so only a name equal to an earlier entry is treated as a
                 // duplicate.
-                if (refNames.IndexOf(full) < 0)
+                if (("," + refNames).IndexOf("," + full + ",") < 0)
                 {
                     refNames = refNames + full + ",";
                 }
@@ -75,7 +75,7 @@ namespace DalvoTra.DataGenerator.Entity
                 id = CxUtils.EncodeComposedName(new string[] { id }, '\'', ',');
                 string caption = path[2] + "(" + id + ")";
 
-                if (refString.IndexOf(caption) < 0)
+                if ((", " + refString + ", ").IndexOf(", " + caption + ", ") < 0)
                 {
                     refString += (refString != "" ? ", " : "") + caption;
                 }
