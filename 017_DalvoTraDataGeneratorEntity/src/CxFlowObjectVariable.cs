@@ -79,9 +79,8 @@ namespace DalvoTra.DataGenerator.Entity
                 string valString = val.ToString();
                 if (type == VAR_DATATYPE_STRING)
                 {
-                    // The value is put between quotes as it is, so quotes or backslashes inside it
-                    // reach the script unchanged.
-                    return " = new String (\"" + valString + "\")";
+                    // The value is put between quotes with its backslashes and quotes escaped.
+                    return " = new String (\"" + valString.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\")";
                 }
                 else if (type == VAR_DATATYPE_INTEGER)
                 {
@@ -107,7 +106,7 @@ namespace DalvoTra.DataGenerator.Entity
                         return " = new System.DateTime( " + dt.Year + "," + dt.Month + "," + dt.Day + "," + dt.Hour + "," + dt.Minute + "," + dt.Second + ","+dt.Millisecond+")";
                     }
                     else
-                        return " = new System.DateTime.Parse('" + valString + "')";
+                        return " = System.DateTime.Parse('" + valString + "')";
                 }
             }
             return "";
