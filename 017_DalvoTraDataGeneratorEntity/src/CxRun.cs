@@ -1346,9 +1346,9 @@ namespace DalvoTra.DataGenerator.Entity {
                     if (query[i] == cChar && !isConst && i + CARRIAGE_STR.Length <= query.Length &&
                         query.Substring(i, CARRIAGE_STR.Length) == CARRIAGE_STR)
                     {
-                        // The removal shifts the text left, and i-- re-checks the character that
-                        // moved into position i.
-                        query = query.Remove(i, CARRIAGE_STR.Length);
+                        // The line break is replaced by a single space, and i-- re-checks the
+                        // character now at position i.
+                        query = query.Remove(i, CARRIAGE_STR.Length).Insert(i, " ");
                         i--;
                     }
             }

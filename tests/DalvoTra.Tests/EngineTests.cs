@@ -131,6 +131,7 @@ namespace DalvoTra.Tests
 				GeneratorProjectTests.SetRule(run, "ID", "AUTO_NUMBER()");
 				GeneratorProjectTests.SetRule(run, "AGE", "INT_RANDOM(18, 65)");
 				GeneratorProjectTests.SetRule(run, "COLOR", "LKP('Dictionary colors', 'COLOR')");
+				run["PreSQLText"] = "DELETE\r\nFROM PEOPLE";
 				repository.Save();
 			}
 			finally
