@@ -168,13 +168,13 @@ namespace DalvoTra.DataGenerator.Entity
 		}
 
 		/// <summary>
-		/// Uses Length only when the element list is empty, which then yields 0.
+		/// Uses Length when the element list is not empty.
 		/// </summary>
 		protected override int GetArgumentLength(CxTemplateArgument arg) 
 		{
 			int result = base.GetArgumentLength(arg);
 
-			if (m_MaskElements != null && m_MaskElements.Count == 0)
+			if (m_MaskElements != null && m_MaskElements.Count > 0)
 			{
 				result = Length;
 			}
