@@ -65,8 +65,8 @@ namespace DalvoTra.DataGenerator.Entity
 
 		public void AddValue( string val )
 		{
-			// The list is loaded lazily from the property. After that, setting ValuesAsString does
-			// not refresh m_Values.
+			// The list is loaded lazily from the property. Setting ValuesAsString drops the cached
+			// list so that it is loaded again.
 			if ( m_Values == null ) m_Values = GetValues();
 			m_Values.Add( val );
 			SaveValues( m_Values );
@@ -81,6 +81,7 @@ namespace DalvoTra.DataGenerator.Entity
 			set
 			{
 				this[ "Values" ] = value;
+				m_Values = null;
 			}
 		}
 
