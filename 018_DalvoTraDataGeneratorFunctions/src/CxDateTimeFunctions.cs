@@ -182,13 +182,13 @@ namespace DalvoTra.DataGenerator.Functions
 					res = (int)diff.TotalHours;
 					break;
 				case DateComponents.MINUTE:
-					res = (int)diff.TotalMinutes;
+					res = checked((int)diff.TotalMinutes);
 					break;
 				case DateComponents.SECOND:
-					res = (int)diff.TotalSeconds;
+					res = checked((int)diff.TotalSeconds);
 					break;
 				case DateComponents.MILLISECOND:
-					res = (int)diff.TotalMilliseconds;
+					res = checked((int)diff.TotalMilliseconds);
 					break;
 				default:
 					string errorCode = "FUNCTION_004";
