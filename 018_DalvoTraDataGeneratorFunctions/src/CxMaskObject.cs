@@ -111,7 +111,7 @@ namespace DalvoTra.DataGenerator.Functions
 			m_Mask = mask;
 
 			//parse
-			Regex regExpr = new Regex(@"(?<command>(\^{1}[Aaz#9]{1})|(\^{1}\[[^\]]+\])|[\w+]|[\W+])(?<count>\^{1}\{[^\}]+\}){0,1}");
+			Regex regExpr = new Regex(@"(?<command>(\^{1}\(\w+\))|(\^{1}\(\W\))|(\^{1}[Aaz#9]{1})|(\^{1}\[[^\]]+\])|[\w+]|[\W+])(?<count>\^{1}\{[^\}]+\}){0,1}");
 			MatchCollection parts = regExpr.Matches(mask);
 			if (parts != null && parts.Count > 0)
 			{
