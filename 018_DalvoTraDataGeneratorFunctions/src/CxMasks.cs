@@ -282,7 +282,8 @@ namespace DalvoTra.DataGenerator.Functions
 				{
 					m_CurrentMask++;
 					m_SingleCount = 0;
-					curSet = (CxSubMaskSet)m_MaskSet[m_CurrentMask];
+					m_PreviousVal = null;
+					return GetNextValue(ref isOverFlow);
 				}
 			}
 			else if (m_SingleCount > 0)
@@ -305,10 +306,6 @@ namespace DalvoTra.DataGenerator.Functions
 		/// </summary>
 		protected override bool CheckVal(string val)
 		{
-			if (val.Length != Count)
-			{
-				return false;
-			}
 			for (int i = 0; i != m_MaskSet.Count; i++)
 			{
 				bool isOk = true;
@@ -316,8 +313,12 @@ namespace DalvoTra.DataGenerator.Functions
 				
 				if (curSet.SubMaskSetType == NxSubMaskSetType.Single) 
 				{
-					isOk = curSet.Value == val;
+					isOk = Repeat(curSet.Value, Count) == val;
 				} 
+				else if (val.Length != Count)
+				{
+					isOk = false;
+				}
 				else 
 				{
 					for (int j = 0; j != val.Length; j++) 
@@ -332,6 +333,7 @@ namespace DalvoTra.DataGenerator.Functions
 				if (isOk) 
 				{
 					m_CurrentMask = i;
+					m_SingleCount = curSet.SubMaskSetType == NxSubMaskSetType.Single ? 1 : 0;
 					return true;
 				}
 			}
