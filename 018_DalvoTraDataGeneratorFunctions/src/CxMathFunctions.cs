@@ -5,8 +5,7 @@ namespace DalvoTra.DataGenerator.Functions
 	public class CxMathFunctions: CxFunctionOptions
 	{
 		/// <summary>
-		/// Added in FLOOR so that a value exactly on a boundary does not round down one step too
-		/// far at the midpoint.
+		/// A tiny offset, below double resolution for values of ordinary magnitude.
 		/// </summary>
 		protected const double BIT_DOUBLE_VALUE = 0.0000000000000001;
 
@@ -26,11 +25,11 @@ namespace DalvoTra.DataGenerator.Functions
 		}
 
 		/// <summary>
-		/// Fraction is dropped before the loop; int product overflows silently above 12!.
+		/// Fraction is dropped before the loop; the product is kept as a double.
 		/// </summary>
 		public double FACT(double aValue)
 		{
-			int res = 1;
+			double res = 1;
 			for (int i = 1; i <= (int)aValue; i++)
 			{
 				res *= i;
@@ -98,15 +97,16 @@ namespace DalvoTra.DataGenerator.Functions
 			}
 			else if (aNumDigits < 0)
 			{
-				// Negative digits act on tens, hundreds...; e.g. CEILING(123, -1) = Round(12.3 +
-				// 0.5) * 10 = 130.
-				return Math.Round(aValue / Math.Pow(10, -aNumDigits) + 0.5) * Math.Pow(10, -aNumDigits);
+				// Negative digits act on tens, hundreds...; e.g. CEILING(123, -1) = Ceiling(12.3)
+				// * 10 = 130.
+				return Math.Ceiling(aValue / Math.Pow(10, -aNumDigits)) * Math.Pow(10, -aNumDigits);
 			}
 			else
 			{
-				// Adds half a unit of the last digit before rounding; e.g. CEILING(1.21, 1) =
-				// Round(1.26, 1) = 1.3.
-				return Math.Round(aValue + 5 / Math.Pow(10, aNumDigits + 1), aNumDigits);
+				// Rounds, then adds one unit of the last digit if below; e.g. CEILING(1.21, 1) =
+				// 1.2 + 0.1 = 1.3.
+				double rounded = Math.Round(aValue, aNumDigits);
+				return rounded >= aValue ? rounded : Math.Round(rounded + 1 / Math.Pow(10, aNumDigits), aNumDigits);
 			}
 		}
 
@@ -118,12 +118,13 @@ namespace DalvoTra.DataGenerator.Functions
 			}
 			else if (aNumDigits < 0)
 			{
-				return Math.Round(aValue / Math.Pow(10, -aNumDigits) - 0.5 + BIT_DOUBLE_VALUE) * Math.Pow(10, -aNumDigits);
+				return Math.Floor(aValue / Math.Pow(10, -aNumDigits)) * Math.Pow(10, -aNumDigits);
 			}
 			else
 			{
-				// Mirror of CEILING; e.g. FLOOR(1.29, 1) = Round(1.24, 1) = 1.2.
-				return Math.Round(aValue - 5 / Math.Pow(10, aNumDigits + 1), aNumDigits);
+				// Mirror of CEILING; e.g. FLOOR(1.29, 1) = 1.3 - 0.1 = 1.2.
+				double rounded = Math.Round(aValue, aNumDigits);
+				return rounded <= aValue ? rounded : Math.Round(rounded - 1 / Math.Pow(10, aNumDigits), aNumDigits);
 			}
 		}
 
