@@ -123,7 +123,7 @@ namespace DalvoTra.DataGenerator.Functions
 			{
 				// The offset is a random whole number of steps, at most num times step, so every
 				// result lands on the step grid starting at min.
-				int n = ((int) (RANDOM(distr) * num) ) * step;
+				int n = ((int) INT_RANDOM(0, num, 0, distr) ) * step;
 				dt = ADD_DATETIME(min, n, dateComponent);
 				blCheckPass = VALIDATE_DATE(dt, dateOption);
 				// Stops after about 100 rejected draws so an impossible option, such as weekends
@@ -293,7 +293,7 @@ namespace DalvoTra.DataGenerator.Functions
 			bool isWorkday = false;
 			while (!isWorkday)
 			{
-				n = (int) INT_RANDOM( minDivergence, maxDivergence, 1, distrType );
+				n = (int) INT_RANDOM( minDivergence, maxDivergence, 0, distrType );
 				scrambledVal = ADD_DATETIME( sourceValue, n, timeUnit );
 				isWorkday = VALIDATE_DATE(scrambledVal, dateOption);
 				// Unlike DATETIME_RANDOM, running out of retries returns the unchanged source
