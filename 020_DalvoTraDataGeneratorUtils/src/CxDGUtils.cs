@@ -232,6 +232,22 @@ namespace DalvoTra.DataGenerator.Utils
             return path.EndsWith( slash ) ? path.Substring( 0, path.Length - slash.Length ) : path;
         } // RemoveLastSlash
 
+        private static int IndexOfFolder( string pathLow, string folderLow )
+        {
+            int index = pathLow.IndexOf( folderLow );
+            while ( index != -1 && folderLow.Length > 0 &&
+                    !folderLow.EndsWith( "\\" ) && !folderLow.EndsWith( "/" ) )
+            {
+                int end = index + folderLow.Length;
+                if ( end == pathLow.Length || pathLow[end] == '\\' || pathLow[end] == '/' )
+                {
+                    break;
+                }
+                index = pathLow.IndexOf( folderLow, index + 1 );
+            }
+            return index;
+        } // IndexOfFolder
+
         /// <summary>
         /// Makes path relative to currPath by case-insensitive substring search. If currPath is not
         /// inside path, parent folders of currPath are tried one by one, adding one "..\" per step;
@@ -248,7 +264,7 @@ namespace DalvoTra.DataGenerator.Utils
             string relCurrPathLow = currPath.ToLower();
 
             ///////// find if currPath is substring of path
-            int sub_index  = origPathLow.IndexOf( relCurrPathLow );
+            int sub_index  = IndexOfFolder( origPathLow, relCurrPathLow );
 
             int index      = 0;
             int moveCounts = 0;
@@ -266,7 +282,7 @@ namespace DalvoTra.DataGenerator.Utils
                     {
                         middlePathLow = middlePathLow.Substring( 0, index );
                         ///////// find if currPath is substring of path
-                        index = origPathLow.IndexOf( middlePathLow );
+                        index = IndexOfFolder( origPathLow, middlePathLow );
                         if ( index == -1 )
                         {
                             /////// remove the last directory portion of currPath and count it
@@ -276,8 +292,9 @@ namespace DalvoTra.DataGenerator.Utils
                         {
                             /////// convert path
                             /////// 1)
-                            origPathLow = origPathLow.Substring( index + middlePathLow.Length + 1 );
-                            origPath    = origPath.Substring( index + middlePathLow.Length + 1 );
+                            int cut = Math.Min( index + middlePathLow.Length + 1, origPathLow.Length );
+                            origPathLow = origPathLow.Substring( cut );
+                            origPath    = origPath.Substring( cut );
 
                             /////// 2)
                             middlePathLow = "";
