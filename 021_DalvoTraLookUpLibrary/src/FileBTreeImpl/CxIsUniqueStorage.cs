@@ -137,7 +137,7 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			if (columnDescriptor.m_VariableLength)
 			{
 				byte[] len_bytes = BitConverter.GetBytes(columnSize);
-				Marshal.Copy(Marshal.UnsafeAddrOfPinnedArrayElement(len_bytes, 0), key, keyChunkOffset, len_bytes.Length);
+				Array.Copy(len_bytes, 0, key, keyChunkOffset, len_bytes.Length);
 				keyChunkOffset += len_bytes.Length;
 				keyChunkSize -= len_bytes.Length;
 				truncated = true;
@@ -145,7 +145,7 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			// A value longer than the chunk is cut; with a 64-byte key only the first 60 bytes of
 			// a blob are kept.
 			columnSize = Math.Min(columnSize, keyChunkSize);
-			Marshal.Copy(Marshal.UnsafeAddrOfPinnedArrayElement(field_data, 0), key, keyChunkOffset, columnSize);
+			Array.Copy(field_data, 0, key, keyChunkOffset, columnSize);
 			int end = keyChunkOffset + keyChunkSize;
 			// Zero padding keeps keys for shorter values comparable byte by byte.
 			for (int j = keyChunkOffset + columnSize; j < end; j++)
