@@ -26,8 +26,8 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			{
 				throw new InvalidOperationException("stream is closed");
 			}
-			// Length is read once here and afterwards only grows through writes made via this
-			// wrapper. It starts at 0 when the inner stream cannot seek.
+			// Length is read once here and afterwards changes only through writes and SetLength
+			// made via this wrapper. It starts at 0 when the inner stream cannot seek.
 			if (this.m_Stream.CanSeek)
 			{
 				this.m_Length = this.m_Stream.Length;
@@ -88,6 +88,7 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 				}
 				try
 				{
+					this.Flush();
 				}
 				finally
 				{
@@ -189,6 +190,12 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			{
 				throw new InvalidOperationException("stream is closed");
 			}
+			// A read past the end of a dirty buffer writes it out first, so the rest is read
+			// from where the buffer ends.
+			if (this.m_BufferDirty && this.m_Position + count > this.m_BufferPosition + this.m_BufferLength)
+			{
+				this.Flush();
+			}
 			// bufferOffset is the count of buffered bytes still unread from the current position.
 			// Example: buffer at 100, length 50, position 130 gives 20. Outside the buffer it is
 			// 0.
@@ -206,11 +213,15 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 				{
 					throw new InvalidOperationException("read not supported");
 				}
+				if (this.m_BufferDirty)
+				{
+					this.Flush();
+				}
 				// Requests of at least one buffer size bypass the buffer.
 				if (count >= this.m_BufferSize)
 				{
 					length = this.m_Stream.Read(array, offset, count);
-					this.m_Position += count;
+					this.m_Position += length;
 					return length;
 				}
 				if (this.m_Buffer == null)
@@ -222,6 +233,7 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 				// At end of stream this returns 0 and leaves the position unchanged.
 				if (length == 0)
 				{
+					this.m_BufferLength = 0;
 					return 0;
 				}
 				this.m_BufferLength = length;
@@ -302,7 +314,10 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			{
 				throw new InvalidOperationException("seek not supported");
 			}
-			return this.m_Stream.Seek(offset, origin);
+			this.Flush();
+			this.m_Position = this.m_Stream.Seek(offset, origin);
+			this.m_BufferPosition = this.m_Position;
+			return this.m_Position;
 		}
 
 
@@ -328,6 +343,7 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			// truncation.
 			this.Flush();
 			this.m_Stream.SetLength(value);
+			this.m_Length = value;
 		}
 		//
 		// Summary:
@@ -380,6 +396,11 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			if (!this.m_Stream.CanWrite)
 			{
 				throw new InvalidOperationException("write not supported");
+			}
+			// A clean buffer, or one whose end is not the current position, is flushed first.
+			if (this.m_BufferLength > 0 && (!this.m_BufferDirty || this.m_Position != this.m_BufferPosition + this.m_BufferLength))
+			{
+				this.Flush();
 			}
 			// New data is first appended to an existing buffer up to its size, and the overflow
 			// forces a flush. Example: size 4096 with 4000 buffered and 200 written appends 96,
@@ -574,7 +595,7 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 		/// <summary>
 		/// Invariants: m_Buffer[0] sits at stream offset m_BufferPosition, and m_BufferLength of
 		/// its bytes are valid. m_Position is the logical position, which can lie inside the
-		/// buffer. m_Length only grows through writes.
+		/// buffer. m_Length changes only through writes and SetLength.
 		/// </summary>
 		private const int DEFAULT_BUFFER_SIZE = 4096;
 		private byte[] m_Buffer;
