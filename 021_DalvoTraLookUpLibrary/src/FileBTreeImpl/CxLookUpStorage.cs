@@ -138,6 +138,7 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 			DestroyFilters();
 
 			Stream stream = m_Storage.Stream;
+			stream.Position = stream.Length;
 			for (int i = 0; i < this.m_ColumnDescriptors.Length; i++)
 			{
 				m_ColumnDescriptors[i].Serialize(stream, values[i]);
@@ -528,8 +529,9 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 				if (columnDescriptor.m_VariableLength)
 				{
 					byte[] len_bytes = BitConverter.GetBytes(columnSize);
-					System.Runtime.InteropServices.Marshal.Copy(
-						System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(len_bytes, 0), 
+					Array.Copy(
+						len_bytes, 
+						0, 
 						key, 
 						keyChunkOffset, 
 						len_bytes.Length
@@ -539,8 +541,9 @@ namespace DalvoTra.LookUpLibrary.FileBTreeImpl
 					truncated = true;
 				}
 				columnSize = Math.Min(columnSize, keyChunkSize);
-				System.Runtime.InteropServices.Marshal.Copy(
-					System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(field_data, 0), 
+				Array.Copy(
+					field_data, 
+					0, 
 					key, 
 					keyChunkOffset, 
 					columnSize
