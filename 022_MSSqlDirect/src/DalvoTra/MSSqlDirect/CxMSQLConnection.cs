@@ -19,6 +19,7 @@ public partial class CxMSQLConnection : IDisposable
     private string m_Pasword;
     private string m_Catalog;
     private int m_ConnectionId;
+    private bool m_Released;
     static Hashtable m_Connections;
     /// <summary> Create a new Connection </summary>
     unsafe public CxMSQLConnection()
@@ -140,8 +141,13 @@ public partial class CxMSQLConnection : IDisposable
     }
     unsafe private void Release()
     {
-        // Each call lowers the shared count, so calling it twice for one instance frees the
+        // The shared count is lowered only once per instance, so repeated calls do not free the
         // environment early.
+        if (m_Released)
+        {
+            return;
+        }
+        m_Released=true;
         m_InitCount--;
         m_Connections.Remove(m_ConnectionId);
         if (m_InitCount<=0)
