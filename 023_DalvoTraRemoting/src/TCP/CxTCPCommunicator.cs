@@ -279,7 +279,7 @@ namespace DalvoTra.Remoting.TCP
 					}
 					
 					CxCommunicatorMessage message = processor.PopOutMessage();
-					if(message!=null)
+					while(message!=null)
 					{
 						this.SendMessage(processor, message);
 						if(message is CxResponseMessage)
@@ -295,6 +295,7 @@ namespace DalvoTra.Remoting.TCP
 								return;
 							}
 						}
+						message = processor.PopOutMessage();
 					}
 				}
 			}
