@@ -182,9 +182,8 @@ namespace DalvoTra.Repository
             var ids = new Hashtable();
             if (IsActive && CanBeReferenced)
             {
-                // The root only needs to be active and referenceable. Descendants must also be
-                // able to reference, because their ids are used below to tell inside references
-                // from outside ones.
+                // Every object in the subtree only needs to be active and referenceable; referrers
+                // inside the subtree are recognised by GetIsDeleting.
                 ids.Add(Id, null);
             }
 
@@ -193,7 +192,7 @@ namespace DalvoTra.Repository
             while (e.MoveNext())
             {
                 r = e.Object;
-                if (r.IsActive && r.CanBeReferenced && r.CanReference)
+                if (r.IsActive && r.CanBeReferenced)
                 {
                     // Hashtable.Add throws on a duplicate key, so each id is expected once in the
                     // subtree.
@@ -236,33 +235,33 @@ namespace DalvoTra.Repository
                             {
                                 // Referrers already held in m_RefTable are skipped here because
                                 // the loop below adds them.
-                                if (r.m_RefTable == null || !r.m_RefTable.Contains(t.Id))
+                                if (r.m_RefTable == null || !r.m_RefTable.Contains(t))
                                 {
                                     // A reference from an object inside the subtree does not block
                                     // deletion, since that object is deleted too.
-                                    if (!ids.Contains(t.Id)) os.Add(t);
+                                    if (!t.GetIsDeleting()) os.Add(t);
                                 }
                             }
                         }
-                        if (r.m_RefTable != null)
+                    }
+                    if (r.m_RefTable != null)
+                    {
+                        foreach (CxRepositoryObject t in r.m_RefTable.Values)
                         {
-                            foreach (CxRepositoryObject t in r.m_RefTable.Values)
+                            if ((t.IsActive || t.IsActiveInEditMode) && !t.GetIsDeleting())
                             {
-                                if ((t.IsActive || t.IsActiveInEditMode) && !ids.Contains(t.Id))
-                                {
-                                    os.Add(t);
-                                }
+                                os.Add(t);
                             }
                         }
-                        // The list is never cleared, but it throws as soon as it holds anything.
-                        // So the exception always names the first object in enumeration order that
-                        // has outside referrers.
-                        if (os.Count > 0)
-                        {
-                            var refOS = new CxRepositoryObject[os.Count];
-                            os.CopyTo(refOS);
-                            throw new ExDeleteObjectReferenceFoundException(r, refOS);
-                        }
+                    }
+                    // The list is never cleared, but it throws as soon as it holds anything.
+                    // So the exception always names the first object in enumeration order that
+                    // has outside referrers.
+                    if (os.Count > 0)
+                    {
+                        var refOS = new CxRepositoryObject[os.Count];
+                        os.CopyTo(refOS);
+                        throw new ExDeleteObjectReferenceFoundException(r, refOS);
                     }
                 }
             } while (e.MoveNext());

@@ -105,6 +105,45 @@ namespace DalvoTra.Tests
 			}
 		}
 
+		/// <summary>
+		/// A project of over 1000 objects is checked for references in bulk: a reference from
+		/// outside, even one not saved yet, refuses the delete; one from inside does not.
+		/// </summary>
+		[Fact]
+		public void BigProjectIsDeletedOnlyWithoutReferencesFromOutside()
+		{
+			CxRepository repository = m_Server.OpenRepository();
+			try
+			{
+				CxRepositoryApplication app = repository.Applications.Find("DataGenerator");
+				app.Load();
+				CxRepositoryObject folder = app.AddChild("DGProjectsFolder");
+				folder.Name = "Big projects";
+				CxRepositoryObject project = folder.AddChild("DGProject");
+				project.Name = "Big";
+				CxRepositoryObject connection = project.AddChild("DGDbConnectionsFolder").AddChild("DGDbConnection");
+				connection.Name = "C";
+				CxRepositoryObject table = connection.AddChild("DGTable");
+				table.Name = "T1";
+				CxRepositoryObject referring = connection.AddChild("DGTable");
+				referring.Name = "T2";
+				referring.AddChild("DGConstraintsFolder").AddChild("DGForeignKeyConstraint").FindProperty("ReferencedTable").Value = table;
+				CxRepositoryObject fields = project.AddChild("DGBatchesFolder").AddChild("DGBatch").AddChild("DGRun").AddChild("DGRunFieldsFolder");
+				for (int i = 0; i < 1001; i++) fields.AddChild("DGRunField").Name = "F" + i;
+				repository.Save();
+				CxRepositoryObject run = app.AddChild("DGProjectsFolder").AddChild("DGProject").AddChild("DGBatchesFolder").AddChild("DGBatch").AddChild("DGRun");
+				run.FindProperty("TargetConnection").Value = connection;
+				Assert.Throws<ExDeleteObjectReferenceFoundException>(() => project.Delete());
+				run.FindProperty("TargetConnection").Value = null;
+				project.Delete();
+				Assert.False(project.IsActive);
+			}
+			finally
+			{
+				repository.Dispose();
+			}
+		}
+
 		[Fact]
 		public void ExclusiveLockIsRefusedToAnotherWorkstationUntilReleased()
 		{
