@@ -1070,11 +1070,10 @@ namespace DalvoTra.Repository
 		{
 			if (m_UpdateState != state)
 			{
+				NxRepositoryObjectUpdateState oldState = m_UpdateState;
 				m_UpdateState = state;
-				// The notification receives the new state twice because m_UpdateState is assigned
-				// first, so the old state is no longer passed; keep this order in mind before
-				// relying on either argument.
-				m_Repository.ObjectUpdateStateChanged(this, m_UpdateState, state);
+				// The notification receives the previous state and the new state.
+				m_Repository.ObjectUpdateStateChanged(this, oldState, state);
 			}
 		}
 
