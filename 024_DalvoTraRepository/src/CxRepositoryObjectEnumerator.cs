@@ -66,11 +66,13 @@ namespace DalvoTra.Repository {
 				IndexStack.Clear();
 			}
 			if (m_Repository != null) {
-				// Only the first application is inspected here; if it has no loaded objects, the
-				// walk is empty.
-				if (m_Repository.Applications.Count > 0 && m_Repository.Applications[0].IsLoaded &&
-					m_Repository.Applications[0].Objects.Count > 0) {
-					m_Current = m_Repository.Applications[0].Objects[0];
+				// The walk starts at the first loaded application that has objects.
+				for (int i = 0; i < m_Repository.Applications.Count; i++) {
+					if (m_Repository.Applications[i].IsLoaded &&
+						m_Repository.Applications[i].Objects.Count > 0) {
+						m_Current = m_Repository.Applications[i].Objects[0];
+						break;
+					}
 				}
 			}
 			else if (m_Application != null) {
@@ -113,6 +115,16 @@ namespace DalvoTra.Repository {
 				// Climbs up, popping saved indexes, until some ancestor has a next sibling.
 				CxRepositoryObject invalid_curr = null;
 				CxRepositoryObject curr_parent = m_Current.Parent;
+				if (m_Repository != null && curr_parent == null) {
+					for (CxRepositoryApplication app = m_Current.Application.GetNext(); 
+						app != null; app = app.GetNext()) {
+						if (app.IsLoaded && app.Objects.Count > 0) {
+							invalid_curr = app.Objects[0];
+							m_CurrentInx = 0;
+							break;
+						}
+					}
+				}
 				while (invalid_curr == null && curr_parent != null) { 
 					// An object-rooted walk stops at the root and never visits its siblings.
 					if (m_Object != null && m_Object == curr_parent) { 
@@ -131,7 +143,7 @@ namespace DalvoTra.Repository {
 					curr_parent = curr_parent.Parent;
 					// At the top of a repository walk, it continues with the next loaded
 					// application that has objects.
-					if (m_Repository != null && curr_parent == null) {
+					if (m_Repository != null && curr_parent == null && invalid_curr == null) {
 						for (CxRepositoryApplication app = m_Current.Application.GetNext(); 
 							app != null; app = app.GetNext()) {
 							if (app.IsLoaded && app.Objects.Count > 0) {
