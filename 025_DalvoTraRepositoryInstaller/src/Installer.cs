@@ -899,21 +899,22 @@ namespace DalvoTra.RepositoryInstaller
 
 		protected virtual void DropDbIfEmpty(string dbName)
 		{
-			// Any error while counting tables is treated as zero tables, so the database is then
-			// dropped.
+			// Any error while counting tables is reported as a warning, and the database is then
+			// kept.
 			int count = 0;
 
 			try
 			{
-				using (SqlCommand cmd = new SqlCommand(
-						DBInstaller.GetTableCountStr(dbName), (SqlConnection)DBInstaller.ServerSqlConnection))
+				using (DbCommand cmd = DBInstaller.ServerSqlConnection.CreateCommand())
 				{
-					count = (int)cmd.ExecuteScalar();
+					cmd.CommandText = DBInstaller.GetTableCountStr(dbName);
+					count = Convert.ToInt32(cmd.ExecuteScalar());
 				}
 			}
-			catch
+			catch (Exception e)
 			{
-				count = 0;
+				HandleException(new ExWarningException("Could not count tables of database '" + dbName + "'.", e));
+				count = -1;
 			}
 
 			if (count == 0)
@@ -1076,7 +1077,7 @@ namespace DalvoTra.RepositoryInstaller
 			// shared target connection is used.
 			if (CxUtils.NotEmpty(databaseName))
 			{
-				SqlConnection connection = (SqlConnection)DBInstaller.CreateSqlConnection(databaseName);
+				DbConnection connection = DBInstaller.CreateSqlConnection(databaseName);
 
 				try
 				{
