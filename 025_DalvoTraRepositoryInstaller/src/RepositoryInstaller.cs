@@ -47,7 +47,23 @@ namespace DalvoTra.RepositoryInstaller
 		public ExConnectException(Exception e, string connectionString):
       base("Database connection error.\r\n" + 
         (e != null ? e.Message : "Unknown exception.") + 
-        "\r\nConnection String: " + CxUtils.Nvl(connectionString), 
+        "\r\nConnection String: " + HidePassword(CxUtils.Nvl(connectionString)), 
         e) { }
+
+		private static string HidePassword(string connectionString)
+		{
+			try
+			{
+				DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+				builder.ConnectionString = connectionString;
+				builder.Remove("Password");
+				builder.Remove("Pwd");
+				return builder.ConnectionString;
+			}
+			catch (ArgumentException)
+			{
+				return string.Empty;
+			}
+		}
 	}
 }
