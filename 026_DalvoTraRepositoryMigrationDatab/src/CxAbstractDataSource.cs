@@ -125,11 +125,11 @@ namespace DalvoTra.RepositoryMigration.Database
     /// </summary>
     public virtual void Migrate( CxAbstractDataSource source )
     {
-      // With Recreate unset, CreateDatabase still runs against whatever file is already at that
-      // path.
+      // With Recreate unset, an existing database is kept and the data is copied into it.
       if( DoRecreate )
         DropDatabase();
-      CreateDatabase();
+      if( !ExistDatabase() )
+        CreateDatabase();
 
       CxSimpleMessager messager = new CxSimpleMessager();
 
@@ -336,8 +336,15 @@ namespace DalvoTra.RepositoryMigration.Database
     /// </summary>
     public override bool ExistDatabase()
     {
-      if( Schema==null )
+      try
+      {
+        if( Schema==null )
+          return false;
+      }
+      catch( Exception )
+      {
         return false;
+      }
       foreach( CxDbCatalogDescription catalog in Schema.Catalogs )
       {
         if( catalog.Name==Database )
