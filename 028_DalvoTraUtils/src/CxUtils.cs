@@ -1443,7 +1443,7 @@ namespace DalvoTra.Utils
 		}
 		private static string GetEscapeSymbol(int code)
 		{
-			string s = "\\x" + code.ToString();
+			string s = "\\x" + code.ToString("X2");
 			LoadNonPrintableCharacters();
 			if (m_NonPrintableCharacters.Contains(code))
 				s = (string)(m_NonPrintableCharacters)[code];
@@ -1688,7 +1688,7 @@ namespace DalvoTra.Utils
 		public static string Encrypt(string aStr, string aKey)
 		{
 			string cpStr = "";
-			for (byte i = 0; i < aStr.Length; i++)
+			for (int i = 0; i < aStr.Length; i++)
 			{
 				byte s = (byte)aStr[i];
 				byte k = (byte)aKey[i % aKey.Length];
@@ -3112,8 +3112,9 @@ namespace DalvoTra.Utils
 			ServiceControllerStatus status = sc.Status;
 			switch (status)
 			{
-				case ServiceControllerStatus.Stopped:
 				case ServiceControllerStatus.Running:
+					return;
+				case ServiceControllerStatus.Stopped:
 				{
 					sc.Start();
 					DateTime start = DateTime.Now;
