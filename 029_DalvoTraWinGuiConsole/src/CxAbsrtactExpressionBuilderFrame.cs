@@ -739,7 +739,7 @@ namespace DalvoTra.WinGuiConsole
 		}
 		/// <summary>
 		/// Returns the offset and length of the text between the first "(" and the first following
-		/// "," or ")". The "([", "])" and "[," forms are checked so that bracketed arguments are
+		/// "," or ")". The "([", "])" and "]," forms are checked so that bracketed arguments are
 		/// handled. If the string starts with a quote, has no parentheses, or has an empty argument
 		/// list, the result is the whole string (0, s.Length).
 		/// </summary>
@@ -758,7 +758,7 @@ namespace DalvoTra.WinGuiConsole
 			s = s.Substring(open + 1, close - open - 1);
 			if(CxUtils.IsEmpty(s)) return;
 
-			i1 = s.IndexOf("[,");
+			i1 = s.IndexOf("],");
 			i2 = s.IndexOf(",");
 			int i = (i1 != -1 && (i1 < i2)) ? i1 : i2;
 			start = open + 1;
