@@ -354,9 +354,9 @@ namespace DalvoTra.WinGuiConsole
 					}
 					else if(aResult == DialogResult.Yes)
 					{
-						// Choosing Yes closes with OK without calling DoSaveExpression; the caller
-						// is expected to act on the OK result.
+						// Choosing Yes saves the expression and closes with OK.
 						ValidateBeforeClose();
+						DoSaveExpression();
 						this.DialogResult = DialogResult.OK;
 						this.Close();
 						return;
