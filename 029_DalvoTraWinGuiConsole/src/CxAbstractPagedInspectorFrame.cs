@@ -169,7 +169,9 @@ namespace DalvoTra.WinGuiConsole
 			if (PageCount > 0)
 			{
 				// Restores a remembered tab from saved state, otherwise opens the first one. The
-				// index is not range-checked against PageCount.
+				// index is dropped when it is beyond PageCount.
+				if (m_SelectedIndex >= PageCount)
+					m_SelectedIndex = -1;
 				if (m_SelectedIndex > 0)
 					SelectPage(m_SelectedIndex);
 				else
