@@ -988,6 +988,7 @@ namespace DalvoTra.WinGuiConsole {
 
                     // Continue set by the handler skips adding, and the caller then reloads the
                     // whole frame.
+                    isContinue = args.Continue;
                     if (!args.Continue) {
                         // With ObjectSelectedOnlyOnce, an object already in the list is skipped.
                         // The check compares references, so an equal but distinct object is still
@@ -1128,7 +1129,7 @@ namespace DalvoTra.WinGuiConsole {
                 LoadLevel(((IxSelectable)currNode.Tag).Object, currNode.Nodes);
                 Synhronize();
             }
-            if (!MayBeSelected(currNode.Tag)) {
+            if (!MayBeSelected(((IxSelectable)currNode.Tag).Object)) {
                 nodes = currNode.Nodes;
             }
 
