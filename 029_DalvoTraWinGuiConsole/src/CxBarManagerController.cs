@@ -345,8 +345,16 @@ namespace DalvoTra.WinGuiConsole
     /// <returns></returns>
     public int GetNewItemId()
     {
-      // Example: with a designer maximum id of 120 and 3 added items, the new id is 124.
-      return m_MaxId + m_AddedItemsList.Count + 1;
+      // Example: with a designer maximum id of 120 and added items up to id 123, the new id is 124.
+      int maxId = m_MaxId;
+      foreach (BarItem barItem in m_AddedItemsList)
+      {
+        if (barItem.Id > maxId)
+        {
+          maxId = barItem.Id;
+        }
+      }
+      return maxId + 1;
     }
 
     public BarItem FindBarItem(string actionCode)
