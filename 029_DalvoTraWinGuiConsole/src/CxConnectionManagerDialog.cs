@@ -877,7 +877,9 @@ namespace DalvoTra.WinGuiConsole
                 string connectionString = gvPropertiesInspector.FocusedValue as string;
                 if (connectionString != null)
                 {
-                    m_MemoEdit.Edit(connectionString, tvConnectionsInspector.SelectedNode.Text + ": Connection String (Read-Only)", true);
+                    TreeNode node = tvConnectionsInspector.SelectedNode;
+                    string caption = (node != null) ? node.Text + ": Connection String (Read-Only)" : "Connection String (Read-Only)";
+                    m_MemoEdit.Edit(connectionString, caption, true);
                 }
             }
         }
