@@ -137,7 +137,9 @@ private void DoOnImportNameChanged(object sender, CxRepositoryObjectImportNameCh
     string message = ex == null? "Object with name \"" + name + "\" already exists." : ex.Message;
     try {
       string newName = e.NewName;
-      CxWinUtils.InputBox(RENAME_ACTION_CODE, message + "\nPlease specify new name.", ref newName, true, 100, false);
+      if (!CxWinUtils.InputBox(RENAME_ACTION_CODE, message + "\nPlease specify new name.", ref newName, true, 100, false)) {
+        break;
+      }
       e.NewName = newName;
       name = newName;
       e.Object.Name = newName;
