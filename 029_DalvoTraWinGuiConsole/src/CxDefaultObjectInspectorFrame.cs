@@ -362,9 +362,9 @@ namespace DalvoTra.WinGuiConsole
 
         public static bool GetIsPropertyVisible(CxAbstractProperty prop)
         {
-            // When the owner's console attribute is "Y", the creation and modification dates are
-            // hidden; a property with no owner is never shown.
-            return prop != null && prop.Owner != null && (prop.Owner.GetConsoleAttr("ShowObjectDateInObjectInspector") != "Y" ||
+            // Only when the owner's console attribute is "Y" are the creation and modification
+            // dates shown; a property with no owner is never shown.
+            return prop != null && prop.Owner != null && (prop.Owner.GetConsoleAttr("ShowObjectDateInObjectInspector") == "Y" ||
                                                           (prop.Name != "CreationDate" && prop.Name != "ModificationDate"));
         }
 
