@@ -144,10 +144,11 @@ namespace DalvoTra.WinGuiConsole
 			if (AvailableSorting == SortOrder.None && m_IndexTable.Count > 0) {  //do custom sort
 				// Finds where the item sat in the last array given to AvailableItems. Tags missing
 				// from the table give -1, and the item is appended.
-				int indx = CxUtils.ParseInt(CxUtils.Nvl(m_IndexTable[item.Tag], "").ToString(), -1);
+				int indx = CxUtils.ParseInt(CxUtils.Nvl(item.Tag != null ? m_IndexTable[item.Tag] : null, "").ToString(), -1);
 				if (indx >= 0) {
 					for (int i = 0; i < lvAvailable.Items.Count; i++) {
-						int iNew = CxUtils.ParseInt(CxUtils.Nvl(m_IndexTable[lvAvailable.Items[i].Tag], "").ToString(), -1);
+						object tag = lvAvailable.Items[i].Tag;
+						int iNew = CxUtils.ParseInt(CxUtils.Nvl(tag != null ? m_IndexTable[tag] : null, "").ToString(), -1);
 						// Returns the first item whose original position is after this one, so the
 						// item is inserted just before it. Example: original positions 0,1,2,3,
 						// with 0 and 3 available; returning item 2 gives index 1, between them. -1
@@ -337,7 +338,9 @@ namespace DalvoTra.WinGuiConsole
 				m_IndexTable.Clear();
 				if (objArray != null) {
 					for (int i = 0; i < objArray.Length; i++) {
-						m_IndexTable[objArray[i]] = i;
+						if (objArray[i] != null) {
+							m_IndexTable[objArray[i]] = i;
+						} //if
 					} //for
 				} //if
 
