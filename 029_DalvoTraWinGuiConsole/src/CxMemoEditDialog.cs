@@ -92,6 +92,7 @@ namespace DalvoTra.WinGuiConsole
 
     public virtual bool Edit( object sender, CxAbstractProperty prop, object initialValue )
     {
+      m_Success = false;
       m_Sender = sender;
       m_Property = prop;
       // GetIsReadOnly, ValueLength and GetFormTitle all read m_Property, so a null property is
@@ -119,6 +120,7 @@ namespace DalvoTra.WinGuiConsole
     /// </summary>
     public virtual bool Edit( string initialValue, string title, bool isReadOnly, int maxLength, string helpCode )
     {
+      m_Success = false;
       m_IsReadOnly = isReadOnly;
       m_MaxLength = maxLength;
       m_HelpCode = helpCode;
