@@ -99,7 +99,7 @@ namespace DalvoTra.WinGuiConsole
 					// The old inspector's state is carried into the new one, followed by the
 					// current selection as the last state item.
 					stateList.AddRange(m_PropInspector.GetStateObject());
-					m_PropInspector.Object.ObjectPropertyChanging -= new CxRepositoryObjectPropertyChangeHandler(DoOnGroupLeaderObjectPropChanged);
+					m_Repository.ObjectPropertyChanged -= new CxRepositoryObjectPropertyChangeHandler(DoOnGroupLeaderObjectPropChanged);
 					m_PropInspector.Dispose();
 				}
 				stateList.Add(m_Selection);
@@ -180,7 +180,7 @@ namespace DalvoTra.WinGuiConsole
 		protected override void Dispose( bool disposing )
 		{
 			if ( m_PropInspector != null ) {
-				m_PropInspector.Object.ObjectPropertyChanging -= new CxRepositoryObjectPropertyChangeHandler(DoOnGroupLeaderObjectPropChanged);
+				m_Repository.ObjectPropertyChanged -= new CxRepositoryObjectPropertyChangeHandler(DoOnGroupLeaderObjectPropChanged);
 			}
 
 			if ( disposing ) {
