@@ -599,8 +599,8 @@ namespace DalvoTra.WinGuiConsole
                         }
                     }
                     if (objNode != null) {
-                        if (node.Nodes.Contains(objNode)) {
-                            node.Nodes.Remove(objNode);
+                        if (objNode.TreeView != null) {
+                            objNode.Remove();
                         }
                         node.Nodes.Insert(i, objNode);
                     }
