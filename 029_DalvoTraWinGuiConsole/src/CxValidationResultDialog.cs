@@ -127,6 +127,9 @@ namespace DalvoTra.WinGuiConsole
          m_Object = obj;
          m_ValidateMode = mode;
 
+         // GetDataTable sets m_Result, which GetValidMessage reads.
+         m_DataTable = GetDataTable( );
+
          // Uses the active form as owner; only the result words are shown, not the grid.
          MessageBox.Show( ActiveForm,
                           GetValidMessage( ),
