@@ -30,7 +30,8 @@ namespace DalvoTra
 				m_Delay = delay;
 
 				m_Timer = new Timer();
-				m_Timer.Interval = delay;
+				if (delay > 0)
+					m_Timer.Interval = delay;
 				m_Timer.Tick += new EventHandler(TimeTickHandler);
 
 				// EventHandler is rebuilt from a target object and a raw method pointer, because
@@ -38,11 +39,11 @@ namespace DalvoTra
 				// compile time.
 				ConstructorInfo eventHandlerConstructor = (typeof(EventHandler)).GetConstructor(new Type[] {typeof(object), typeof(IntPtr)});
 
-				// A Form parent takes precedence over a UserControl parent when looking up the
+				// A UserControl parent takes precedence over a Form parent when looking up the
 				// handler.
 				Control parentForm = CxWinUtils.FindTypedParent(spinEdit, typeof(Form));
 				Control parentUserControl = CxWinUtils.FindTypedParent(spinEdit, typeof(UserControl));
-				Control parent = parentForm != null ? parentForm : parentUserControl;
+				Control parent = parentUserControl != null ? parentUserControl : parentForm;
 
 				// The handler is expected to be named "<control name>_ValueChanged" with
 				// (SpinEdit, EventArgs) parameters, which is the designer's naming pattern.
@@ -92,7 +93,7 @@ namespace DalvoTra
 			protected void ValueChangedHandler(object sender, EventArgs e)
 			{
 				// An interval of zero means no delay: the change is passed on straight away.
-				if (m_Timer.Interval == 0)
+				if (m_Delay <= 0)
 				{
 					m_Timer.Stop();
 					m_OriginalEventHandler(sender, e);
