@@ -151,6 +151,7 @@ namespace DalvoTra.Tests
 		{
 			string database = "Wiz" + Guid.NewGuid().ToString("N").Substring(0, 8);
 			CxRepositorySetupDialog wizard = null;
+			bool kept2005 = false;
 			Run(delegate
 				{
 					// As CreateRepository shows it. The test host is no program: its search for a GUI
@@ -172,6 +173,14 @@ namespace DalvoTra.Tests
 					Find<RadioButton>("rbMsSql2005").Checked = true;
 					return Click("btNext");
 				},
+				() => Find<TextBox>("edServerName") != null && Click("btPrev"),
+				() =>
+				{
+					// Back on the first page, the version chosen stays chosen.
+					if (Find<RadioButton>("rbMsSql2005") == null) return false;
+					kept2005 = Find<RadioButton>("rbMsSql2005").Checked;
+					return Click("btNext");
+				},
 				() =>
 				{
 					if (Find<TextBox>("edServerName") == null) return false;
@@ -184,6 +193,7 @@ namespace DalvoTra.Tests
 				},
 				() => Find<Label>("lb_Status") != null && Click("btNext"),
 				() => Find<TextBox>("edConnectionName") != null && Click("btNext"));
+			Assert.True(kept2005);
 			Assert.True(wizard.Success);
 			CxRepositoryConnectionDefinition added = wizard.TargetConnection;
 			Assert.Equal(m_Server.Server + "." + database, added.ConnectionName);

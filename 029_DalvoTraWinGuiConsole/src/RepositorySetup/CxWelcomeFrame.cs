@@ -178,7 +178,10 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
             rbCreate.Checked = CxSetupEvents.SetupAction == NxSetupAction.Create;
             rbMigrate.Checked = CxSetupEvents.SetupAction == NxSetupAction.Migrate;
                         
-            rbMsSql.Checked = CxSetupEvents.TargetDbType == NxConnectionType.MsSql;
+            bool isMsSql2005 = CxSetupEvents.TargetDbType == NxConnectionType.MsSql &&
+                @"MS SQL Server 2005".Equals(CxSetup.Variables["Service"]);
+            rbMsSql.Checked = CxSetupEvents.TargetDbType == NxConnectionType.MsSql && !isMsSql2005;
+            rbMsSql2005.Checked = isMsSql2005;
             rbAccess.Checked = CxSetupEvents.TargetDbType == NxConnectionType.Access;
             rbOracle.Checked = CxSetupEvents.TargetDbType == NxConnectionType.Oracle;
             
@@ -205,13 +208,16 @@ namespace DalvoTra.WinGuiConsole.RepositorySetup
 
             if (!d.GetIsConnectionEnabled(NxConnectionType.Access))
             {
-                // When Access is unavailable, MS SQL Server 2000 becomes the selection, overriding
-                // the stored target type.
+                // When Access is unavailable, MS SQL Server becomes the selection, overriding the
+                // stored target type; 2005 stays chosen when it was.
                 rbAccess.Enabled = false;
                 rbAccess.Checked = false;
 
                 rbMsSql.Enabled = true;
-                rbMsSql.Checked = true;
+                if (isMsSql2005)
+                    rbMsSql2005.Checked = true;
+                else
+                    rbMsSql.Checked = true;
                                 
                 rbOracle.Enabled = true;
             }
