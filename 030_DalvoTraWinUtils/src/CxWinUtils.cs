@@ -699,7 +699,7 @@ namespace DalvoTra.WinUtils
 			BarItemLink l;
 			// Every link of the old item is replaced inside its own container. After that the old
 			// item is removed and disposed.
-			for ( int i = 0; i < oldItem.Links.Count; i++ )
+			for ( int i = oldItem.Links.Count - 1; i >= 0; i-- )
 			{
 				l = oldItem.Links[ i ];
 				ReplaceBarItemLink( GetBarLinksHolder( l ), l, newItem );
