@@ -47,6 +47,10 @@ namespace DalvoTra.Tests
 			string s = Seeded().STR_MASK("^A^a^9-^9");
 			Assert.Equal(5, s.Length);
 			Assert.True(char.IsUpper(s[0]) && char.IsLower(s[1]) && char.IsDigit(s[2]) && s[3] == '-' && char.IsDigit(s[4]), s);
+			Assert.Equal("ABCdef", Seeded().STR_SCRAMBLING("abcdef", "^(upper)^{3}^(lower)^{3}"));
+			// A sequence steps from a single value on through a range and back.
+			CxMaskObject sequence = new CxMaskObject("^[x,a-c]", new Random(1));
+			Assert.Equal(new[] { "x", "a", "b", "c", "x" }, Enumerable.Range(0, 5).Select(i => sequence.GetNextValue()));
 		}
 
 		[Fact]
@@ -60,7 +64,20 @@ namespace DalvoTra.Tests
 				Assert.InRange(d, min, max);
 				Assert.Equal(0, (d - min).Days % 7);
 			}
+			Assert.Contains(min.AddDays(1), Enumerable.Range(0, 50).Select(i => f.DATETIME_RANDOM(min, min.AddDays(1), 1)));
 			Assert.Equal(new DateTime(2020, 3, 31), f.ADD_DATETIME(new DateTime(2020, 1, 31), 2, DateComponents.MONTH));
+		}
+
+		[Fact]
+		public void DecimalRandomReachesBothBoundsAndRoundingKeepsExactValues()
+		{
+			CxMiscFunctions f = Seeded();
+			double[] values = Enumerable.Range(0, 300).Select(i => Math.Round(f.DECIMAL_RANDOM(0.1, 0.3, 1, Distribution.EVEN), 1)).ToArray();
+			Assert.Contains(0.1, values);
+			Assert.Contains(0.3, values);
+			Assert.Equal(130, f.FLOOR(130, -1));
+			Assert.Equal(130, f.CEILING(130, -1));
+			Assert.Equal(6227020800, f.FACT(13));
 		}
 
 		[Fact]
