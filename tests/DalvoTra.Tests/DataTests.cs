@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using DalvoTra.Data;
+using DalvoTra.Data.DataManipulation;
 using DalvoTra.Data.DemoProvider;
 using DalvoTra.Data.File;
 using DalvoTra.Data.Formating;
@@ -209,6 +210,56 @@ namespace DalvoTra.Tests
 			Assert.Equal(new object[] { 1234567.5, new DateTime(2021, 3, 9, 17, 5, 0) }, new object[] { reader[0], reader[1] });
 			Assert.Equal(error, Assert.Throws<ExResourceMsg>(() => reader.Read()).MNE);
 			reader.Close();
+		}
+
+		[Fact]
+		public void RandomSampleDoesNotAlwaysKeepTheLastRow()
+		{
+			DataTable table = new DataTable();
+			table.Columns.Add("ID", typeof(int));
+			for (int i = 1; i <= 100; i++) table.Rows.Add(i);
+			Random random = new Random(1);
+			int last = 0;
+			for (int k = 0; k < 20; k++)
+			{
+				CxRandomReader reader = new CxRandomReader(table.CreateDataReader(), 1, random);
+				reader.Read();
+				if ((int)reader[0] == 100) last++;
+			}
+			Assert.True(last < 20);
+		}
+
+		/// <summary>
+		/// A modifier that takes a while over each row, as a database does.
+		/// </summary>
+		private class SlowModifier : IxStorageModifier
+		{
+			public int Processed, AtCommit = -1;
+			public string StorageName { get { return "T"; } }
+			public CxColumn[] AffectedColumns { get { return new CxColumn[0]; } }
+			public object[] CurrentRecord { get; } = new object[1];
+			public int ProcessedRows { get { return Processed; } }
+			public int CommitedRows { get { return AtCommit; } }
+			public int Timeout { get; set; }
+			public CxAbstractConnection Connection { get { return null; } }
+			public void Close() { }
+			public void Process() { System.Threading.Thread.Sleep(300); Processed++; }
+			public void Commit(CxWriterProgress progress) { AtCommit = Processed; }
+			public void FinalCommit(CxWriterProgress progress) { Commit(progress); }
+			public void WaitCommit() { }
+			public void WaitCommit(int timeOut) { }
+			public void RollBack() { }
+		}
+
+		[Fact]
+		public void ParallelInsertCommitsTheLastRowToo()
+		{
+			SlowModifier slow = new SlowModifier();
+			IxStorageModifier parallel = (IxStorageModifier)Activator.CreateInstance(typeof(CxColumn).Assembly.GetType("DalvoTra.Data.CxThreadModifier"), slow);
+			parallel.Process();
+			parallel.FinalCommit(null);
+			parallel.Close();
+			Assert.Equal(1, slow.AtCommit);
 		}
 	}
 }
