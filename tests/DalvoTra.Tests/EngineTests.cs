@@ -132,6 +132,21 @@ namespace DalvoTra.Tests
 				GeneratorProjectTests.SetRule(run, "AGE", "INT_RANDOM(18, 65)");
 				GeneratorProjectTests.SetRule(run, "COLOR", "LKP('Dictionary colors', 'COLOR')");
 				run["PreSQLText"] = "DELETE\r\nFROM PEOPLE";
+
+				// A concurrent batch: a run switched off in the flow, whose rule does not compile, a
+				// run that waits for it, and a run that waits for nothing.
+				CxBatch parallel = (CxBatch)project.BatchesFolder.AddChild("DGBatch");
+				parallel.CreatePredefinedChildren();
+				parallel.Name = "Parallel";
+				parallel["IsConcurrent"] = true;
+				CxRun off = GeneratorProjectTests.AddRun(parallel, "Off", NxRunOperation.Replace, NxRunTableCreation.CreateIfDoesNotExist, GeneratorProjectTests.AddFile(text, "off.csv", id));
+				GeneratorProjectTests.SetRule(off, "ID", "INT_RANDOM(1, ");
+				off.IsActiveInFlow = false;
+				run = GeneratorProjectTests.AddRun(parallel, "After", NxRunOperation.Replace, NxRunTableCreation.CreateIfDoesNotExist, GeneratorProjectTests.AddFile(text, "after.csv", id));
+				GeneratorProjectTests.SetRule(run, "ID", "AUTO_NUMBER()");
+				run.Forerunners = new[] { off };
+				run = GeneratorProjectTests.AddRun(parallel, "Free", NxRunOperation.Replace, NxRunTableCreation.CreateIfDoesNotExist, GeneratorProjectTests.AddFile(text, "free.csv", id));
+				GeneratorProjectTests.SetRule(run, "ID", "AUTO_NUMBER()");
 				repository.Save();
 			}
 			finally
@@ -178,7 +193,8 @@ namespace DalvoTra.Tests
 			runInfo.RepositoryConnectionString = repositoryConnectionString;
 			runInfo.UseCurrentFolder = true;
 			runInfo.Repository = repository;
-			runInfo.Batches = new ArrayList();
+			// With no runs named, the whole batch runs.
+			runInfo.Batches = runs.Length == 0 ? new ArrayList { batchName } : new ArrayList();
 			runInfo.Runs = runs.Select(r => "'" + batchName + "'.'" + r + "'").ToList();
 			runInfo.Steps = steps;
 
@@ -201,7 +217,7 @@ namespace DalvoTra.Tests
 				}
 			});
 			thread.Start();
-			thread.Join();
+			Assert.True(thread.Join(120000), "The session did not end.");
 			return status;
 		}
 
@@ -243,6 +259,18 @@ namespace DalvoTra.Tests
 			Assert.Equal(10, count());
 			Assert.Equal(NxStatus.Completed, Run(NxSessionStep.DeleteDataOnly, "Table"));
 			Assert.Equal(0, count());
+		}
+
+		/// <summary>
+		/// A run switched off in a concurrent batch is neither compiled nor run, and a run that
+		/// waits for it does not keep the batch from ending.
+		/// </summary>
+		[Fact]
+		public void ConcurrentBatchEndsWithoutItsRunSwitchedOff()
+		{
+			Assert.Equal(NxStatus.Completed, RunSession(RepositoryConnectionString, ProjectName, "Parallel", NxSessionStep.Generate, NxSessionOption.MultiThread | NxSessionOption.NoLogging, this));
+			Assert.Equal(11, ReadCsv("free.csv").Length);
+			Assert.False(File.Exists(Path.Combine(s_Folder, "off.csv")));
 		}
 
 		[Fact]
