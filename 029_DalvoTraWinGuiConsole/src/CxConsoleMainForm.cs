@@ -364,8 +364,8 @@ namespace DalvoTra.WinGuiConsole
 					SettingsStorage.Write(GetOptionsStorageKey(), m_OptionsObject.GetVisibleStorableProperties());
 				}
 
-				// Writes options for every application, including applications that were never
-				// loaded. Those applications hold only their defaults.
+				// Writes options for every application; WriteOptions skips one that was never
+				// loaded, whose Options is null, so its stored options are kept.
 				foreach (CxRepositoryApplication a in m_Repository.Applications)
 				{
 					WriteOptions(a);
