@@ -158,11 +158,11 @@ namespace DalvoTra.DataGenerator.Entity {
       IList args =  CxUtils.DecomposeWithSeparator(arguments, ",");
 
       foreach (string arg in args) {
-        // With a single entry, blank is not allowed; with several, each one is checked as
-        // optional. Duplicate names are compared after trimming.
-        bool isOptional = args.Count != 1;
+        // With a single entry, blank is allowed; with several, none may be blank. Duplicate
+        // names are compared after trimming.
+        bool emptyCheck = args.Count != 1;
         string desc = "";
-        if (!CxDGUtils.IsValidJScriptName(arg.Trim(), out desc, isOptional)) {
+        if (!CxDGUtils.IsValidJScriptName(arg.Trim(), out desc, emptyCheck)) {
           throw new ExCreateInstanceException(ExResourceMsg.CreateMessage(
                              "DG_ENTITY_009", 
                              "ARGUMENTS", arg.Trim(), 
