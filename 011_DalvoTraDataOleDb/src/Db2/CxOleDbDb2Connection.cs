@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Text.RegularExpressions;
 using DalvoTra.Data.NetProvider;
 
 namespace DalvoTra.Data.OleDb.Db2
@@ -38,6 +39,19 @@ namespace DalvoTra.Data.OleDb.Db2
 		{
 			CxOleDbDb2StorageUpdater updater = new CxOleDbDb2StorageUpdater(this, storageName, modifiedColumns, pkColumns);
 			return updater;
+		}
+
+		/// <summary>
+		/// Puts values[n] in place of each {n} of the template in one pass, so a placeholder inside
+		/// a value already put in is left as it is.
+		/// </summary>
+		public static string FillPlaceholders(string template, string[] values)
+		{
+			return Regex.Replace(template, @"\{(\d+)\}", delegate(Match m)
+			{
+				int n;
+				return int.TryParse(m.Groups[1].Value, out n) && n < values.Length ? values[n] : m.Value;
+			});
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Text.RegularExpressions;
 
 namespace DalvoTra.Data.OleDb.Db2
 {
@@ -41,7 +40,6 @@ namespace DalvoTra.Data.OleDb.Db2
 
         protected override void SetParameterValues()
         {
-            string statementText = m_StatementTemplate;
             string[] values = new string[CurrentRecord.Length];
             for (int index = 0; index < CurrentRecord.Length; index++)
             {
@@ -49,12 +47,7 @@ namespace DalvoTra.Data.OleDb.Db2
                 values[index] = 
                     CxOleDbDb2Connection.ValueToStr(column, CurrentRecord[index], Connection.Messager);
             }
-            statementText = Regex.Replace(statementText, @"\{(\d+)\}", delegate(Match m)
-            {
-                int i = int.Parse(m.Groups[1].Value);
-                return i < values.Length ? values[i] : m.Value;
-            });
-            Command.CommandText = statementText;
+            Command.CommandText = CxOleDbDb2Connection.FillPlaceholders(m_StatementTemplate, values);
         }
     }
 

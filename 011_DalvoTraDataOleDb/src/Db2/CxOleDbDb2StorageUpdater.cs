@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Text.RegularExpressions;
 using DalvoTra.Data;
 
 namespace DalvoTra.Data.OleDb.Db2
@@ -51,7 +50,6 @@ namespace DalvoTra.Data.OleDb.Db2
 		}
 		protected override void SetParameterValues()
 		{
-            string stmt = m_StatementTemplate;
 			string[] values = new string[CurrentRecord.Length];
 			for( int i = 0, max = CurrentRecord.Length; i < max; ++i )
 			{
@@ -59,12 +57,7 @@ namespace DalvoTra.Data.OleDb.Db2
                 values[i] = CxOleDbDb2Connection.ValueToStr(
                     column, CurrentRecord[i], Connection.Messager);
 			}
-            stmt = Regex.Replace(stmt, @"\{(\d+)\}", delegate(Match m)
-			{
-				int n;
-				return int.TryParse(m.Groups[1].Value, out n) && n < values.Length ? values[n] : m.Value;
-			});
-            Command.CommandText = stmt;
+            Command.CommandText = CxOleDbDb2Connection.FillPlaceholders(m_StatementTemplate, values);
 		}
 	}
 }
