@@ -185,8 +185,9 @@ namespace DalvoTra.Data.Oracle
 		private void RunSqlldr()
 		{
 			// ExitSqlldr reads the bad file name back out of this string by searching for BAD='
-			// and the next quote. Keep that quoting as it is.
-			String Ageument = "USERID= " + m_Connection.User + "/" + m_Connection.Password + "@"
+			// and the next quote. Keep that quoting as it is. USERID names no password, so
+			// SQL*Loader asks for it, and it is written to the loader's input after Start.
+			String Ageument = "USERID= " + m_Connection.User + "@"
 				+ m_Connection.DataSource 
 				+ " CONTROL='" + m_ControlFileName + "' " + "PARALLEL=FALSE " + "BAD='" 
 				+ CxUtils.GetFileNameWithoutExt(m_FileName)
@@ -195,6 +196,7 @@ namespace DalvoTra.Data.Oracle
 			ProcessStartInfo startInfo = new ProcessStartInfo("SQLLDR.EXE", Ageument);
 			startInfo.UseShellExecute = false;
 			startInfo.CreateNoWindow = true;
+			startInfo.RedirectStandardInput = true;
 
 			m_SqlLdrProcess = new Process();
 			// Exited is raised only when EnableRaisingEvents is true.
@@ -210,6 +212,8 @@ namespace DalvoTra.Data.Oracle
 			try
 			{
 				m_SqlLdrProcess.Start();
+				m_SqlLdrProcess.StandardInput.WriteLine(m_Connection.Password);
+				m_SqlLdrProcess.StandardInput.Close();
 			}
 				// File not found
 			catch(System.ComponentModel.Win32Exception e)
