@@ -28,9 +28,9 @@ namespace DalvoTra.BaseEntityClasses.Gui
             try
             {
                 CxRepositoryObject newObj = this.NewChild(action.GetObjectOrThrow(), action);
-                newObj.IsClosed = false;
                 if (newObj != null)
                 {
+                    newObj.IsClosed = false;
                     bool DialogOk = this.ShowObjectDialog(newObj, action);
                     if (DialogOk)
                     {
