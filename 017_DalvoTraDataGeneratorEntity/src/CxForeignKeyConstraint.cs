@@ -25,7 +25,7 @@ namespace DalvoTra.DataGenerator.Entity
 			base.Init (constraintDescription);
 
 			CxDbForeignKeyConstraintDescription foreignKeyConstraintDescription = constraintDescription as CxDbForeignKeyConstraintDescription;
-			if (foreignKeyConstraintDescription != null && foreignKeyConstraintDescription.PrimaryColumnsPaths.Count > 0)
+			if (foreignKeyConstraintDescription != null && foreignKeyConstraintDescription.PrimaryColumnsPaths.Count > 0 && RecordSet != null)
 			{
 				// Only the first path picks the table; every path is taken to belong to the same
 				// referenced table.
@@ -34,8 +34,6 @@ namespace DalvoTra.DataGenerator.Entity
 				string encodedTableName = RecordSet.WriterConnection.Server.EncodeTableName(primaryColumnPath[0], primaryColumnPath[1], primaryColumnPath[2]);
 				SetReferencedTableByName(encodedTableName);
 
-				// The encoded name above already dereferences RecordSet, so this check cannot
-				// guard that call.
 				if (RecordSet != null)
 				{
 					string[] names = new string[foreignKeyConstraintDescription.PrimaryColumnsPaths.Count];
