@@ -304,12 +304,12 @@ namespace DalvoTra.DataGenerator.Entity
 			for(int i=0;i!=propArray.Length;i++)
 			{
 				if(propArray[i].Name == "TemplateExpression")
-					m_IsTemplateLoaded=true;
+					m_IsTemplateLoaded=false;
 			}
 		}
 		/// <summary>
-		/// Loaded on first access, because DoOnChanged marks the template as loaded once the raw
-		/// TemplateExpression property changes.
+		/// Loaded on first access, and again after DoOnChanged sees the raw TemplateExpression
+		/// property change.
 		/// </summary>
 		public CxTemplateExpression TemplateExpression
 		{
@@ -388,9 +388,8 @@ namespace DalvoTra.DataGenerator.Entity
 		{
 			get
 			{
-				// Reads the target connection with no null check, so this property needs a run
-				// that has a target connection.
-				IxServer writerServer=Run.TargetConnection.GetWriterConnection(Run).Server;
+				// A run without a target connection has no writer server.
+				IxServer writerServer=Run.TargetConnection == null ? null : Run.TargetConnection.GetWriterConnection(Run).Server;
 
 				if(TargetField != null)
 				{

@@ -346,5 +346,26 @@ namespace DalvoTra.Tests
 				entities.Dispose();
 			}
 		}
+
+		[Fact]
+		public void RunFieldFollowsItsStoredTemplateAndHasNoTypeWithoutATarget()
+		{
+			CxRepository entities = OpenEntities();
+			try
+			{
+				CxProject project = (CxProject)entities.FindObjectByClass(entities.Applications.Find("DataGenerator").Objects, "DGProjectsFolder").Objects[ProjectName];
+				CxRepositoryObject batch = project.BatchesFolder.ActiveObjects[0];
+				CxRunField color = (CxRunField)((CxRun)batch.Objects["People"]).GetField("COLOR");
+				Assert.Equal("LKP('List colors', 'COLOR')", color.Expression);
+				// The stored template changes as undo or the property grid change it.
+				color["TemplateExpression"] = "";
+				Assert.Null(color.TemplateExpression);
+				Assert.Null(((CxRunField)((CxRun)batch.Objects["No target"]).AddField("EXTRA")).DataType);
+			}
+			finally
+			{
+				entities.Dispose();
+			}
+		}
 	}
 }
