@@ -1385,7 +1385,7 @@ namespace DalvoTra.WinGuiConsole {
                 System.Collections.IList path = GetPathToTreeSelection();
                 bool clearDone = false;
                 // Calls the delegate with no null check, so IsLastAvaliableLevel must be set
-                // before items are added. The same holds for IsAvailableLevel below.
+                // before items are added.
                 if (this.IsLastAvaliableLevel(((IxSelectable)n.Tag).Object)) {
                     clearDone = DoBeforeSelect(n);
                     
@@ -1405,8 +1405,8 @@ namespace DalvoTra.WinGuiConsole {
                     }
                 } else {
                     // A node that is not a last level adds all its items instead, when the
-                    // available-level rule allows it.
-                    if (IsAvailableLevel(((IxSelectable)n.Tag).Object)) AddAllRows();
+                    // available-level rule allows it. Without that rule nothing is added.
+                    if (IsAvailableLevel != null && IsAvailableLevel(((IxSelectable)n.Tag).Object)) AddAllRows();
                 }
                 if (clearDone && path != null) {
                     SetAvailableSelection(path);
