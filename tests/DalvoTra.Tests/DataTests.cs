@@ -115,6 +115,8 @@ namespace DalvoTra.Tests
 			object[][] rows = Rows(Open(Csv("", false), null, ",b\r\nc,d\r\n"));
 			Assert.Equal(2, rows.Length);
 			Assert.Equal(new object[] { DBNull.Value, "b" }, rows[0]);
+			// An empty line between rows or at the end is skipped.
+			Assert.Equal(2, Rows(Open(info, Columns("yyyy"), "1,a,2001\r\n\r\n2,b,2002\r\n\r\n")).Length);
 		}
 
 		[Fact]

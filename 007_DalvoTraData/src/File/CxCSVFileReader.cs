@@ -173,6 +173,12 @@ namespace DalvoTra.Data.File
 				colVal = ReadColumn(this.Reader, ref foundStop, FileInfo, column + 1);  
 				if (colVal != null) // we do not expect it to be null - we've already checked the eof
 				{
+					// An empty line among rows of several columns is skipped, as in the header.
+					if (column == 0 && colVal.Length == 0 && foundStop == FileInfo.RowSeparator && row.Length > 1)
+					{
+						foundStop = null;
+						continue;
+					}
 					if (colVal == FileInfo.NullReplace)
 					{
 						row[column] = null;
