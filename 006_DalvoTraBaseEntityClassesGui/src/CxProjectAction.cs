@@ -244,11 +244,12 @@ namespace DalvoTra.BaseEntityClasses.Gui {
     public override bool GetActionState(CxRepositoryAction action, NxRepositoryActionState state, bool currentState) {
 
       if (action.Code == OPEN_ACTION_CODE) {
-        // Open is disabled once the project is open; a null object leaves the action enabled.
+        // The result is the hidden or disabled flag: Open is off once the project is open, and
+        // without an object.
         return (action.Object == null || !action.Object.IsClosed);
       }
       else if (action.Code == CLOSE_ACTION_CODE) {
-        // Close is disabled while the project is closed.
+        // Close is off while the project is closed, and without an object.
         return (action.Object == null || action.Object.IsClosed);
       }
 
